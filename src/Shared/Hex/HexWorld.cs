@@ -1,0 +1,723 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+using DalreLor.MyCiv;
+using System.Linq;
+using DalreLor.Shared.Utils;
+using DalreLor.Shared.Game;
+using DalreLor.Shared.UI;
+using DalreLor.Shared.Anim;
+using DalreLor.Shared.Camera;
+using UnityEngine.UI;
+
+namespace DalreLor.Shared.Hex {
+	public partial class HexWorld : MonoBehaviour {
+
+		/// <summary>
+		/// Draws the shoreline foam mask: each border loop of every map is traced as a closed chain
+		/// of Bezier curves into a 1024x1024 alpha texture, which the water material reads as
+		/// _ShoreGray.
+		/// </summary>
+		void GenerateMapFoam () {
+			// Pixels per hex are truncated by integer division, so 1024 / 96 gives 10 instead of
+			// 10.67.
+			int 			width = (int) 1024 / _worldHexWidth;
+			int 			height = (int )1024 / _worldHexHeight;
+			float 			coef = 0;
+			float 			coef2y = 0;
+
+			// For a 96-hex side, coef puts back the lost fraction: hex 60 starts at 60*10 + 4 +
+			// (int)(60*0.66) = 643, against 60*10.67 + 4 = 644. Other sizes get no correction.
+			if(_worldHexWidth == 96)
+				coef = 0.66f;
+			if(_worldHexHeight == 96)
+				coef2y = 0.66f;
+			
+			MeshRenderer 	mRenderer = _waterObj.GetComponent<MeshRenderer>();
+			Texture2D 		_wallTex = new Texture2D(1024, 1024, TextureFormat.Alpha8, false, true);
+			UnityEngine.Color 		_noWall = new UnityEngine.Color(0f,0f,0f,0f);
+
+			// clear all
+			for(int y=0;y<1024;y++)
+				for(int x=0;x<1024;x++)
+					_wallTex.SetPixel(x,y, _noWall);
+
+			// contour
+			for (int i = 0; i < maps.Count; i++) {
+				HexMap 			map = maps[i];
+
+				foreach(List<HexData> lstHexBorder in map.lstBorders) {
+			 		for (int j = 0; j < lstHexBorder.Count; j++) {
+						HexData		hex = lstHexBorder[j];
+						// The +4 moves the point from the hex's corner pixel toward its middle,
+						// given these cell sizes.
+						int 		pixelStartX = hex.worldPosition.x * width + 4 + (int)(hex.worldPosition.x * coef);
+						int 		pixelStartY = hex.worldPosition.y * height + 4 + (int) (hex.worldPosition.y * coef2y);
+						HexData		hex2;
+						// The last hex links back to the first, so each border is drawn as a
+						// closed loop.
+						if(j < lstHexBorder.Count - 1)
+							hex2 = lstHexBorder[j+1];
+						else
+							hex2 = lstHexBorder[ 0];
+						int 		pixelEndX = hex2.worldPosition.x * width + 4 + (int)(hex2.worldPosition.x * coef);
+						int 		pixelEndY = hex2.worldPosition.y * height + 4 + (int) (hex2.worldPosition.y * coef2y);
+						Vector2 	control1 = new Vector2();
+						Vector2 	control2 = new Vector2();
+
+						// Both control points stay within 2 pixels of the segment's bounding
+						// corners, pointing inward, so each curve bows only slightly between two
+						// border hexes. When X is unchanged, the left-going offsets are used.
+						if (pixelEndX < pixelStartX) {
+							if (pixelEndY <= pixelStartY) {
+								control1 = new Vector2(pixelStartX-2, pixelEndY-2);
+								control2 = new Vector2(pixelEndX+2, pixelEndY+2);
+							} else if (pixelEndY > pixelStartY) {
+								control1 = new Vector2(pixelStartX-2, pixelEndY+2);
+								control2 = new Vector2(pixelEndX+2, pixelEndY-2);
+							}} 
+						else if (pixelEndX > pixelStartX) {
+							if (pixelEndY <= pixelStartY) {
+								control1 = new Vector2(pixelStartX+2, pixelEndY-2);
+								control2 = new Vector2(pixelEndX-2, pixelEndY+2);
+							} else if (pixelEndY > pixelStartY) {
+								control1 = new Vector2(pixelStartX+2, pixelEndY+2);
+								control2 = new Vector2(pixelEndX-2, pixelEndY-2);
+							}} 
+						else if (pixelEndY <= pixelStartY) {
+							control1 = new Vector2(pixelStartX-2, pixelEndY-2);
+							control2 = new Vector2(pixelEndX+2, pixelEndY+2);
+						} else if (pixelEndY > pixelStartY) {
+							control1 = new Vector2(pixelStartX-2, pixelEndY+2);
+							control2 = new Vector2(pixelEndX+2, pixelEndY-2);
+						}
+
+						Vector2 		startPoint = new Vector2(pixelStartX, pixelStartY);
+						Vector2 		endPoint = new Vector2(pixelEndX, pixelEndY);
+
+						Geom.Bezier.DrawBezier(3, _wallTex, startPoint, control1, control2, endPoint, UnityEngine.Color.white, 16);
+			 		}
+				}
+			}
+			// SetPixel only changes the CPU copy; Apply uploads it before the material reads the
+			// texture.
+			_wallTex.Apply();
+		 	mRenderer.sharedMaterial.SetTexture("_ShoreGray",_wallTex);
+		}
+
+		/// <summary>
+		/// Earlier foam builder: it uses a fixed 2048 texture with 16 pixels per hex and colours
+		/// whole cells by coast or land biome, not by traced borders.
+		/// </summary>
+		void GenerateMapFoam_old () {
+			MeshRenderer 	mRenderer = _waterObj.GetComponent<MeshRenderer>();
+		 	Texture2D 		_wallTex = new Texture2D(2048, 2048, TextureFormat.Alpha8, false, true);
+		 	UnityEngine.Color		_wallEven = new UnityEngine.Color(0f,0f,0f,0.5f);
+		 	UnityEngine.Color		_wallHalf = new UnityEngine.Color(0f,0f,0f,1f);
+		 	UnityEngine.Color		_noWall = new UnityEngine.Color(0f,0f,0f,0f);
+
+		 	for(int y=0;y<2048;y++) {
+		 		for(int x=0;x<2048;x++) {
+
+		 			// hX and hY are the pixel's position inside its 16-pixel cell; hexmX and hexmY
+		 			// give the hex it belongs to.
+		 			int 	hX = x %16 ;
+		 			int 	hY = y %16 ;
+		 			int 	hexmX = x / 16;
+		 			int 	hexmY = y / 16;
+
+		 			// Only the first pixel of each cell gets full alpha on a coast hex; all other
+		 			// coast pixels get half alpha.
+		 			if(hX != 0 || hY != 0) {
+		 				if(_hexes[hexmX, hexmY].hasCoast) {
+		 					_wallTex.SetPixel(x,y, _wallEven);
+		 				} else if(_hexes[hexmX, hexmY].biome != Shared.Hex.Generator.BiomeEnum.Lake &&
+		 						  _hexes[hexmX, hexmY].biome != Shared.Hex.Generator.BiomeEnum.Sea) {
+		 					_wallTex.SetPixel(x,y, _wallHalf);
+		 				} else {
+		 					_wallTex.SetPixel(x,y, _noWall);				 				
+		 				}
+		 			} else {
+		 				if(_hexes[hexmX, hexmY].hasCoast) {
+		 					_wallTex.SetPixel(x,y, _wallHalf);
+		 				} else if(_hexes[hexmX, hexmY].biome != Shared.Hex.Generator.BiomeEnum.Lake &&
+		 						  _hexes[hexmX, hexmY].biome != Shared.Hex.Generator.BiomeEnum.Sea) {
+		 					_wallTex.SetPixel(x,y, _wallHalf);
+		 				} else {
+		 					_wallTex.SetPixel(x,y, _noWall);				 				
+		 				}
+		 			}
+		 		}
+		 	}		 	
+		 	_wallTex.Apply();
+		 	mRenderer.sharedMaterial.SetTexture("_ShoreGray",_wallTex);
+		 }
+
+		 void SetMinMaxCamera() {
+		 	CameraHelper	camera = (CameraHelper)GameObject.FindObjectOfType(typeof(CameraHelper));
+
+		 	// Rows overlap by three quarters of a tile, so the depth is (rows - 1) * _tile_h_75 +
+		 	// one full tile. For 10 rows that is 9 * _tile_h_75 + _tile_h.
+		 	camera.maxX = _tile_w  * _worldHexWidth;
+		 	camera.maxZ = _tile_h_75 * (worldHexHeight - 1) + _tile_h;
+		 }
+
+		 void SetMinMaxCameraTutorial() {
+		 	cameraTutorial.maxX = _tile_w  * _worldHexWidth;
+		 	cameraTutorial.maxZ = _tile_h_75 * (worldHexHeight - 1) + _tile_h;
+		 }
+
+		/// <summary>
+		/// Builds a single fog mesh over the whole map. Adjacent hexes share vertex indices, so one
+		/// vertex colour changes every hex that touches that corner.
+		/// </summary>
+		void CreateFogOfWar () {
+			_fogObj = new GameObject("FogOfWar", typeof(MeshRenderer), typeof(MeshFilter));
+			// The fog is on its own layer so that it can be rendered or culled apart from the map.
+			_fogObj.layer = 8; // Fog
+
+			_fogObj.transform.parent = transform;
+			MeshRenderer mRenderer = _fogObj.GetComponent<MeshRenderer>();
+			_fogFilter = _fogObj.GetComponent<MeshFilter>();
+			// Advanced fog gets its own material instance, so changes to it do not reach the
+			// shared fogMaterial.
+			if(worldParam.fogOfWar == HexWorldParam.FogOfWarEnum.Advanced)
+				mRenderer.sharedMaterial = new Material(simpleFogShader);
+			else
+				mRenderer.sharedMaterial = fogMaterial;
+			mRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+			mRenderer.receiveShadows = false;
+
+
+		    var verts = new List<Vector3>();
+		    var normals = new List<Vector3>();
+		    var colors = new List<Color>();
+		    var faces = new List<int>();
+		    var _uvs = new List<Vector2>();
+		    int			indexVertex = -1;
+		    // Holds the indices of the previous row's top vertices: two slots per hex (top and
+		    // upper-right) plus slot 0 for the first hex's upper-left corner.
+		    int[]		previousVerticesIndex = new int[(this._worldHexWidth * 2) + 1];
+		    int[]		rightVerticesIndex = new int[(this._worldHexWidth * 2) + 1];
+
+		    // UVs are divided by the position of the last hex, which maps the mesh onto the 0..1
+		    // range of a fog texture.
+		    Vector2		lastcoords = HexToPixel(_worldHexWidth - 1, worldHexHeight - 1);
+
+		    for(int y = 0; y < _worldHexHeight; y++) {
+				for(int x = 0; x < _worldHexWidth; x++) {
+					float px = x * _tile_w + y % 2 * _tile_w_med  + _tile_w_med;
+					float py = y * hexSize * 1.5f + hexSize;
+
+					// The first hex of the map is the only one that makes all six corners. Every
+					// later hex reuses the corners it shares with the hexes to its left and below.
+					if(y == 0) {
+						if(x == 0) {
+							Vector3 		v3_1 = new Vector3(px ,0f, py + hexSize);
+							verts.Add(v3_1);
+							indexVertex++;
+							int index1 = indexVertex;
+							_uvs.Add(new Vector2(v3_1.x / lastcoords.x, v3_1.z / lastcoords.y));
+
+							Vector3 		v3_2 = new Vector3(px + _tile_w_med ,0f, py + _tile_s_med);
+							verts.Add(v3_2);
+							indexVertex++;
+							int index2 = indexVertex;
+							_uvs.Add(new Vector2(v3_2.x / lastcoords.x, v3_2.z / lastcoords.y));
+
+							Vector3 		v3_3 = new Vector3(v3_2.x ,0f, py - _tile_s_med);
+							verts.Add(v3_3);
+							indexVertex++;
+							int index3 = indexVertex;
+							_uvs.Add(new Vector2(v3_3.x / lastcoords.x, v3_3.z / lastcoords.y));
+					        	
+							Vector3 		v3_4 = new Vector3(px ,0f, py - hexSize);
+							verts.Add(v3_4);
+							indexVertex++;
+							int index4 = indexVertex;
+							_uvs.Add(new Vector2(v3_4.x / lastcoords.x, v3_4.z / lastcoords.y));
+
+					    	Vector3 		v3_5 = new Vector3(px - _tile_w_med, 0f, v3_3.z);
+							verts.Add(v3_5);
+							indexVertex++;
+							int index5 = indexVertex;
+							_uvs.Add(new Vector2(v3_5.x / lastcoords.x, v3_5.z / lastcoords.y));
+
+							Vector3 		v3_6 = new Vector3(v3_5.x, 0f, v3_2.z);
+							verts.Add(v3_6);
+							indexVertex++;
+							int index6 = indexVertex;
+							_uvs.Add(new Vector2(v3_6.x / lastcoords.x, v3_6.z / lastcoords.y));
+
+							faces.Add(index1);
+					        faces.Add(index2);
+					        faces.Add(index3);
+					        faces.Add(index1);
+					        faces.Add(index3);
+					        faces.Add(index6);
+					        faces.Add(index6);
+					        faces.Add(index3);
+					        faces.Add(index4);
+					        faces.Add(index6);
+					        faces.Add(index4);
+					        faces.Add(index5);
+
+					        // The vertex order is upper-left 5, top 0, upper-right 1, which fills
+					        // slots 0..2 for the next row.
+					        previousVerticesIndex[0] = 5;
+					        previousVerticesIndex[1] = 0;
+					        previousVerticesIndex[2] = 1;
+					     
+						} else {
+							Vector3 		v3_1 = new Vector3(px ,0f, py + hexSize);
+							verts.Add(v3_1);
+							indexVertex++;
+							int index1 = indexVertex;
+							_uvs.Add(new Vector2(v3_1.x / lastcoords.x, v3_1.z / lastcoords.y));
+
+							Vector3 		v3_2 = new Vector3(px + _tile_w_med ,0f, py + _tile_s_med);
+							verts.Add(v3_2);
+							indexVertex++;
+							int index2 = indexVertex;
+							_uvs.Add(new Vector2(v3_2.x / lastcoords.x, v3_2.z / lastcoords.y));
+
+							Vector3 		v3_3 = new Vector3(v3_2.x ,0f, py - _tile_s_med);
+							verts.Add(v3_3);
+							indexVertex++;
+							int index3 = indexVertex;
+							_uvs.Add(new Vector2(v3_3.x / lastcoords.x, v3_3.z / lastcoords.y));
+					        	
+							Vector3 		v3_4 = new Vector3(px ,0f, py - hexSize);
+							verts.Add(v3_4);
+							indexVertex++;
+							int index4 = indexVertex;
+							_uvs.Add(new Vector2(v3_4.x / lastcoords.x, v3_4.z / lastcoords.y));
+
+							int 	tmpindex;
+							// Finds the left neighbour's lower-right corner, which becomes this
+							// hex's lower-left corner. Hex 0 added 6 vertices (0..5) and hex 1
+							// adds 6..9, so 9 - 7 = 2. A later hex adds 4 after its neighbour's 4,
+							// so it goes back 5.
+							if(x == 1)
+								tmpindex = indexVertex - 7;
+							else
+								tmpindex = indexVertex - 5;
+
+							Vector3 		v3_5 = verts[tmpindex];
+							int index5 = tmpindex;
+							// The vertex just before that one is the neighbour's upper-right,
+							// which becomes this hex's upper-left.
+							int 	tmpindex2 = tmpindex - 1;
+							Vector3 		v3_6 = verts[tmpindex2];
+							int index6 = tmpindex - 1;
+
+							faces.Add(index1);
+					        faces.Add(index2);
+					        faces.Add(index3);
+					        faces.Add(index1);
+					        faces.Add(index3);
+					        faces.Add(index6);
+					        faces.Add(index6);
+					        faces.Add(index3);
+					        faces.Add(index4);
+					        faces.Add(index6);
+					        faces.Add(index4);
+					        faces.Add(index5);
+
+					        previousVerticesIndex[((x + 1) * 2) - 1] = index1;
+					        previousVerticesIndex[((x + 1) * 2) ] = index2;
+						}
+					} else {
+						if(x == 0) {
+							// An odd row is shifted half a tile right, so its first hex rests on
+							// slots 1..3 of the row below. An even row's first hex rests on slots
+							// 0..1 and must make its own left corners.
+							if(y % 2 > 0) {
+								Vector3 		v3_1 = new Vector3(px ,0f, py + hexSize);
+								verts.Add(v3_1);
+								indexVertex++;
+								int index1 = indexVertex;
+								_uvs.Add(new Vector2(v3_1.x / lastcoords.x, v3_1.z / lastcoords.y));
+
+								Vector3 		v3_2 = new Vector3(px + _tile_w_med ,0f, py + _tile_s_med);
+								verts.Add(v3_2);
+								indexVertex++;
+								int index2 = indexVertex;
+								_uvs.Add(new Vector2(v3_2.x / lastcoords.x, v3_2.z / lastcoords.y));
+
+								int 		tmpindex = previousVerticesIndex[3];
+								Vector3 	v3_3 = verts[tmpindex];
+								int			index3 = tmpindex;
+
+								tmpindex = previousVerticesIndex[2];
+								Vector3 		v3_4 = verts[tmpindex];
+								int index4 = tmpindex;
+
+								tmpindex = previousVerticesIndex[1];
+								Vector3 		v3_5 = verts[tmpindex];
+								int index5 = tmpindex;
+
+						    	Vector3 		v3_6 = new Vector3(v3_5.x, 0f, v3_2.z);
+								verts.Add(v3_6);
+								indexVertex++;
+								int index6 = indexVertex;
+								_uvs.Add(new Vector2(v3_6.x / lastcoords.x, v3_6.z / lastcoords.y));
+
+								faces.Add(index1);
+						        faces.Add(index2);
+						        faces.Add(index3);
+						        faces.Add(index1);
+						        faces.Add(index3);
+						        faces.Add(index6);
+						        faces.Add(index6);
+						        faces.Add(index3);
+						        faces.Add(index4);
+						        faces.Add(index6);
+						        faces.Add(index4);
+						        faces.Add(index5);
+
+						        previousVerticesIndex[0] = index6;
+						        previousVerticesIndex[1] = index1;
+						        previousVerticesIndex[2] = index2;
+
+							} else {
+								Vector3 		v3_1 = new Vector3(px ,0f, py + hexSize);
+								verts.Add(v3_1);
+								indexVertex++;
+								int index1 = indexVertex;
+								_uvs.Add(new Vector2(v3_1.x / lastcoords.x, v3_1.z / lastcoords.y));
+
+								Vector3 		v3_2 = new Vector3(px + _tile_w_med ,0f, py + _tile_s_med);
+								verts.Add(v3_2);
+								indexVertex++;
+								int index2 = indexVertex;
+								_uvs.Add(new Vector2(v3_2.x / lastcoords.x, v3_2.z / lastcoords.y));
+
+								int tmpindex = previousVerticesIndex[1];
+								Vector3 		v3_3 = verts[tmpindex];
+								int			index3 = tmpindex;
+
+								tmpindex = previousVerticesIndex[0];
+								Vector3 		v3_4 = verts[tmpindex];
+								int index4 = tmpindex;
+
+
+					    		Vector3 		v3_5 = new Vector3(px - _tile_w_med, 0f, v3_3.z);
+								verts.Add(v3_5);
+								indexVertex++;
+								int index5 = indexVertex;
+								_uvs.Add(new Vector2(v3_5.x / lastcoords.x, v3_5.z / lastcoords.y));
+
+								Vector3 		v3_6 = new Vector3(v3_5.x, 0f, v3_2.z);
+								verts.Add(v3_6);
+								indexVertex++;
+								int index6 = indexVertex;
+								_uvs.Add(new Vector2(v3_6.x / lastcoords.x, v3_6.z / lastcoords.y));
+
+								faces.Add(index1);
+							    faces.Add(index2);
+							    faces.Add(index3);
+							    faces.Add(index1);
+							    faces.Add(index3);
+							    faces.Add(index6);
+							    faces.Add(index6);
+							    faces.Add(index3);
+							    faces.Add(index4);
+							    faces.Add(index6);
+							    faces.Add(index4);
+							    faces.Add(index5);
+
+							    // Even rows write their top vertices to rightVerticesIndex. This
+							    // keeps previousVerticesIndex intact for the rest of the row,
+							    // which still reads it.
+							    rightVerticesIndex[0] = index6;
+					        	rightVerticesIndex[1] = index1;
+					        	rightVerticesIndex[2] = index2;
+							}
+						} else if(x == _worldHexWidth - 1 && y % 2 == 1) {
+							Vector3 		v3_1 = new Vector3(px ,0f, py + hexSize);
+							verts.Add(v3_1);
+							indexVertex++;
+							int index1 = indexVertex;
+							_uvs.Add(new Vector2(v3_1.x / lastcoords.x, v3_1.z / lastcoords.y));
+
+							Vector3 		v3_2 = new Vector3(px + _tile_w_med ,0f, py + _tile_s_med);
+							verts.Add(v3_2);
+							indexVertex++;
+							int index2 = indexVertex;
+							_uvs.Add(new Vector2(v3_2.x / lastcoords.x, v3_2.z / lastcoords.y));
+
+							Vector3 		v3_3 = new Vector3(v3_2.x ,0f, py - _tile_s_med);
+							verts.Add(v3_3);
+							indexVertex++;
+							int index3 = indexVertex;
+							_uvs.Add(new Vector2(v3_3.x / lastcoords.x, v3_3.z / lastcoords.y));
+
+							int tmpindex = previousVerticesIndex[previousVerticesIndex.Length - 1];
+							Vector3 		v3_4 = verts[tmpindex];
+							int index4 = tmpindex;
+
+							int tmpindex2 = tmpindex - 1;
+							Vector3 		v3_5 = verts[tmpindex2];
+							int index5 = tmpindex2;
+
+							int tmpindex3 = index1 - 1;
+							Vector3 		v3_6 = verts[tmpindex3];
+							int index6 = tmpindex3;
+
+							faces.Add(index1);
+					        faces.Add(index2);
+					        faces.Add(index3);
+					        faces.Add(index1);
+					        faces.Add(index3);
+					        faces.Add(index6);
+					        faces.Add(index6);
+					        faces.Add(index3);
+					        faces.Add(index4);
+					        faces.Add(index6);
+					        faces.Add(index4);
+					        faces.Add(index5);
+
+					        previousVerticesIndex[((x + 1) * 2) - 1] = index1;
+					        previousVerticesIndex[((x + 1) * 2) ] = index2;
+						} else {
+							Vector3 		v3_1 = new Vector3(px ,0f, py + hexSize);
+							verts.Add(v3_1);
+							indexVertex++;
+							int index1 = indexVertex;
+							 _uvs.Add(new Vector2(v3_1.x / lastcoords.x, v3_1.z / lastcoords.y));
+
+							Vector3 		v3_2 = new Vector3(px + _tile_w_med ,0f, py + _tile_s_med);
+							verts.Add(v3_2);
+							indexVertex++;
+							int index2 = indexVertex;
+							_uvs.Add(new Vector2(v3_2.x / lastcoords.x, v3_2.z / lastcoords.y));
+
+							// The (y % 2) * 2 term shifts the lookup one hex to the right on odd
+							// rows, matching the half-tile offset.
+							int 		tmpindex = (x * 2 + 1) + (y % 2) * 2;
+							int index3 = previousVerticesIndex[tmpindex];
+							Vector3 	v3_3 = verts[index3];
+
+							tmpindex--;
+							int index4 = previousVerticesIndex[tmpindex];
+							Vector3 		v3_4 = verts[index4];
+
+							int tmpindex2 = index4 - 1;
+							int index5 =  tmpindex2;
+							Vector3 		v3_5 = verts[index5];
+
+							// When x is 1, the left neighbour is the row's first hex. Its vertex
+							// count differs by row parity (3 new on odd rows, 4 on even), so the
+							// step back changes with it.
+							if(x == 1)
+								tmpindex2 = index1 - 3 + y % 2;
+							else
+								tmpindex2 = index1 - 1;
+							int index6 = tmpindex2;
+							Vector3 		v3_6 = verts[tmpindex2];
+
+							faces.Add(index1);
+					        faces.Add(index2);
+					        faces.Add(index3);
+					        faces.Add(index1);
+					        faces.Add(index3);
+					        faces.Add(index6);
+					        faces.Add(index6);
+					        faces.Add(index3);
+					        faces.Add(index4);
+					        faces.Add(index6);
+					        faces.Add(index4);
+					        faces.Add(index5);
+
+					        if(y % 2 == 0) {
+								rightVerticesIndex[((x + 1) * 2) - 1] = index1;
+				        		rightVerticesIndex[((x + 1) * 2)] = index2;
+					        } else {
+					        	previousVerticesIndex[((x + 1) * 2) - 1] = index1;
+					        	previousVerticesIndex[((x + 1) * 2)] = index2;
+					        }
+
+						}
+					}
+				}
+
+				// After an even row, its saved top vertices become the row below for the next row.
+				// The first even row's top vertices are never copied.
+				if(y % 2 == 0 && y > 1) {
+		        	Array.Copy(rightVerticesIndex, previousVerticesIndex , rightVerticesIndex.Length);
+		        }
+
+		      
+			}
+
+
+			for(int u = 0; u < verts.Count; u++)
+				normals.Add(Vector3.up);
+
+
+			// Advanced fog starts opaque black and ordinary fog starts opaque white; these vertex
+			// colours are the starting state for every hex.
+			if(worldParam.fogOfWar == HexWorldParam.FogOfWarEnum.Advanced) {
+				for(int u = 0; u < verts.Count; u++)
+					 colors.Add(new Color(0,0,0, 1));
+			} else {
+				for(int u = 0; u < verts.Count; u++)
+					colors.Add(new Color(1f, 1f, 1f, 1));
+			}
+
+
+			Mesh mesh = new Mesh();
+
+		    mesh.vertices = verts.ToArray();
+		    mesh.normals = normals.ToArray();
+		    mesh.triangles = faces.ToArray();
+	    	mesh.colors = colors.ToArray();
+	    	mesh.uv = _uvs.ToArray();
+	        _fogFilter.sharedMesh = mesh;
+	        // Raises the fog one hexSize above the map and pulls it back a quarter hexSize on Z.
+	        _fogObj.transform.position = new Vector3(0, hexSize , - (hexSize / 4));
+		}
+
+		/// <summary>
+		/// Places an island from preset tile rows at the world origin. The caller supplies both
+		/// seeds, so the result can be repeated.
+		/// </summary>
+		GameObject AddCustomIsland(string[] tiles, uint seed, uint islandSeed) {
+			GameObject  island = null;
+			if(worldParam.bumpMapping) {
+				island = (GameObject)Instantiate(islandBumpPrefab, new Vector3(0, 0, 0), new Quaternion(0, 0, 0, 0));	
+			} else {
+				island = (GameObject)Instantiate(islandPrefab, new Vector3(0, 0, 0), new Quaternion(0, 0, 0, 0));
+			}
+			island.transform.parent = this.transform;
+			HexIsland hexIsland = island.GetComponent<HexIsland>();
+			hexIsland.hexSize = _tile_s;
+			hexIsland.offset = new Vector2(0,0);
+			hexIsland.hexOffset = new HexPoint(0, 0);
+			hexIsland.hexWorld = this;
+			hexIsland.seed = seed;
+			hexIsland.islandSeed = islandSeed;
+			hexIsland.randiomBiome = randomBiome;
+			hexIsland.mapTiles = tiles;
+
+			return island;
+		}
+
+		GameObject AddIsland(float x, float z, int xOffset, int yOffset, HexMapSizeEnum mapSize) {
+			if(!isDebug) {
+				GameObject  island = null;
+				if(worldParam.bumpMapping) {
+					island = (GameObject)Instantiate(islandBumpPrefab, new Vector3(x, 0, z), new Quaternion(0, 0, 0, 0));	
+				} else {
+					island = (GameObject)Instantiate(islandPrefab, new Vector3(x, 0, z), new Quaternion(0, 0, 0, 0));
+				}
+				island.transform.parent = this.transform;
+		    	HexIsland  hexIsland = island.GetComponent<HexIsland>();
+				hexIsland.hexSize = _tile_s;
+				hexIsland.offset = new Vector2(x, z);
+				hexIsland.hexOffset = new HexPoint(xOffset, yOffset);
+				hexIsland.hexWorld = this;
+				// Seeds come from the world generator, so the islands repeat only for the same
+				// world seed and the same call order.
+				hexIsland.seed = this._random.NextInt();
+				hexIsland.islandSeed = this._random.NextInt();
+				hexIsland.randiomBiome = randomBiome;
+				hexIsland.mapTiles = null;
+				hexIsland.islandShape = (HexMapShapeEnum) this._random.NextIntRange(1, 2);
+
+				// The shape picks a scale for islandFactor: 0.35 for Perlin and 1.07 otherwise.
+				if(hexIsland.islandShape == HexMapShapeEnum.Perlin)
+					hexIsland.islandFactor = 0.35;
+				else
+					hexIsland.islandFactor = 1.07;
+
+				hexIsland.islandSize = mapSize;
+				return island;
+			} else {
+				GameObject 	island = null;
+				if(worldParam.bumpMapping) {
+					 island = (GameObject)Instantiate(islandBumpPrefab, new Vector3(x, 0, z), new Quaternion(0, 0, 0, 0));	
+				} else {
+					 island = (GameObject)Instantiate(islandPrefab, new Vector3(x, 0, z), new Quaternion(0, 0, 0, 0));
+				}
+				island.transform.parent = this.transform;
+		    	HexIsland hexIsland = island.GetComponent<HexIsland>();
+				hexIsland.hexSize = _tile_s;
+				hexIsland.offset = new Vector2(x, z);
+				hexIsland.hexOffset = new HexPoint(xOffset, yOffset);
+				hexIsland.hexWorld = this;
+				hexIsland.seed = 1;
+				hexIsland.islandSeed = 1;
+				hexIsland.islandShape = HexMapShapeEnum.Radial;
+				hexIsland.islandFactor = 1.07;
+				hexIsland.islandSize = mapSize;
+				return island;
+			}
+		}
+
+		void ResizeCoast () {
+			// Replaces the prefab reference with the scene instance, so a second call would copy
+			// that instance.
+			coast = (GameObject)Instantiate(coast, new Vector3(0, 0, 0), new Quaternion(0, 0, 0, 0));
+			MeshRenderer 	mesh = coast.GetComponent<MeshRenderer>();
+			// Scales the coast so its width matches one tile: bounds of 4 with a _tile_s of 2 give
+			// coef 2 and a scale of 0.5.
+			float 			coef = mesh.bounds.size.x / _tile_s;
+			mesh.transform.localScale = new Vector3(1f/coef, 1f/coef, 1f/coef);
+		}
+
+		void InitProgressLoading () {
+			progressLoading = (GameObject)Instantiate(progressLoading, new Vector3(0,0,0), new Quaternion(0,0,0,0));
+			_progress = progressLoading.GetComponent<ProgressLoading>();
+			_progress.SetPercent(0, null);
+			_progress.Show(0, string.Empty);
+			// The game starts only when loading reports completion.
+			_progress.ProgressCompleted += new ProgressLoading.ProgressCompletedEvent(_progress_ProgressCompleted);
+		}
+
+		void _progress_ProgressCompleted (object sender)
+		{
+			StartGame(); 
+		}
+
+		public void DoEndOfTurn () {
+			// The turn ends only when no end of turn is already running, no unit is moving, no
+			// notification is pending and the player is on the world view. This stops the
+			// end-of-turn coroutine from starting twice.
+			if(!this.isEndOfTurn && !this.unitIsMoving && Global.userPlayer.notifications.Count == 0 &&  
+					(Global.gameState == Global.GameStateEnum.World || Global.gameState == Global.GameStateEnum.UnitSelected)) {
+				 
+				HideUnitActionPanel(true, true, true, true, true);
+				HideUICities();
+				HideUIPlayers();
+				HideUITroops();
+				HideUICommBoard();
+
+				// The big minimap is switched back to the small one before the turn resolves.
+				if(!worldParam.onlyAI && miniMapHelper.gameObject.activeSelf && miniMapHelper.panelBigMap.gameObject.activeSelf) 	{
+					miniMapHelper.SwitchMap();
+				}
+
+				StartCoroutine(EndOfTurn_New());
+			}
+		}
+
+		void SendPlayerStatistics () {
+			var eventName = "EndOfTurn";
+		    Dictionary<string,object> eventValues = new Dictionary<string, object>();
+	        eventValues.Add("TurnNumber", Global.turnNumber);
+	        eventValues.Add("NbCities", Global.userPlayer.cities.Count);
+			eventValues.Add("NbUnits", Global.userPlayer.units.Count);
+			eventValues.Add("UniqueBuildings", Global.userPlayer.uniqueBuildings.Count);
+			eventValues.Add("Population", Global.userPlayer.population);
+			// The age is sent as its name instead of its numeric value.
+			eventValues.Add("CivilizationAge", Global.userPlayer.civilizationAge.age.ToString());
+			eventValues.Add("Technologies", Global.userPlayer.technologies.Count);
+			eventValues.Add("GoldPerTurn", Global.userPlayer.goldPerTurn);
+			eventValues.Add("SearchPerTurn", Global.userPlayer.searchPointPerTurn);
+			eventValues.Add("IsAtWar", Global.userPlayer.isAtWar);
+			UnityEngine.Analytics.Analytics.CustomEvent (eventName, eventValues);
+		}
+	}
+}
