@@ -11,7 +11,7 @@ namespace DalreLor.Shared.Game
         public int damageToDefender;
         public List<string> attackerModifier;
         public List<string> defenderModifier;
-        public CombatResultType result;
+        public CombatResultTypeEnum result;
         public int bonusToAttacker;
         public int bonusToDefender;
     }
