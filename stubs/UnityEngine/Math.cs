@@ -866,6 +866,11 @@ namespace UnityEngine
             return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
         }
 
+        public static Color operator +(Color x, Color y)
+        {
+            return new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
+        }
+
         public static bool operator ==(Color x, Color y)
         {
             float dr = x.r - y.r, dg = x.g - y.g, db = x.b - y.b, da = x.a - y.a;

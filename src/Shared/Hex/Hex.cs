@@ -1,5 +1,21 @@
+using System;
+
 namespace DalreLor.Shared.Hex
 {
+    /// <summary>
+    /// Helpers shared by the hex maps.
+    /// </summary>
+    public static class Hex
+    {
+        /// <summary>
+        /// The number of points (cells) an island of the given size is generated with.
+        /// </summary>
+        public static int GetNumPointsFromHexMapSize(HexMapSizeEnum mapSize)
+        {
+            throw new NotImplementedException("#6");
+        }
+    }
+
     public enum HexMapBrushEnum
     {
         SmallRect,

@@ -1,14 +1,8 @@
 using System;
 using System.Collections.Generic;
-using MapBoxLibrary;
-using HutongGames.PlayMaker;
-using DalreLor.Shared.Character;
 using DalreLor.Shared.Utils;
-using DalreLor.Shared.NeoTerrain;
 using UnityEngine;
 using DalreLor.Shared.Hex.Generator;
-using Boxit.Graphics;
-using DalreLor.Shared.NeoTerrain.Old;
 using Random = DalreLor.Shared.Utils.Random;
 
 namespace DalreLor.Shared.Hex {
@@ -342,6 +336,118 @@ namespace DalreLor.Shared.Hex {
             ret.uv = uvs;
 
             return ret;
+        }
+
+        /// <summary>
+        /// Makes the island again from the seeds it holds: the centers/corners/edges graph of the
+        /// grid, land and water from the island shape, then elevations, downslopes, rivers,
+        /// moisture and biomes.
+        /// </summary>
+        public void Generate()
+        {
+            throw new NotImplementedException("#6");
+        }
+
+        /// <summary>
+        /// Same as Generate(), with new seeds for the map and the island shape.
+        /// </summary>
+        public void Generate(uint seed, uint islandSeed)
+        {
+            throw new NotImplementedException("#6");
+        }
+
+        /// <summary>
+        /// Chooses IsInside, the island shape test, by _shape, seeded by _islandSeed.
+        /// </summary>
+        private void GenerateShapePoints()
+        {
+            throw new NotImplementedException("#6");
+        }
+
+        /// <summary>
+        /// Empties the graph and hex lists (centers, corners, edges, hexes) so a new generation
+        /// starts from a width x height grid.
+        /// </summary>
+        private void reset()
+        {
+            throw new NotImplementedException("#6");
+        }
+
+        /// <summary>
+        /// Drops what generation needed and the built island does not, once its mesh is made.
+        /// </summary>
+        public void ClearVariables()
+        {
+            throw new NotImplementedException("#6");
+        }
+
+        /// <summary>
+        /// Finds the coast edges of the land tiles and walks them into the border loops of
+        /// lstBorders.
+        /// </summary>
+        private void GetCoasts()
+        {
+            throw new NotImplementedException("#6");
+        }
+
+        /// <summary>
+        /// Builds the ground mesh of the island with its beaches.
+        /// </summary>
+        public Mesh GenerateMapWithBeach(HexIsland island)
+        {
+            throw new NotImplementedException("#6");
+        }
+
+        /// <summary>
+        /// Builds the ground mesh of an island whose biomes come from the rows of island.mapTiles.
+        /// </summary>
+        public Mesh GenerateCustomMap(HexIsland island, float hexSize)
+        {
+            throw new NotImplementedException("#6");
+        }
+
+        /// <summary>
+        /// Adds one hill tile, raised from the height texture, to the ground mesh lists.
+        /// </summary>
+        private void GenerateMountainHill(ref int lastVertex, List<Vector3> vertices, List<Vector2> uvs, List<int> triangles,
+                                          List<Vector2> uvs2, List<Color> colors, Vector3 position, int tessellationLevel,
+                                          Texture2D heightTexture, Center c, float rotation)
+        {
+            throw new NotImplementedException("#6");
+        }
+
+        /// <summary>
+        /// Terrain weights of a biome, from the colour and UV fields at the top of this file: the
+        /// full, half and third sets.
+        /// </summary>
+        private Color GetColorFromBiome(BiomeEnum biome)
+        {
+            throw new NotImplementedException("#6");
+        }
+
+        private Vector2 GetUVFromBiome(BiomeEnum biome)
+        {
+            throw new NotImplementedException("#6");
+        }
+
+        private Color GetHalfColorFromBiome(BiomeEnum biome)
+        {
+            throw new NotImplementedException("#6");
+        }
+
+        private Vector2 GetHalfUVFromBiome(BiomeEnum biome)
+        {
+            throw new NotImplementedException("#6");
+        }
+
+        private Color GetThirdColorFromBiome(BiomeEnum biome)
+        {
+            throw new NotImplementedException("#6");
+        }
+
+        private Vector2 GetThirdUVFromBiome(BiomeEnum biome)
+        {
+            throw new NotImplementedException("#6");
         }
     }
 }

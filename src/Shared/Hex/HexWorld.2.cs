@@ -13,9 +13,7 @@ using UnityEditor;
 using DalreLor.Shared.UI;
 using DalreLor.MyCiv;
 using System.Diagnostics;
-using Boxit.Entities;
 using Debug = UnityEngine.Debug;
-using UnityEngine.Advertisements;
 
 namespace DalreLor.Shared.Hex
 {
@@ -886,7 +884,7 @@ namespace DalreLor.Shared.Hex
                                                         }
                                                         else
                                                         {
-                                                            if (hex.city.constructType == ConstructTypeEnum.None)
+                                                            if (hex.city.constructType == ConstructTypeEnum.Nothing)
                                                             {
                                                                 player.ConstructMostEquilibratedUnit(hex.city, UnitDimensionEnum.Naval);
                                                             }
@@ -2844,7 +2842,7 @@ namespace DalreLor.Shared.Hex
                 for (int c = 0; c < Global.userPlayer.cities.Count; c++)
                 {
                     City city = Global.userPlayer.cities[c];
-                    if (city.constructType == ConstructTypeEnum.None)
+                    if (city.constructType == ConstructTypeEnum.Nothing)
                     {
                         notificationHelper.AddNotification(queueEmpty, null, city, null, null);
                     }
@@ -2865,7 +2863,7 @@ namespace DalreLor.Shared.Hex
                     unitsNoActionButton = notificationHelper.AddNotification(GameData.instance.GetNotification(NotificationTypeEnum.UnitNoAction), null, null, null);
                 }
 
-                if (Global.userPlayer.currentSearch == null || Global.userPlayer.currentSearch.type == SearchTypeEnum.None)
+                if (Global.userPlayer.currentSearch == null || Global.userPlayer.currentSearch.type == TechnologyTypeEnum.None)
                 {
                     if (Global.userPlayer.GetAvailableSearches().Count > 0)
                     {

@@ -8,7 +8,6 @@ using DalreLor.Shared.Camera;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.Hex;
 using DalreLor.Shared.Hex.Generator;
-using DalreLor.Shared.Hex.PathFinding;
 using DalreLor.Shared.UI;
 
 namespace DalreLor.Shared.Hex

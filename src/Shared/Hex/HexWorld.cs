@@ -6,12 +6,137 @@ using System.Linq;
 using DalreLor.Shared.Utils;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.UI;
-using DalreLor.Shared.Anim;
 using DalreLor.Shared.Camera;
 using UnityEngine.UI;
 
 namespace DalreLor.Shared.Hex {
 	public partial class HexWorld : MonoBehaviour {
+
+		/// <summary>
+		/// The running world. Global clears it when a game ends.
+		/// </summary>
+		public static HexWorld instance;
+
+		// Settings of this world and the islands that make it
+		public HexWorldParam worldParam;
+		public List<HexMap> maps = new List<HexMap>();
+		public float hexSize;
+		public bool generateBeach;
+		public bool randomBiome;
+		public bool isDebug;
+		public bool hackGold;
+		public bool hackTechnologies;
+
+		// Prefabs and art the islands are built from (set in the Inspector)
+		public GameObject islandPrefab;
+		public GameObject islandBumpPrefab;
+		public GameObject coast;
+		public GameObject mountainObject;
+		public GameObject mountainBumpObject;
+		public Texture2D mountainHeight;
+		public Texture2D hillHeight;
+		public int tessellationLevel;
+		public int numVerticesPerMountain;
+		public GameObject forestObject;
+		public Texture2D[] forests;
+		public Rect[] forestRects;
+		public Texture2D forestTexture;
+		public GameObject jungleObject;
+		public Texture2D[] jungles;
+		public Rect[] jungleRects;
+		public Texture2D jungleTexture;
+		public Material fogMaterial;
+		public Shader simpleFogShader;
+
+		// User interface
+		public GameObject progressLoading;
+		public GameObject messageBoxObject;
+		public GameObject diplomacyObject;
+		public GameObject uiResourcePanel;
+		public GameObject miniMapObject;
+		public GameObject miniMapButtonObject;
+		public UIMiniMapHelper miniMapHelper;
+		public UITradeHelper uiTrade;
+		public GameObject uiTradeObject;
+		public UIInputBoxHelper inputBoxHelper;
+		public InCityUIHelper _inCityUIHelper;
+		public UINotificationHelper notificationHelper;
+		public UITechnologyHelper technologyUIHelper;
+		public UIScoreHelper uiScoreHelper;
+		public UITooltip2DHelper uiTooltip2D;
+		public UITooltip3DHelper uiTooltip3D;
+		public TranslationManager translationManager;
+		public CameraHelper cameraTutorial;
+		public Button unitsNoActionButton;
+		public Button noSearchNotificationButton;
+
+		/// <summary>
+		/// Shown for an opponent not met yet, in place of its leader's name and colour.
+		/// </summary>
+		public string strUnknown;
+		public Color colorUnknown;
+
+		/// <summary>
+		/// Handlers hooked to the input box's buttons: the OK of the player-name box, and the Yes
+		/// and No of the question whether to send the error log after a crash.
+		/// </summary>
+		public UnityEngine.Events.UnityAction usernameentered;
+		public UnityEngine.Events.UnityAction sendErrorLogConfirmed;
+		public UnityEngine.Events.UnityAction sendErrorLogCanceled;
+
+		// Game state
+		public Player barbarianPlayer;
+		public Unit unitSelected;
+		public bool isEndOfTurn;
+		public bool unitIsMoving;
+		public bool bGameCrashed;
+		public float onlyAIStartTime;
+		public List<Unit> lstUnitsNoAction = new List<Unit>();
+		public List<AdvisorEventType> advisorEvents = new List<AdvisorEventType>();
+
+		/// <summary>
+		/// The weapon animations still playing; a fight waits until it is empty.
+		/// </summary>
+		public List<GameObject> weaponsPlayed = new List<GameObject>();
+
+		private List<Unit> _attackedUnits = new List<Unit>();
+
+		/// <summary>
+		/// The world grid: every island's hexes at their world positions.
+		/// </summary>
+		private HexData[,] _hexes;
+		private int _worldHexWidth;
+		private int _worldHexHeight;
+
+		public int worldHexWidth
+		{
+			get { return _worldHexWidth; }
+		}
+
+		public int worldHexHeight
+		{
+			get { return _worldHexHeight; }
+		}
+
+		/// <summary>
+		/// Tile geometry derived from hexSize: _tile_s is the radius (center to corner), _tile_h
+		/// the height, _tile_w the width and _tile_h_75 the distance between two rows. The whole
+		/// sizes are ints, as the camera bounds they give (CameraHelper.maxX, maxZ) are.
+		/// </summary>
+		private float _tile_s;
+		private float _tile_s_med;
+		private int _tile_w;
+		private float _tile_w_med;
+		private int _tile_h;
+		private int _tile_h_75;
+
+		private DalreLor.Shared.Utils.Random _random;
+		private ProgressLoading _progress;
+		private CameraHelper _camHelper;
+		private UIWaitingHelper _waitingHelper;
+		private GameObject _waterObj;
+		private GameObject _fogObj;
+		private MeshFilter _fogFilter;
 
 		/// <summary>
 		/// Draws the shoreline foam mask: each border loop of every map is traced as a closed chain
@@ -718,6 +843,287 @@ namespace DalreLor.Shared.Hex {
 			eventValues.Add("SearchPerTurn", Global.userPlayer.searchPointPerTurn);
 			eventValues.Add("IsAtWar", Global.userPlayer.isAtWar);
 			UnityEngine.Analytics.Analytics.CustomEvent (eventName, eventValues);
+		}
+
+		public HexData GetHexData(int x, int y)
+		{
+			throw new NotImplementedException("#7");
+		}
+
+		public HexData GetHexData(HexPoint point)
+		{
+			throw new NotImplementedException("#7");
+		}
+
+		/// <summary>
+		/// The hexes of the world within radius of center.
+		/// </summary>
+		public List<HexData> GetHexDataInRadius(HexPoint center, int radius)
+		{
+			throw new NotImplementedException("#7");
+		}
+
+		/// <summary>
+		/// The hexes of the world within radius of center, at most maxHexes of them.
+		/// </summary>
+		public List<HexData> GetHexDataInRadius(HexPoint center, int radius, int maxHexes)
+		{
+			throw new NotImplementedException("#7");
+		}
+
+		/// <summary>
+		/// The position of a hex's middle on the world plane: x, and z as y.
+		/// </summary>
+		public Vector2 HexToPixel(int x, int y)
+		{
+			throw new NotImplementedException("#7");
+		}
+
+		public Vector3 HexToPixel3(int x, int y)
+		{
+			throw new NotImplementedException("#7");
+		}
+
+		public Unit PlaceUnit(UnitTypeEnum type, HexPoint position, Player owner)
+		{
+			throw new NotImplementedException("#7");
+		}
+
+		/// <summary>
+		/// Places a unit that comes from the city origin.
+		/// </summary>
+		public Unit PlaceUnit(UnitTypeEnum type, HexPoint position, Player owner, City origin)
+		{
+			throw new NotImplementedException("#7");
+		}
+
+		public City PlaceCity(Vector3 position, HexPoint point, CivilizationAgeEnum age, int size, string name, Player owner)
+		{
+			throw new NotImplementedException("#7");
+		}
+
+		public City PlaceBarbarianVillage(Vector3 position, HexPoint point, CivilizationAgeEnum age, int size, string name, Player owner)
+		{
+			throw new NotImplementedException("#7");
+		}
+
+		/// <summary>
+		/// Sets the visibility of the hexes within radius of (x, y).
+		/// </summary>
+		public void SetMapVisibility(int x, int y, HexVisibility visibility, int radius)
+		{
+			throw new NotImplementedException("#7");
+		}
+
+		public void UpdateResources()
+		{
+			throw new NotImplementedException("#7");
+		}
+
+		public void UpdateTurnNumber()
+		{
+			throw new NotImplementedException("#7");
+		}
+
+		/// <summary>
+		/// Opens the input box with message, an input field when showInputField, the buttons of
+		/// type, the field's text and its placeholder.
+		/// </summary>
+		public void ShowInputBox(string message, bool showInputField, UIInputBoxHelper.InputBoxTypeEnum type, string inputText, string placeholder)
+		{
+			throw new NotImplementedException("#7");
+		}
+
+		public void SaveGame(string file, string name, FilePlaceEnum filePlace)
+		{
+			throw new NotImplementedException("#8");
+		}
+
+		public void SaveCrashedGame()
+		{
+			throw new NotImplementedException("#8");
+		}
+
+		/// <summary>
+		/// Moves a unit to position at once (a unit carried by a moving transport).
+		/// </summary>
+		public void MoveUnit(Unit unit, HexPoint position)
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		/// <summary>
+		/// Moves a unit onto hex, without the walk animation when instantly.
+		/// </summary>
+		public void MoveUnitToHex(Unit unit, HexData hex, bool instantly)
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public void DeleteUnit(Unit unit)
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		/// <summary>
+		/// Removes a unit killed by killer (null when nobody killed it).
+		/// </summary>
+		public void DeleteUnit(Unit unit, Unit killer)
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public void DestroyCity(City city)
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public void SetCityOwner(City city, Player owner)
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public void PlaceTerrainImprovement(HexPoint position, TerrainImprovementTypeEnum improvement)
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public void PlaceUrbanImprovement(HexPoint position, UrbanImprovementTypeEnum improvement)
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		/// <summary>
+		/// The improvement built on a hex that holds resource.
+		/// </summary>
+		public TerrainImprovementType GetTerrainImprovementTypeWithResource(TerrainImprovementTypeEnum improvement, ResourceTypeEnum resource)
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public void PlayUnitAnimation(Unit unit, UnitActionEnum action)
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		/// <summary>
+		/// Plays the animation of action by unit against target.
+		/// </summary>
+		public void PlayUnitAnimation(Unit unit, UnitActionEnum action, Unit target)
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public bool UnitIsPlaying(Unit unit)
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		/// <summary>
+		/// The angle, in degrees around the vertical axis, from the hex from to the hex to.
+		/// </summary>
+		public float GetAngleBetweenHex(HexData from, HexData to)
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public void RotateUnit(Unit unit, float angle)
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public void SelectUnitAndSeeIt(Unit unit)
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		/// <summary>
+		/// Hides the parts of the unit action panel whose flags are true.
+		/// </summary>
+		public void HideUnitActionPanel(bool hidePart1, bool hidePart2, bool hidePart3, bool hidePart4, bool hidePart5)
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public void HideUICities()
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public void HideUIPlayers()
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public void HideUITroops()
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public void HideUICommBoard()
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public void ShowNotificationWindow()
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public void HideNotificationWindow()
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public void ClearNotificationWindow()
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public void ShowWaitingMessage(string message)
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public void HideWaitingMessage()
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public void OpenTechnologyUI()
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		public void QuitGame()
+		{
+			throw new NotImplementedException("#9");
+		}
+
+		/// <summary>
+		/// Opens the diplomacy panel on a proposition made to the user.
+		/// </summary>
+		public void ShowDiplomacy(PlayersDiplomacyProposition proposition)
+		{
+			throw new NotImplementedException("#10");
+		}
+
+		public void AcceptDiplomacyProposition(PlayersDiplomacyProposition proposition, DiplomacyPropositionResult result)
+		{
+			throw new NotImplementedException("#10");
+		}
+
+		public void CheckCommercialExchanges()
+		{
+			throw new NotImplementedException("#10");
+		}
+
+		/// <summary>
+		/// Shows message in the message box for the given number of seconds.
+		/// </summary>
+		public void ShowMessageBox(string message, float seconds)
+		{
+			throw new NotImplementedException("#11");
 		}
 	}
 }

@@ -4,6 +4,7 @@ namespace DalreLor.Shared.Net
     using System.Xml;
     using System;
     using System.Collections.Generic;
+    using System.Collections.Concurrent;
     using DalreLor.Shared.Utils;
     using DalreLor.Shared.Hex;
     using DalreLor.Shared.Game;

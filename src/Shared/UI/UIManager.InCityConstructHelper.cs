@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
 using DalreLor.Shared.Hex;
 using DalreLor.MyCiv;
 using DalreLor.Shared.Game;

@@ -1,4 +1,8 @@
+using System;
+using System.Xml;
 using UnityEngine;
+using DalreLor.Shared.Game;
+using DalreLor.Shared.Net;
 
 namespace DalreLor.Shared.Utils
 {
@@ -35,6 +39,46 @@ namespace DalreLor.Shared.Utils
 
             Rect screenRect = new Rect(min_x, min_y, max_x - min_x, max_y - min_y);
             return screenRect;
+        }
+
+        /// <summary>
+        /// Reads an object of type T from its XML text.
+        /// </summary>
+        public static T Deserialize<T>(string xml)
+        {
+            throw new NotImplementedException("#4");
+        }
+
+        /// <summary>
+        /// The XML of a player, as the party server sends it to the clients.
+        /// </summary>
+        public static string GenerateXMLFromPlayer(Player player)
+        {
+            throw new NotImplementedException("#5");
+        }
+
+        /// <summary>
+        /// The player written by GenerateXMLFromPlayer.
+        /// </summary>
+        public static Player GetPlayerFromXMLNode(XmlNode node)
+        {
+            throw new NotImplementedException("#5");
+        }
+
+        /// <summary>
+        /// The short XML of a party, as listed among the open parties.
+        /// </summary>
+        public static string GenerateLitePartyDetails(Party party)
+        {
+            throw new NotImplementedException("#5");
+        }
+
+        /// <summary>
+        /// The full XML of a party with its settings and players.
+        /// </summary>
+        public static string GenerateFullPartyDetails(Party party)
+        {
+            throw new NotImplementedException("#5");
         }
     }
 }

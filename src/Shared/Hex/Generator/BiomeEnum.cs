@@ -16,6 +16,10 @@ namespace DalreLor.Shared.Hex.Generator
         Forest,
         Jungle,
         Desert,
-        Tundra
+        Tundra,
+        Coast,
+        OceanDeep,
+        Sea,
+        ThemeLake
     }
 }

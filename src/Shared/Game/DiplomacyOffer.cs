@@ -1,0 +1,14 @@
+namespace DalreLor.Shared.Game
+{
+    /// <summary>
+    /// One side of a diplomacy proposition.
+    /// </summary>
+    public class DiplomacyOffer
+    {
+        public int point;
+        /// <summary>
+        /// Null when the side proposes no treaty.
+        /// </summary>
+        public DiplomacyTypeEnum? treaty;
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace DalreLor.Shared.Game
+{
+    /// <summary>
+    /// The game's data (unit, technology, terrain improvement, notification and advisor types)
+    /// and its look-ups. A scene object: Global.ClearVariables drops the instance of the last game.
+    /// </summary>
+    public class GameData : MonoBehaviour
+    {
+        public static GameData instance;
+
+        public List<UnitType> unitTypes = new List<UnitType>();
+        public List<TechnologyType> technologyTypes = new List<TechnologyType>();
+
+        public Advisor GetAdvisor(Advisor advisor)
+        {
+            throw new NotImplementedException("#11");
+        }
+
+        public AdvisorEventType GetAdvisorEventType(AdvisorTypeEnum advisor, string name)
+        {
+            throw new NotImplementedException("#11");
+        }
+
+        /// <summary>
+        /// Adds to childs, in order, the events that follow e.
+        /// </summary>
+        public void GetSubEvents(AdvisorEventType e, List<AdvisorEventType> childs)
+        {
+            throw new NotImplementedException("#11");
+        }
+
+        public NotificationType GetNotification(NotificationTypeEnum type)
+        {
+            throw new NotImplementedException("#9");
+        }
+
+        public TechnologyType GetTechnologyType(TechnologyTypeEnum type)
+        {
+            throw new NotImplementedException("#9");
+        }
+
+        public TerrainImprovementType GetTerrainImprovement(TerrainImprovementTypeEnum type)
+        {
+            throw new NotImplementedException("#9");
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace DalreLor.Shared.Game
+{
+    public class Race
+    {
+    }
+}

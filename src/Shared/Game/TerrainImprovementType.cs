@@ -1,0 +1,7 @@
+namespace DalreLor.Shared.Game
+{
+    public class TerrainImprovementType
+    {
+        public TerrainImprovementTypeEnum type;
+    }
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DalreLor.Shared.UI
+{
+    /// <summary>
+    /// The input box of the world screen and its answer buttons.
+    /// </summary>
+    public class UIInputBoxHelper : MonoBehaviour
+    {
+        public enum InputBoxTypeEnum
+        {
+            Ok
+        }
+
+        public Button btnOk;
+        public Button btnYes;
+        public Button btnNo;
+    }
+}

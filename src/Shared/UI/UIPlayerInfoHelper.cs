@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace DalreLor.Shared.UI
+{
+    /// <summary>
+    /// One player's entry in the players panel.
+    /// </summary>
+    public class UIPlayerInfoHelper : MonoBehaviour
+    {
+    }
+}
