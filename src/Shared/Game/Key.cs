@@ -5,5 +5,11 @@ namespace DalreLor.Shared.Game
     /// </summary>
     public class Key
     {
+        public string name;
+        /// <summary>
+        /// The language of value, as worldParam.language names it (English, French).
+        /// </summary>
+        public string language;
+        public string value;
     }
 }

@@ -38,7 +38,7 @@ namespace DalreLor.Shared.Hex
         public bool waterAnimated;
         public bool shadow;
         public bool showEnemyActions;
-        public string language;
+        public string language = "English";
         public FogOfWarEnum fogOfWar;
         public float musicVolume;
         public float soundVolume;

@@ -1,5 +1,5 @@
-using System;
 using UnityEngine;
+using DalreLor.MyCiv;
 
 namespace DalreLor.Shared.Utils
 {
@@ -10,7 +10,7 @@ namespace DalreLor.Shared.Utils
     {
         public string GetTranslation(string key)
         {
-            throw new NotImplementedException("#7");
+            return Global.translations.Find(k => k.name == key && k.language == Global.worldParam.language).value;
         }
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Xml;
+using System.Xml.Serialization;
 using UnityEngine;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.Net;
@@ -46,7 +48,9 @@ namespace DalreLor.Shared.Utils
         /// </summary>
         public static T Deserialize<T>(string xml)
         {
-            throw new NotImplementedException("#4");
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
+            using (StringReader reader = new StringReader(xml))
+                return (T)serializer.Deserialize(reader);
         }
 
         /// <summary>
