@@ -386,6 +386,7 @@ namespace DalreLor.MyCiv
                     mainMenu.messageBoxHelper.Hide();
                     mainMenu.panCreateParty.SetActive(true);
                     mainMenu.panCreateJoinParty.SetActive(false);
+                    myCivClient = new MyCivClient();
                     myCivClient.StartClient(Global.worldParam.playerName, Global.deviceId);
                 });
             }

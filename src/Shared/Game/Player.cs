@@ -73,7 +73,7 @@ namespace DalreLor.Shared.Game
         /// </summary>
         public bool IsTheSameNetworkPlayer(Player player)
         {
-            throw new NotImplementedException("#5");
+            return deviceId == player.deviceId;
         }
 
         #endregion

@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using System.Xml;
 using UnityEngine;
 using DalreLor.Shared.Game;
@@ -54,7 +55,8 @@ namespace DalreLor.Shared.Utils
         /// </summary>
         public static string GenerateXMLFromPlayer(Player player)
         {
-            throw new NotImplementedException("#5");
+            return "<Player><Id>" + SecurityElement.Escape(player.deviceId) + "</Id><Name>" + SecurityElement.Escape(player.name)
+                + "</Name><Control>" + player.control + "</Control></Player>";
         }
 
         /// <summary>
@@ -62,7 +64,11 @@ namespace DalreLor.Shared.Utils
         /// </summary>
         public static Player GetPlayerFromXMLNode(XmlNode node)
         {
-            throw new NotImplementedException("#5");
+            Player player = new Player(node["Name"].InnerText, null, Color.black, (PlayerControlEnum)Enum.Parse(typeof(PlayerControlEnum), node["Control"].InnerText));
+            // An empty Id is a free place, whose deviceId is null.
+            if (node["Id"].InnerText != string.Empty)
+                player.deviceId = node["Id"].InnerText;
+            return player;
         }
 
         /// <summary>
@@ -70,7 +76,7 @@ namespace DalreLor.Shared.Utils
         /// </summary>
         public static string GenerateLitePartyDetails(Party party)
         {
-            throw new NotImplementedException("#5");
+            return "<Id>" + party.id + "</Id><Size>" + party.size + "</Size><IsOpen>" + party.isOpen + "</IsOpen>";
         }
 
         /// <summary>
@@ -78,7 +84,10 @@ namespace DalreLor.Shared.Utils
         /// </summary>
         public static string GenerateFullPartyDetails(Party party)
         {
-            throw new NotImplementedException("#5");
+            string xml = GenerateLitePartyDetails(party) + "<Players>";
+            foreach (Player player in party.players)
+                xml += GenerateXMLFromPlayer(player);
+            return xml + "</Players>";
         }
     }
 }
