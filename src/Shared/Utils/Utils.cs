@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security;
 using System.Xml;
 using System.Xml.Serialization;
 using UnityEngine;
@@ -58,7 +59,8 @@ namespace DalreLor.Shared.Utils
         /// </summary>
         public static string GenerateXMLFromPlayer(Player player)
         {
-            throw new NotImplementedException("#5");
+            return "<Player><Id>" + SecurityElement.Escape(player.deviceId) + "</Id><Name>" + SecurityElement.Escape(player.name)
+                + "</Name><Control>" + player.control + "</Control></Player>";
         }
 
         /// <summary>
@@ -66,7 +68,11 @@ namespace DalreLor.Shared.Utils
         /// </summary>
         public static Player GetPlayerFromXMLNode(XmlNode node)
         {
-            throw new NotImplementedException("#5");
+            Player player = new Player(node["Name"].InnerText, null, Color.black, (PlayerControlEnum)Enum.Parse(typeof(PlayerControlEnum), node["Control"].InnerText));
+            // An empty Id is a free place, whose deviceId is null.
+            if (node["Id"].InnerText != string.Empty)
+                player.deviceId = node["Id"].InnerText;
+            return player;
         }
 
         /// <summary>
@@ -74,7 +80,7 @@ namespace DalreLor.Shared.Utils
         /// </summary>
         public static string GenerateLitePartyDetails(Party party)
         {
-            throw new NotImplementedException("#5");
+            return "<Id>" + party.id + "</Id><Size>" + party.size + "</Size><IsOpen>" + party.isOpen + "</IsOpen>";
         }
 
         /// <summary>
@@ -82,7 +88,10 @@ namespace DalreLor.Shared.Utils
         /// </summary>
         public static string GenerateFullPartyDetails(Party party)
         {
-            throw new NotImplementedException("#5");
+            string xml = GenerateLitePartyDetails(party) + "<Players>";
+            foreach (Player player in party.players)
+                xml += GenerateXMLFromPlayer(player);
+            return xml + "</Players>";
         }
     }
 }
