@@ -767,6 +767,18 @@ namespace UnityEngine
             return m_children[index];
         }
 
+        /// <summary>
+        /// Moves this transform to place index among its parent's children.
+        /// </summary>
+        public void SetSiblingIndex(int index)
+        {
+            if (m_parent != null)
+            {
+                m_parent.m_children.Remove(this);
+                m_parent.m_children.Insert(Math.Max(0, Math.Min(index, m_parent.m_children.Count)), this);
+            }
+        }
+
         public Matrix4x4 localToWorldMatrix
         {
             get

@@ -1,4 +1,4 @@
-using System;
+using DalreLor.MyCiv;
 
 namespace DalreLor.Shared.Game
 {
@@ -7,6 +7,7 @@ namespace DalreLor.Shared.Game
     /// </summary>
     public class Advisor
     {
+        public AdvisorTypeEnum type;
         public bool activated;
         /// <summary>
         /// Name of the advisor's picture in Resources.
@@ -18,7 +19,7 @@ namespace DalreLor.Shared.Game
         /// </summary>
         public string GetTranslation(string key)
         {
-            throw new NotImplementedException("#11");
+            return Global.translations.Find(k => k.name == key && k.language == Global.worldParam.language).value;
         }
     }
 }

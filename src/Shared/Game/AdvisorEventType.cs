@@ -10,6 +10,11 @@ namespace DalreLor.Shared.Game
     public class AdvisorEventType
     {
         public AdvisorEventTypeEnum type;
+        public string name;
+        /// <summary>
+        /// Name of the event this one follows, or null.
+        /// </summary>
+        public string parent;
         public Advisor advisor;
         public bool alreadyDisplayed;
         public TooltipArrow arrow;

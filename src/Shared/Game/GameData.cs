@@ -15,14 +15,25 @@ namespace DalreLor.Shared.Game
         public List<UnitType> unitTypes = new List<UnitType>();
         public List<TechnologyType> technologyTypes = new List<TechnologyType>();
 
+        private List<Advisor> advisors;
+        private List<AdvisorEventType> advisorEventTypes;
+
+        /// <summary>
+        /// The game's advisor of the same type as advisor.
+        /// </summary>
         public Advisor GetAdvisor(Advisor advisor)
         {
-            throw new NotImplementedException("#11");
+            LoadAdvisors();
+            return advisors.Find(a => a.type == advisor.type);
         }
 
+        /// <summary>
+        /// The event of that name given by that advisor, or null.
+        /// </summary>
         public AdvisorEventType GetAdvisorEventType(AdvisorTypeEnum advisor, string name)
         {
-            throw new NotImplementedException("#11");
+            LoadAdvisors();
+            return advisorEventTypes.Find(e => e.advisor.type == advisor && e.name == name);
         }
 
         /// <summary>
@@ -30,7 +41,17 @@ namespace DalreLor.Shared.Game
         /// </summary>
         public void GetSubEvents(AdvisorEventType e, List<AdvisorEventType> childs)
         {
-            throw new NotImplementedException("#11");
+            LoadAdvisors();
+            childs.AddRange(advisorEventTypes.FindAll(c => c.parent == e.name));
+        }
+
+        private void LoadAdvisors()
+        {
+            if (advisors == null)
+            {
+                advisors = Utils.Utils.Deserialize<List<Advisor>>(Resources.Load("Advisors").ToString());
+                advisorEventTypes = Utils.Utils.Deserialize<List<AdvisorEventType>>(Resources.Load("AdvisorEvents").ToString());
+            }
         }
 
         public NotificationType GetNotification(NotificationTypeEnum type)

@@ -1123,7 +1123,15 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public void ShowMessageBox(string message, float seconds)
 		{
-			throw new NotImplementedException("#11");
+			messageBoxObject.SetActive(true);
+			messageBoxObject.GetComponentInChildren<Text>().text = message;
+			StartCoroutine(HideMessageBox(seconds));
+		}
+
+		private System.Collections.IEnumerator HideMessageBox(float seconds)
+		{
+			yield return new WaitForSeconds(seconds);
+			messageBoxObject.SetActive(false);
 		}
 	}
 }

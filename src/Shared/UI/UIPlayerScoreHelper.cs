@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -11,13 +10,16 @@ namespace DalreLor.Shared.UI
     {
         public Text txtLeaderName;
         public Image imgBackground;
+        public Text txtScore;
+        public int score;
 
         /// <summary>
         /// Shows the score's text and keeps its value for the ranking.
         /// </summary>
         public void UpdateInfo(string text, int score)
         {
-            throw new NotImplementedException("#11");
+            txtScore.text = text;
+            this.score = score;
         }
     }
 }

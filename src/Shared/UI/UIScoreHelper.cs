@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 using DalreLor.Shared.Game;
 
 namespace DalreLor.Shared.UI
@@ -9,6 +11,8 @@ namespace DalreLor.Shared.UI
     /// </summary>
     public class UIScoreHelper : MonoBehaviour
     {
+        public Text txtTitle;
+
         /// <summary>
         /// Adds the player's line to the board and gives it to player.scoreHelper.
         /// </summary>
@@ -22,7 +26,22 @@ namespace DalreLor.Shared.UI
         /// </summary>
         public void SortAndShow(string title)
         {
-            throw new NotImplementedException("#11");
+            List<UIPlayerScoreHelper> lines = new List<UIPlayerScoreHelper>();
+            for (int i = 0; i < transform.childCount; i++)
+            {
+                UIPlayerScoreHelper line = transform.GetChild(i).GetComponent<UIPlayerScoreHelper>();
+                if (line != null)
+                {
+                    lines.Add(line);
+                }
+            }
+            lines.Sort((a, b) => b.score.CompareTo(a.score));
+            for (int i = 0; i < lines.Count; i++)
+            {
+                lines[i].transform.SetSiblingIndex(i);
+            }
+            txtTitle.text = title;
+            gameObject.SetActive(true);
         }
     }
 }

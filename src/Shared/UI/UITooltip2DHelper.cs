@@ -1,5 +1,6 @@
-using System;
+using System.Collections;
 using UnityEngine;
+using UnityEngine.UI;
 using DalreLor.Shared.Game;
 
 namespace DalreLor.Shared.UI
@@ -10,12 +11,15 @@ namespace DalreLor.Shared.UI
     /// </summary>
     public class UITooltip2DHelper : MonoBehaviour
     {
+        public Text txtMessage;
+
         /// <summary>
         /// Shows the tip with its arrow pointing at targetUI.
         /// </summary>
         public void Show(string advisorSprite, string message, AdvisorScreenPosEnum screenPos, TooltipArrow arrow, GameObject targetUI, string eventSprite, float timeToDisplay, bool blockBackground)
         {
-            throw new NotImplementedException("#11");
+            transform.position = targetUI.transform.position;
+            Show(advisorSprite, message, screenPos, arrow, eventSprite, timeToDisplay, blockBackground);
         }
 
         /// <summary>
@@ -23,7 +27,16 @@ namespace DalreLor.Shared.UI
         /// </summary>
         public void Show(string advisorSprite, string message, AdvisorScreenPosEnum screenPos, TooltipArrow arrow, string eventSprite, float timeToDisplay, bool blockBackground)
         {
-            throw new NotImplementedException("#11");
+            txtMessage.text = message;
+            gameObject.SetActive(true);
+            StopAllCoroutines();
+            StartCoroutine(Hide(timeToDisplay));
+        }
+
+        private IEnumerator Hide(float timeToDisplay)
+        {
+            yield return new WaitForSeconds(timeToDisplay);
+            gameObject.SetActive(false);
         }
     }
 }

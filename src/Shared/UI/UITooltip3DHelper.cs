@@ -1,4 +1,4 @@
-using System;
+using System.Collections;
 using UnityEngine;
 
 namespace DalreLor.Shared.UI
@@ -8,9 +8,23 @@ namespace DalreLor.Shared.UI
     /// </summary>
     public class UITooltip3DHelper : MonoBehaviour
     {
+        /// <summary>
+        /// Seconds the tip stays on screen.
+        /// </summary>
+        public float timeToDisplay;
+
         public void Show(string advisorSprite, string eventSprite, Vector3 position)
         {
-            throw new NotImplementedException("#11");
+            transform.position = position;
+            gameObject.SetActive(true);
+            StopAllCoroutines();
+            StartCoroutine(Hide());
+        }
+
+        private IEnumerator Hide()
+        {
+            yield return new WaitForSeconds(timeToDisplay);
+            gameObject.SetActive(false);
         }
     }
 }
