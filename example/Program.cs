@@ -23,6 +23,7 @@ static class Program
                 return Ui();
             case "territory":
                 return args.Length > 1 ? Territory(args[1]) : Usage();
+            case "island": return IslandScene.Run(args);
             default:
                 return Usage();
         }
@@ -30,7 +31,7 @@ static class Program
 
     static int Usage()
     {
-        Console.Error.WriteLine("usage: Example.exe resource | ui | territory FILE");
+        Console.Error.WriteLine("usage: Example.exe resource | ui | territory FILE | island SEED ISLANDSEED SIZE SHAPE | island SEED ISLANDSEED TILEFILE");
         return 2;
     }
 

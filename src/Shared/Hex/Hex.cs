@@ -8,11 +8,24 @@ namespace DalreLor.Shared.Hex
     public static class Hex
     {
         /// <summary>
-        /// The number of points (cells) an island of the given size is generated with.
+        /// The number of points (cells) an island of the given size is generated with: a square of
+        /// 12, 16, 24 or 32 tiles a side (each divides a 96-tile world); none for Nothing.
         /// </summary>
         public static int GetNumPointsFromHexMapSize(HexMapSizeEnum mapSize)
         {
-            throw new NotImplementedException("#6");
+            switch (mapSize)
+            {
+                case HexMapSizeEnum.Small:
+                    return 144;
+                case HexMapSizeEnum.Medium:
+                    return 256;
+                case HexMapSizeEnum.Large:
+                    return 576;
+                case HexMapSizeEnum.ExtraLarge:
+                    return 1024;
+                default:
+                    return 0;
+            }
         }
     }
 

@@ -345,109 +345,416 @@ namespace DalreLor.Shared.Hex {
         /// </summary>
         public void Generate()
         {
-            throw new NotImplementedException("#6");
+            GenerateShapePoints();
+            _random.seed = _seed;
+            _randomMountain.seed = _seed;
+            reset();
+
+            // One center a tile, row by row (the order the biome steps read), with its six corners
+            // (0 top, then clockwise) and sides, shared with the tiles around it. A corner is found
+            // by its place in half tile widths (x) and half tile sizes (z).
+            Dictionary<long, Corner> cornerAt = new Dictionary<long, Corner>();
+            int[] cornerX = { 0, 1, 1, 0, -1, -1 };
+            int[] cornerZ = { 2, 1, -1, -2, -1, 1 };
+            for (int y = 0; y < height; y++) {
+                for (int x = 0; x < width; x++) {
+                    Center c = GetCenter(x, y);
+                    c.index = centers.Count;
+                    c.isOdd = y % 2 == 1;
+                    c.border = x == 0 || y == 0 || x == width - 1 || y == height - 1;
+                    c.corners = new List<Corner>();
+                    centers.Add(c);
+                    for (int k = 0; k < 6; k++) {
+                        long key = (2L * x + y % 2 + 1 + cornerX[k]) * 100000 + 3L * y + 2 + cornerZ[k];
+                        Corner q;
+                        if (!cornerAt.TryGetValue(key, out q)) {
+                            q = new Corner();
+                            cornerAt[key] = q;
+                            corners.Add(q);
+                        }
+                        c.corners.Add(q);
+                    }
+                    for (int k = 0; k < 6; k++) {
+                        Corner q0 = c.corners[k];
+                        Corner q1 = c.corners[(k + 1) % 6];
+                        if (!q0.adjacent.Contains(q1)) {
+                            GraphEdge e = new GraphEdge() { v0 = q0, v1 = q1 };
+                            edges.Add(e);
+                            q0.protrudes.Add(e);
+                            q1.protrudes.Add(e);
+                            q0.adjacent.Add(q1);
+                            q1.adjacent.Add(q0);
+                        }
+                        HexPoint n = c.GetNeighbor(k);
+                        c.hexNeighbors[k] = GetCenter(n.x, n.y);
+                    }
+                }
+            }
+
+            // Water where the shape says so, and all round the map's edge; the ocean is the water
+            // joined to the edge, other water is lakes.
+            Queue<Center> oceans = new Queue<Center>();
+            foreach (Center c in centers) {
+                c.water = c.border || !IsInside(2.0 * c.x / (width - 1) - 1, 2.0 * c.y / (height - 1) - 1);
+                c.ocean = c.border;
+                if (c.border)
+                    oceans.Enqueue(c);
+            }
+            while (oceans.Count > 0) {
+                foreach (Center n in oceans.Dequeue().hexNeighbors) {
+                    if (n != null && n.water && !n.ocean) {
+                        n.ocean = true;
+                        oceans.Enqueue(n);
+                    }
+                }
+            }
+            // A corner is ocean when all its tiles are, coast when it touches the ocean and land (a
+            // lake never touches the ocean, which would have taken it), water when it touches water
+            // and is not coast.
+            foreach (Corner q in corners)
+                q.ocean = true;
+            foreach (Center c in centers) {
+                foreach (Corner q in c.corners) {
+                    q.ocean &= c.ocean;
+                    q.coast |= c.ocean;
+                    q.water |= c.water;
+                }
+            }
+            foreach (Corner q in corners) {
+                q.coast &= !q.ocean;
+                q.water &= !q.coast;
+            }
+
+            // Elevation grows with the distance from the ocean: a little a step over water, one
+            // (and a random part) a step over land.
+            Queue<Corner> next = new Queue<Corner>();
+            foreach (Corner q in corners) {
+                q.elevation = q.ocean ? 0.0 : double.MaxValue;
+                if (q.ocean)
+                    next.Enqueue(q);
+            }
+            while (next.Count > 0) {
+                Corner q = next.Dequeue();
+                foreach (Corner s in q.adjacent) {
+                    double elevation = q.elevation + 0.01;
+                    if (!q.water && !s.water) {
+                        elevation += 1;
+                        if (needsMoreRandomness)
+                            elevation += _random.NextFloatRange(0f, 1f);
+                    }
+                    if (elevation < s.elevation) {
+                        s.elevation = elevation;
+                        next.Enqueue(s);
+                    }
+                }
+            }
+            RedistributeElevations(LandCorners(corners));
+            foreach (Corner q in corners) {
+                if (q.ocean || q.coast)
+                    q.elevation = 0.0;
+            }
+            AssignPolygonElevations();
+            CalculateDownslopes();
+            CreateRivers(width * height / 4);
+            AssignCornerMoisture();
+            RedistributeMoisture(LandCorners(corners));
+            AssignPolygonMoisture();
+
+            if (_randomBiome) {
+                if (localParam != null)
+                    AssignRandomBiomesFromParams();
+                else
+                    AssignRandomBiomes();
+            } else if (localParam != null) {
+                AssignBiomesFromParams();
+            } else {
+                AssignBiomes();
+            }
+            // The sea round the island is drawn as GenerateMap draws water: lake tiles, holes in
+            // the ground with coast pieces on their land sides.
+            foreach (Center c in centers) {
+                if (c.ocean)
+                    c.biome = BiomeEnum.Lake;
+            }
+            SetTextureSplatting();
         }
 
         /// <summary>
-        /// Same as Generate(), with new seeds for the map and the island shape.
+        /// Same as Generate(), with new seeds for the map and the island shape, and the grid size
+        /// _mapSize now has.
         /// </summary>
         public void Generate(uint seed, uint islandSeed)
         {
-            throw new NotImplementedException("#6");
+            _seed = seed;
+            _islandSeed = islandSeed;
+            width = (int)Mathf.Sqrt(Hex.GetNumPointsFromHexMapSize(_mapSize));
+            height = width;
+            Generate();
         }
 
         /// <summary>
-        /// Chooses IsInside, the island shape test, by _shape, seeded by _islandSeed.
+        /// Chooses IsInside, the island shape test, by _shape, seeded by _islandSeed. Radial: a
+        /// ring of _bumps bumps, with a dip cut into it and a bay of _islandFactor inside it.
+        /// Perlin: noise above _islandFactor, harder to pass far from the middle. Round: a disc.
+        /// Square: all land.
         /// </summary>
         private void GenerateShapePoints()
         {
-            throw new NotImplementedException("#6");
+            Random islandRandom = new Random() { seed = _islandSeed };
+            switch (_shape) {
+                case HexMapShapeEnum.Radial:
+                    _bumps = islandRandom.NextIntRange(1, 6);
+                    _startAngle = islandRandom.NextFloatRange(0f, 2f * Mathf.PI);
+                    _dipAngle = islandRandom.NextFloatRange(0f, 2f * Mathf.PI);
+                    _dipWidth = islandRandom.NextFloatRange(0.2f, 0.7f);
+                    IsInside = (x, y) => {
+                        double angle = Math.Atan2(y, x);
+                        double length = 0.5 * (Math.Max(Math.Abs(x), Math.Abs(y)) + Math.Sqrt(x * x + y * y));
+                        double r1 = 0.5 + 0.40 * Math.Sin(_startAngle + _bumps * angle + Math.Cos((_bumps + 3) * angle));
+                        double r2 = 0.7 - 0.20 * Math.Sin(_startAngle + _bumps * angle - Math.Sin((_bumps + 2) * angle));
+                        if (Math.Abs(angle - _dipAngle) < _dipWidth || Math.Abs(angle - _dipAngle + 2 * Math.PI) < _dipWidth
+                            || Math.Abs(angle - _dipAngle - 2 * Math.PI) < _dipWidth) {
+                            r1 = r2 = 0.2;
+                        }
+                        return length < r1 || (length > r1 * _islandFactor && length < r2);
+                    };
+                    break;
+                case HexMapShapeEnum.Perlin:
+                    _perlinXOffset = islandRandom.NextFloatRange(0f, 1000f);
+                    _perlinYOffset = islandRandom.NextFloatRange(0f, 1000f);
+                    IsInside = (x, y) => Mathf.PerlinNoise((float)(_perlinXOffset + (x + 1) * 2), (float)(_perlinYOffset + (y + 1) * 2))
+                                         > _islandFactor + 0.3 * (x * x + y * y);
+                    break;
+                case HexMapShapeEnum.Round:
+                    IsInside = (x, y) => x * x + y * y < 0.64;
+                    break;
+                default:
+                    IsInside = (x, y) => true;
+                    break;
+            }
         }
 
         /// <summary>
-        /// Empties the graph and hex lists (centers, corners, edges, hexes) so a new generation
-        /// starts from a width x height grid.
+        /// Empties the graph (centers, corners, edges) so a new generation starts from a width x
+        /// height grid.
         /// </summary>
         private void reset()
         {
-            throw new NotImplementedException("#6");
+            centers = new List<Center>();
+            centersCoord = new Center[width, height];
+            corners = new List<Corner>();
+            edges = new List<GraphEdge>();
         }
 
         /// <summary>
-        /// Drops what generation needed and the built island does not, once its mesh is made.
+        /// Drops what generation needed and the built island does not, once its mesh is made: the
+        /// graph. The hexes and borders stay.
         /// </summary>
         public void ClearVariables()
         {
-            throw new NotImplementedException("#6");
+            centers = null;
+            centersCoord = null;
+            corners = null;
+            edges = null;
         }
 
         /// <summary>
-        /// Finds the coast edges of the land tiles and walks them into the border loops of
-        /// lstBorders.
+        /// Marks the coast sides of every tile, where water (lake tiles, drawn as holes) meets land
+        /// (the map's edge counts as water), and walks the coast sides of the land tiles into the
+        /// border loops of lstBorders, one hex a tile passed.
         /// </summary>
         private void GetCoasts()
         {
-            throw new NotImplementedException("#6");
+            Func<Center, bool> water = c => c == null || c.biome == BiomeEnum.Lake || c.biome == BiomeEnum.ThemeLake;
+            lstBorders = new List<List<HexData>>();
+            foreach (Center c in centers) {
+                for (int k = 0; k < 6; k++) {
+                    HexPoint n = c.GetNeighbor(k);
+                    c.isCoast[k] = water(c) != water(GetCenter(n.x, n.y));
+                    c.coastIsDrawn[k] = false;
+                }
+            }
+            foreach (Center c in centers) {
+                for (int k = 0; k < 6; k++) {
+                    if (water(c) || !c.isCoast[k] || c.coastIsDrawn[k])
+                        continue;
+                    List<HexData> border = new List<HexData>();
+                    NextCoastInfo info = new NextCoastInfo(c, k);
+                    Center last = null;
+                    while (!info.center.coastIsDrawn[info.coast]) {
+                        info.center.coastIsDrawn[info.coast] = true;
+                        if (info.center != last)
+                            border.Add(new HexData(info.center.x, info.center.y, this, HexTypeEnum.SevenVertices, info.center.biome) { hasCoast = true });
+                        last = info.center;
+                        info = GetNextCoast(info.center, info.coast);
+                    }
+                    lstBorders.Add(border);
+                }
+            }
         }
 
         /// <summary>
-        /// Builds the ground mesh of the island with its beaches.
+        /// Builds the ground mesh of the island with its beaches: the ground of a flat land tile
+        /// sinks to the coast pieces' height (-0.4) at both corners of each coast side.
         /// </summary>
         public Mesh GenerateMapWithBeach(HexIsland island)
         {
-            throw new NotImplementedException("#6");
+            Mesh mesh = GenerateMap(island);
+            Vector3[] vertices = mesh.vertices;
+            foreach (Center c in centers) {
+                if (c.biome == BiomeEnum.Lake || c.biome == BiomeEnum.ThemeLake || c.biome == BiomeEnum.Mountain || c.biome == BiomeEnum.Hill)
+                    continue;
+                for (int k = 0; k < 6; k++) {
+                    if (c.isCoast[k]) {
+                        vertices[c.vertexIndex + k].y = -0.4f;
+                        vertices[c.vertexIndex + (k + 1) % 6].y = -0.4f;
+                    }
+                }
+            }
+            mesh.vertices = vertices;
+            return mesh;
         }
 
         /// <summary>
-        /// Builds the ground mesh of an island whose biomes come from the rows of island.mapTiles.
+        /// Builds the ground mesh of an island whose biomes come from the rows of island.mapTiles:
+        /// row y holds the BiomeEnum names of its tiles, separated by spaces. GenerateMap reads the
+        /// grid as a square, so there are as many rows as names in a row. The map takes the
+        /// island's world, place and seeds and hexSize as its tile size.
         /// </summary>
         public Mesh GenerateCustomMap(HexIsland island, float hexSize)
         {
-            throw new NotImplementedException("#6");
+            world = island.hexWorld;
+            parent = island;
+            offset = island.offset;
+            hexOffset = island.hexOffset;
+            _tile_s = hexSize;
+            _tile_s_med = _tile_s * 0.5f;
+            _tile_height = _tile_s * 2;
+            _tile_w = Mathf.Sqrt(3) / 2 * _tile_height;
+            _tile_w_med = _tile_w * .5f;
+            _tile_h_75 = _tile_height * .75f;
+            _random = new Random() { seed = _seed };
+            _randomMountain = new Random() { seed = _seed };
+            height = island.mapTiles.Length;
+            width = island.mapTiles[0].Split(' ').Length;
+            reset();
+            for (int y = 0; y < height; y++) {
+                string[] names = island.mapTiles[y].Split(' ');
+                for (int x = 0; x < width; x++) {
+                    Center c = GetCenter(x, y);
+                    c.biome = (BiomeEnum)Enum.Parse(typeof(BiomeEnum), names[x]);
+                    c.isOdd = y % 2 == 1;
+                    c.hexIndex = centers.Count;
+                    centers.Add(c);
+                }
+            }
+            SetTextureSplattingForCustomMap();
+            return GenerateMap(island);
         }
 
         /// <summary>
-        /// Adds one hill tile, raised from the height texture, to the ground mesh lists.
+        /// Adds one hill tile, raised from the height texture, to the ground mesh lists: the grid
+        /// of GenerateMountain, moved to the tile's lower left corner, its indices after the last
+        /// vertex. The tile's vertexIndex is its first vertex.
         /// </summary>
         private void GenerateMountainHill(ref int lastVertex, List<Vector3> vertices, List<Vector2> uvs, List<int> triangles,
                                           List<Vector2> uvs2, List<Color> colors, Vector3 position, int tessellationLevel,
                                           Texture2D heightTexture, Center c, float rotation)
         {
-            throw new NotImplementedException("#6");
+            Mesh hill = GenerateMountain(position.y, tessellationLevel, heightTexture, c, rotation);
+            Vector3 corner = new Vector3(position.x - _tile_w_med, 0f, position.z - _tile_s);
+            c.vertexIndex = lastVertex + 1;
+            foreach (int index in hill.triangles)
+                triangles.Add(c.vertexIndex + index);
+            foreach (Vector3 v in hill.vertices)
+                vertices.Add(v + corner);
+            uvs.AddRange(hill.uv);
+            uvs2.AddRange(hill.uv2);
+            colors.AddRange(hill.colors);
+            lastVertex += hill.vertexCount;
         }
 
         /// <summary>
         /// Terrain weights of a biome, from the colour and UV fields at the top of this file: the
-        /// full, half and third sets.
+        /// full, half and third sets. Forest and jungle stand on grass, ice on tundra; water and
+        /// the rest weigh as plain.
         /// </summary>
         private Color GetColorFromBiome(BiomeEnum biome)
         {
-            throw new NotImplementedException("#6");
+            switch (biome) {
+                case BiomeEnum.Grassland: case BiomeEnum.Forest: case BiomeEnum.Jungle: return grassColor;
+                case BiomeEnum.Desert: return desertColor;
+                case BiomeEnum.Tundra: case BiomeEnum.Ice: return tundraColor;
+                case BiomeEnum.Marsh: return marshColor;
+                case BiomeEnum.Hill: return hillColor;
+                case BiomeEnum.Mountain: return mountainColor;
+                default: return plainColor;
+            }
         }
 
         private Vector2 GetUVFromBiome(BiomeEnum biome)
         {
-            throw new NotImplementedException("#6");
+            switch (biome) {
+                case BiomeEnum.Grassland: case BiomeEnum.Forest: case BiomeEnum.Jungle: return grassUV;
+                case BiomeEnum.Desert: return desertUV;
+                case BiomeEnum.Tundra: case BiomeEnum.Ice: return tundraUV;
+                case BiomeEnum.Marsh: return marshUV;
+                case BiomeEnum.Hill: return hillUV;
+                case BiomeEnum.Mountain: return mountainUV;
+                default: return plainUV;
+            }
         }
 
         private Color GetHalfColorFromBiome(BiomeEnum biome)
         {
-            throw new NotImplementedException("#6");
+            switch (biome) {
+                case BiomeEnum.Grassland: case BiomeEnum.Forest: case BiomeEnum.Jungle: return grassHalfColor;
+                case BiomeEnum.Desert: return desertHalfColor;
+                case BiomeEnum.Tundra: case BiomeEnum.Ice: return tundraHalfColor;
+                case BiomeEnum.Marsh: return marshHalfColor;
+                case BiomeEnum.Hill: return hillHalfColor;
+                case BiomeEnum.Mountain: return mountainHalfColor;
+                default: return plainHalfColor;
+            }
         }
 
         private Vector2 GetHalfUVFromBiome(BiomeEnum biome)
         {
-            throw new NotImplementedException("#6");
+            switch (biome) {
+                case BiomeEnum.Grassland: case BiomeEnum.Forest: case BiomeEnum.Jungle: return grassHalfUV;
+                case BiomeEnum.Desert: return desertHalfUV;
+                case BiomeEnum.Tundra: case BiomeEnum.Ice: return tundraHalfUV;
+                case BiomeEnum.Marsh: return marshHalfUV;
+                case BiomeEnum.Hill: return hillHalfUV;
+                case BiomeEnum.Mountain: return mountainHalfUV;
+                default: return plainHalfUV;
+            }
         }
 
         private Color GetThirdColorFromBiome(BiomeEnum biome)
         {
-            throw new NotImplementedException("#6");
+            switch (biome) {
+                case BiomeEnum.Grassland: case BiomeEnum.Forest: case BiomeEnum.Jungle: return grassThirdColor;
+                case BiomeEnum.Desert: return desertThirdColor;
+                case BiomeEnum.Tundra: case BiomeEnum.Ice: return tundraThirdColor;
+                case BiomeEnum.Marsh: return marshThirdColor;
+                case BiomeEnum.Hill: return hillThirdColor;
+                case BiomeEnum.Mountain: return mountainThirdColor;
+                default: return plainThirdColor;
+            }
         }
 
         private Vector2 GetThirdUVFromBiome(BiomeEnum biome)
         {
-            throw new NotImplementedException("#6");
+            switch (biome) {
+                case BiomeEnum.Grassland: case BiomeEnum.Forest: case BiomeEnum.Jungle: return grassThirdUV;
+                case BiomeEnum.Desert: return desertThirdUV;
+                case BiomeEnum.Tundra: case BiomeEnum.Ice: return tundraThirdUV;
+                case BiomeEnum.Marsh: return marshThirdUV;
+                case BiomeEnum.Hill: return hillThirdUV;
+                case BiomeEnum.Mountain: return mountainThirdUV;
+                default: return plainThirdUV;
+            }
         }
     }
 }
