@@ -588,6 +588,9 @@ namespace DalreLor.Shared.Hex {
                         last = info.center;
                         info = GetNextCoast(info.center, info.coast);
                     }
+                    // The walk ends back on the tile it started from: the loop closes on it.
+                    if (border.Count > 1 && last == c)
+                        border.RemoveAt(border.Count - 1);
                     lstBorders.Add(border);
                 }
             }
