@@ -1,5 +1,3 @@
-using System;
-
 namespace DalreLor.Shared.Hex
 {
     /// <summary>
