@@ -25,6 +25,7 @@ static class Program
                 return args.Length > 1 ? Territory(args[1]) : Usage();
             case "menu": return MenuScene.Run(args);
             case "server": return ServerScene.Run(args);
+            case "island": return IslandScene.Run(args);
             default:
                 return Usage();
         }
@@ -33,6 +34,7 @@ static class Program
     static int Usage()
     {
         Console.Error.WriteLine("usage: Example.exe resource | ui | territory FILE | menu | server [SECONDS]");
+        Console.Error.WriteLine("       Example.exe island SEED ISLANDSEED SIZE SHAPE | island SEED ISLANDSEED TILEFILE");
         return 2;
     }
 
