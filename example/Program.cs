@@ -26,6 +26,7 @@ static class Program
             case "menu": return MenuScene.Run(args);
             case "server": return ServerScene.Run(args);
             case "island": return IslandScene.Run(args);
+            case "panels": return PanelsScene.Run(args);
             default:
                 return Usage();
         }
@@ -33,7 +34,7 @@ static class Program
 
     static int Usage()
     {
-        Console.Error.WriteLine("usage: Example.exe resource | ui | territory FILE | menu | server [SECONDS]");
+        Console.Error.WriteLine("usage: Example.exe resource | ui | territory FILE | menu | server [SECONDS] | panels");
         Console.Error.WriteLine("       Example.exe island SEED ISLANDSEED SIZE SHAPE | island SEED ISLANDSEED TILEFILE");
         return 2;
     }
