@@ -58,6 +58,31 @@ namespace UnityEngine
         /// The platform the game believes it runs on; settable so a host can play another one.
         /// </summary>
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
+
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        /// <summary>
+        /// Raised by every Debug.Log* call, after the message is written.
+        /// </summary>
+        public static event LogCallback logMessageReceived;
+
+        internal static void CallLogCallback(string condition, string stackTrace, LogType type)
+        {
+            LogCallback handler = logMessageReceived;
+            if (handler != null)
+            {
+                handler(condition, stackTrace, type);
+            }
+        }
+    }
+
+    public enum LogType
+    {
+        Error = 0,
+        Assert = 1,
+        Warning = 2,
+        Log = 3,
+        Exception = 4
     }
 
     public static class Debug
@@ -65,21 +90,25 @@ namespace UnityEngine
         public static void Log(object message)
         {
             Console.WriteLine(Text(message));
+            Application.CallLogCallback(Text(message), "", LogType.Log);
         }
 
         public static void LogWarning(object message)
         {
             Console.WriteLine("Warning: " + Text(message));
+            Application.CallLogCallback(Text(message), "", LogType.Warning);
         }
 
         public static void LogError(object message)
         {
             Console.WriteLine("Error: " + Text(message));
+            Application.CallLogCallback(Text(message), "", LogType.Error);
         }
 
         public static void LogException(Exception exception)
         {
             Console.WriteLine("Exception: " + Text(exception));
+            Application.CallLogCallback(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
         }
 
         static string Text(object message)

@@ -8,5 +8,11 @@ namespace DalreLor.Shared.Utils
     [Serializable]
     public class ErrorLogAPI
     {
+        public string message;
+        public string stackTrace;
+        public string gameVersion;
+        public string deviceId;
+        public string platform;
+        public string date;
     }
 }
