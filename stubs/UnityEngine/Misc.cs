@@ -62,7 +62,8 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
         /// <summary>
-        /// Raised by every Debug.Log* call, after the message is written.
+        /// Raised by every Debug.Log* call, after the message is written. What a handler throws is
+        /// written out and does not reach the caller of Debug.Log*.
         /// </summary>
         public static event LogCallback logMessageReceived;
 
@@ -71,7 +72,14 @@ namespace UnityEngine
             LogCallback handler = logMessageReceived;
             if (handler != null)
             {
-                handler(condition, stackTrace, type);
+                try
+                {
+                    handler(condition, stackTrace, type);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("Exception in a log handler: " + e);
+                }
             }
         }
     }

@@ -1125,5 +1125,47 @@ namespace DalreLor.Shared.Hex {
 		{
 			throw new NotImplementedException("#11");
 		}
+
+		void OnEnable () {
+			sendErrorLogConfirmed = SendErrorLogConfirmed;
+			sendErrorLogCanceled = SendErrorLogCanceled;
+			Application.logMessageReceived += CheckCrash;
+		}
+
+		void OnDisable () {
+			Application.logMessageReceived -= CheckCrash;
+		}
+
+		/// <summary>
+		/// The first exception logged during play crashes the game: the error report is made and
+		/// the running world (the one Global's answers act on) asks whether to send it.
+		/// </summary>
+		void CheckCrash (string condition, string stackTrace, LogType type) {
+			if (type != LogType.Exception || bGameCrashed || instance != this)
+				return;
+			bGameCrashed = true;
+			Global.gameCrashed = true;
+			Global.errorLog = new ErrorLogAPI() {
+				message = condition,
+				stackTrace = stackTrace,
+				gameVersion = Global.version,
+				deviceId = Global.deviceId,
+				platform = Application.platform.ToString(),
+				date = DateTime.Now.ToString("u")
+			};
+			inputBoxHelper.btnYes.onClick.AddListener(sendErrorLogConfirmed);
+			inputBoxHelper.btnNo.onClick.AddListener(sendErrorLogCanceled);
+			ShowInputBox(translationManager.GetTranslation("SendErrorLog"), false, UIInputBoxHelper.InputBoxTypeEnum.YesNo, string.Empty, string.Empty);
+		}
+
+		void SendErrorLogConfirmed () {
+			inputBoxHelper.gameObject.SetActive(false);
+			Global.CallMyCivAPIErrorLog();
+		}
+
+		void SendErrorLogCanceled () {
+			inputBoxHelper.gameObject.SetActive(false);
+			Global.DontCallMyCivAPI();
+		}
 	}
 }

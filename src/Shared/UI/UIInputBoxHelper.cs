@@ -10,7 +10,8 @@ namespace DalreLor.Shared.UI
     {
         public enum InputBoxTypeEnum
         {
-            Ok
+            Ok,
+            YesNo
         }
 
         public Button btnOk;
