@@ -255,6 +255,21 @@ namespace UnityEngine
             EngineLoop.Register(this);
         }
 
+        /// <summary>
+        /// The first active GameObject of that name, or null.
+        /// </summary>
+        public static GameObject Find(string name)
+        {
+            foreach (GameObject go in EngineLoop.SnapshotGameObjects())
+            {
+                if (!go.m_destroyed && go.activeInHierarchy && go.name == name)
+                {
+                    return go;
+                }
+            }
+            return null;
+        }
+
         public Transform transform
         {
             get { return m_transform; }

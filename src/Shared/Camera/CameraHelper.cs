@@ -13,8 +13,13 @@ namespace DalreLor.Shared.Camera
         /// <summary>
         /// The far ends of the map along X and Z, in world units.
         /// </summary>
-        public int maxX;
-        public int maxZ;
+        public float maxX;
+        public float maxZ;
+
+        void Awake()
+        {
+            instance = this;
+        }
 
         /// <summary>
         /// Centres the camera on the object at once.

@@ -13,6 +13,7 @@ namespace DalreLor.Shared.Game
     public class City
     {
         public Player owner;
+        public string name;
         public HexPoint position;
         public HexData cityHexData;
         public GameObject unityCityObject;

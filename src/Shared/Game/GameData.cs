@@ -15,6 +15,13 @@ namespace DalreLor.Shared.Game
         public List<UnitType> unitTypes = new List<UnitType>();
         public List<TechnologyType> technologyTypes = new List<TechnologyType>();
 
+        void Awake()
+        {
+            instance = this;
+            unitTypes = Utils.Utils.Deserialize<List<UnitType>>(Resources.Load("UnitTypes").ToString());
+            technologyTypes = Utils.Utils.Deserialize<List<TechnologyType>>(Resources.Load("TechnologyTypes").ToString());
+        }
+
         public Advisor GetAdvisor(Advisor advisor)
         {
             throw new NotImplementedException("#11");
@@ -40,7 +47,7 @@ namespace DalreLor.Shared.Game
 
         public TechnologyType GetTechnologyType(TechnologyTypeEnum type)
         {
-            throw new NotImplementedException("#9");
+            return technologyTypes.Find(t => t.type == type);
         }
 
         public TerrainImprovementType GetTerrainImprovement(TerrainImprovementTypeEnum type)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using DalreLor.MyCiv;
 using DalreLor.Shared.Hex;
 using DalreLor.Shared.Net;
 using DalreLor.Shared.UI;
@@ -80,9 +81,22 @@ namespace DalreLor.Shared.Game
 
         #region Start of the game
 
+        /// <summary>
+        /// Spends the civilisation points, one at a time, on abilities the user could choose.
+        /// </summary>
         public void ChooseRandomAbilities()
         {
-            throw new NotImplementedException("#7");
+            for (int i = 0; i < Global.civilizationPoints; i++)
+            {
+                CivilizationAbilityEnum ability = Global.abilities[UnityEngine.Random.Range(0, Global.abilities.Count)].ability;
+                CivilizationAbility ca = abilities.Find(a => a.ability == ability);
+                if (ca == null)
+                {
+                    ca = new CivilizationAbility() { ability = ability };
+                    abilities.Add(ca);
+                }
+                ca.value++;
+            }
         }
 
         /// <summary>
@@ -90,17 +104,19 @@ namespace DalreLor.Shared.Game
         /// </summary>
         public Civilization ChooseRandomCivilization(List<Civilization> civilizations)
         {
-            throw new NotImplementedException("#7");
+            civilization = civilizations[UnityEngine.Random.Range(0, civilizations.Count)];
+            abilities.AddRange(civilization.abilities);
+            return civilization;
         }
 
         public void EarnTechnology(TechnologyTypeEnum technology)
         {
-            throw new NotImplementedException("#7");
+            technologies.Add(GameData.instance.GetTechnologyType(technology));
         }
 
         public void SetDiplomacy(Player player, DiplomacyTypeEnum diplomacyType)
         {
-            throw new NotImplementedException("#7");
+            diplomacy.Find(pd => pd.player == player).diplomacy = diplomacyType;
         }
 
         #endregion

@@ -69,6 +69,8 @@ namespace DalreLor.Shared.Hex {
 		public CameraHelper cameraTutorial;
 		public Button unitsNoActionButton;
 		public Button noSearchNotificationButton;
+		public Text txtGold;
+		public Text txtTurnNumber;
 
 		/// <summary>
 		/// Shown for an opponent not met yet, in place of its leader's name and colour.
@@ -120,15 +122,15 @@ namespace DalreLor.Shared.Hex {
 
 		/// <summary>
 		/// Tile geometry derived from hexSize: _tile_s is the radius (center to corner), _tile_h
-		/// the height, _tile_w the width and _tile_h_75 the distance between two rows. The whole
-		/// sizes are ints, as the camera bounds they give (CameraHelper.maxX, maxZ) are.
+		/// the height, _tile_w the width and _tile_h_75 the distance between two rows, the same
+		/// as the islands' (HexMap) so that the fog and the camera bounds fit them.
 		/// </summary>
 		private float _tile_s;
 		private float _tile_s_med;
-		private int _tile_w;
+		private float _tile_w;
 		private float _tile_w_med;
-		private int _tile_h;
-		private int _tile_h_75;
+		private float _tile_h;
+		private float _tile_h_75;
 
 		private DalreLor.Shared.Utils.Random _random;
 		private ProgressLoading _progress;
@@ -137,6 +139,80 @@ namespace DalreLor.Shared.Hex {
 		private GameObject _waterObj;
 		private GameObject _fogObj;
 		private MeshFilter _fogFilter;
+		private List<HexIsland> _islands = new List<HexIsland>();
+
+		void Awake () {
+			instance = this;
+			worldParam = Global.worldParam;
+			_tile_s = hexSize;
+			_tile_s_med = _tile_s * 0.5f;
+			_tile_h = _tile_s * 2;
+			_tile_w = Mathf.Sqrt(3) / 2 * _tile_h;
+			_tile_w_med = _tile_w * 0.5f;
+			_tile_h_75 = _tile_h * 0.75f;
+			usernameentered = UserNameEntered;
+		}
+
+		/// <summary>
+		/// Lays out the islands: the custom map chosen, or one island slot per player on a square.
+		/// They generate in their own start; Update joins them into the world.
+		/// </summary>
+		void Start () {
+			_random = new DalreLor.Shared.Utils.Random();
+			_random.seed = (uint)UnityEngine.Random.Range(1, int.MaxValue);
+			_camHelper = CameraHelper.instance;
+			_waterObj = GameObject.Find("Water");
+			InitProgressLoading();
+			if (Global.customMapSelected != null) {
+				string[] tiles = System.IO.File.ReadAllLines(Global.mapsFolder + Global.customMapSelected);
+				_islands.Add(AddCustomIsland(tiles, _random.NextInt(), _random.NextInt()).GetComponent<HexIsland>());
+			} else {
+				int side = Mathf.CeilToInt(Mathf.Sqrt(worldParam.nbAI + 1));
+				int size = (int)Mathf.Sqrt(Hex.GetNumPointsFromHexMapSize(HexMapSizeEnum.Medium));
+				for (int y = 0; y < side; y++)
+					for (int x = 0; x < side; x++)
+						_islands.Add(AddIsland(x * size * _tile_w, y * size * _tile_h_75, x * size, y * size, HexMapSizeEnum.Medium).GetComponent<HexIsland>());
+			}
+			ResizeCoast();
+		}
+
+		/// <summary>
+		/// While loading: once every island has its mesh, builds the world grid from their maps,
+		/// the fog, the shore foam and the camera bounds, then completes the progress (StartGame).
+		/// </summary>
+		void Update () {
+			if (_hexes != null)
+				return;
+			int ready = _islands.FindAll(i => i._filter != null && i._filter.sharedMesh != null).Count;
+			if (ready == _islands.Count) {
+				maps = _islands.ConvertAll(i => i.hexMap);
+				foreach (HexMap map in maps) {
+					_worldHexWidth = Math.Max(_worldHexWidth, map.hexOffset.x + map.width);
+					_worldHexHeight = Math.Max(_worldHexHeight, map.hexOffset.y + map.height);
+				}
+				_hexes = new HexData[_worldHexWidth, _worldHexHeight];
+				foreach (HexMap map in maps) {
+					foreach (HexData hd in map.lstHexes) {
+						hd.worldPosition = new HexPoint(hd.worldPosition.x + map.hexOffset.x, hd.worldPosition.y + map.hexOffset.y);
+						_hexes[hd.worldPosition.x, hd.worldPosition.y] = hd;
+					}
+				}
+				if (worldParam.useFogOfWar)
+					CreateFogOfWar();
+				GenerateMapFoam();
+				SetMinMaxCamera();
+			}
+			_progress.SetPercent(100 * ready / _islands.Count, null);
+		}
+
+		/// <summary>
+		/// The OK of the name box: the name typed, or the placeholder's when none was.
+		/// </summary>
+		void UserNameEntered () {
+			inputBoxHelper.btnOk.onClick.RemoveListener(usernameentered);
+			inputBoxHelper.gameObject.SetActive(false);
+			Global.userPlayer.name = inputBoxHelper.txtInput.text != string.Empty ? inputBoxHelper.txtInput.text : inputBoxHelper.txtPlaceholder.text;
+		}
 
 		/// <summary>
 		/// Draws the shoreline foam mask: each border loop of every map is traced as a closed chain
@@ -847,12 +923,14 @@ namespace DalreLor.Shared.Hex {
 
 		public HexData GetHexData(int x, int y)
 		{
-			throw new NotImplementedException("#7");
+			if (x < 0 || y < 0 || x >= _worldHexWidth || y >= _worldHexHeight)
+				return null;
+			return _hexes[x, y];
 		}
 
 		public HexData GetHexData(HexPoint point)
 		{
-			throw new NotImplementedException("#7");
+			return GetHexData(point.x, point.y);
 		}
 
 		/// <summary>
@@ -860,7 +938,16 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public List<HexData> GetHexDataInRadius(HexPoint center, int radius)
 		{
-			throw new NotImplementedException("#7");
+			List<HexData> hexes = new List<HexData>();
+			HexPoint c = new HexPoint(center.x, center.y);
+			for (int y = c.y - radius; y <= c.y + radius; y++) {
+				for (int x = c.x - radius; x <= c.x + radius; x++) {
+					HexData hd = GetHexData(x, y);
+					if (hd != null && hd.worldPosition.DistanceTo(c) <= radius)
+						hexes.Add(hd);
+				}
+			}
+			return hexes;
 		}
 
 		/// <summary>
@@ -868,7 +955,8 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public List<HexData> GetHexDataInRadius(HexPoint center, int radius, int maxHexes)
 		{
-			throw new NotImplementedException("#7");
+			HexPoint c = new HexPoint(center.x, center.y);
+			return GetHexDataInRadius(c, radius).OrderBy(hd => hd.worldPosition.DistanceTo(c)).Take(maxHexes).ToList();
 		}
 
 		/// <summary>
@@ -876,17 +964,18 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public Vector2 HexToPixel(int x, int y)
 		{
-			throw new NotImplementedException("#7");
+			return new Vector2(x * _tile_w + y % 2 * _tile_w_med + _tile_w_med, y * _tile_s * 1.5f + _tile_s);
 		}
 
 		public Vector3 HexToPixel3(int x, int y)
 		{
-			throw new NotImplementedException("#7");
+			Vector2 p = HexToPixel(x, y);
+			return new Vector3(p.x, 0, p.y);
 		}
 
 		public Unit PlaceUnit(UnitTypeEnum type, HexPoint position, Player owner)
 		{
-			throw new NotImplementedException("#7");
+			return PlaceUnit(type, position, owner, null);
 		}
 
 		/// <summary>
@@ -894,17 +983,42 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public Unit PlaceUnit(UnitTypeEnum type, HexPoint position, Player owner, City origin)
 		{
-			throw new NotImplementedException("#7");
+			UnitType unitType = GameData.instance.unitTypes.Find(u => u.type == type);
+			HexData hd = GetHexData(position);
+			Unit unit = new Unit() {
+				id = ++Global.currentUnitId, type = unitType, owner = owner, origin = origin,
+				position = hd.worldPosition, unitHexData = hd,
+				attack = unitType.attack, rangedAttack = unitType.rangedAttack, rangedAttackDistance = unitType.rangedAttackDistance,
+				hitPoints = 10, currentHitPoints = 10, movePoints = unitType.mp, currentMovePoints = unitType.mp,
+				distanceVisibility = unitType.distanceVisibility
+			};
+			unit.unityMainObject = new GameObject(unitType.name);
+			unit.unityMainObject.transform.position = HexToPixel3(hd.worldPosition.x, hd.worldPosition.y);
+			hd.units.Add(unit);
+			owner.units.Add(unit);
+			return unit;
 		}
 
 		public City PlaceCity(Vector3 position, HexPoint point, CivilizationAgeEnum age, int size, string name, Player owner)
 		{
-			throw new NotImplementedException("#7");
+			HexData hd = GetHexData(point);
+			City city = new City() { owner = owner, name = name, position = hd.worldPosition, cityHexData = hd, size = size };
+			city.unityCityObject = new GameObject(name);
+			city.unityCityObject.transform.position = position;
+			hd.city = city;
+			foreach (HexData owned in GetHexDataInRadius(point, 1)) {
+				if (owned.territory == null) {
+					owned.territory = city;
+					city.ownedTerrains.Add(owned);
+				}
+			}
+			owner.cities.Add(city);
+			return city;
 		}
 
 		public City PlaceBarbarianVillage(Vector3 position, HexPoint point, CivilizationAgeEnum age, int size, string name, Player owner)
 		{
-			throw new NotImplementedException("#7");
+			return PlaceCity(position, point, age, size, name, owner);
 		}
 
 		/// <summary>
@@ -912,17 +1026,32 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public void SetMapVisibility(int x, int y, HexVisibility visibility, int radius)
 		{
-			throw new NotImplementedException("#7");
+			List<HexData> hexes = GetHexDataInRadius(new HexPoint(x, y), radius);
+			foreach (HexData hd in hexes)
+				hd.visibility = visibility;
+			if (_fogFilter == null || visibility != HexVisibility.Visible)
+				return;
+			// The fog clears at the corners of the hexes now seen.
+			Mesh mesh = _fogFilter.sharedMesh;
+			Vector3[] verts = mesh.vertices;
+			Color[] colors = mesh.colors;
+			List<Vector3> centers = hexes.ConvertAll(hd => HexToPixel3(hd.worldPosition.x, hd.worldPosition.y));
+			for (int i = 0; i < verts.Length; i++) {
+				if (centers.Exists(c => (c - verts[i]).magnitude <= _tile_s * 1.01f))
+					colors[i].a = 0;
+			}
+			mesh.colors = colors;
 		}
 
 		public void UpdateResources()
 		{
-			throw new NotImplementedException("#7");
+			txtGold.text = Global.userPlayer.gold + " (+" + Global.userPlayer.goldPerTurn + ")";
 		}
 
 		public void UpdateTurnNumber()
 		{
-			throw new NotImplementedException("#7");
+			Global.turnNumber++;
+			txtTurnNumber.text = Global.turnNumber.ToString();
 		}
 
 		/// <summary>
@@ -931,7 +1060,12 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public void ShowInputBox(string message, bool showInputField, UIInputBoxHelper.InputBoxTypeEnum type, string inputText, string placeholder)
 		{
-			throw new NotImplementedException("#7");
+			inputBoxHelper.txtMessage.text = message;
+			inputBoxHelper.txtInput.gameObject.SetActive(showInputField);
+			inputBoxHelper.txtInput.text = inputText;
+			inputBoxHelper.txtPlaceholder.text = placeholder;
+			inputBoxHelper.btnOk.gameObject.SetActive(type == UIInputBoxHelper.InputBoxTypeEnum.Ok);
+			inputBoxHelper.gameObject.SetActive(true);
 		}
 
 		public void SaveGame(string file, string name, FilePlaceEnum filePlace)

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 namespace DalreLor.Shared.UI
@@ -13,14 +12,25 @@ namespace DalreLor.Shared.UI
 
         public event ProgressCompletedEvent ProgressCompleted;
 
+        public int percent;
+
+        /// <summary>
+        /// At 100 the progress hides and raises ProgressCompleted.
+        /// </summary>
         public void SetPercent(int percent, string message)
         {
-            throw new NotImplementedException("#7");
+            this.percent = percent;
+            if (percent >= 100)
+            {
+                gameObject.SetActive(false);
+                ProgressCompleted(this);
+            }
         }
 
         public void Show(int percent, string message)
         {
-            throw new NotImplementedException("#7");
+            gameObject.SetActive(true);
+            SetPercent(percent, message);
         }
     }
 }

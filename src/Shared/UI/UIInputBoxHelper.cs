@@ -13,6 +13,9 @@ namespace DalreLor.Shared.UI
             Ok
         }
 
+        public Text txtMessage;
+        public Text txtInput;
+        public Text txtPlaceholder;
         public Button btnOk;
         public Button btnYes;
         public Button btnNo;

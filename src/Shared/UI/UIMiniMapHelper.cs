@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using DalreLor.Shared.Hex;
 
 namespace DalreLor.Shared.UI
 {
@@ -15,9 +16,15 @@ namespace DalreLor.Shared.UI
         public float maxY;
         public RectTransform panelBigMap;
 
+        /// <summary>
+        /// The big map spans the whole world.
+        /// </summary>
         public void InitBigMap()
         {
-            throw new NotImplementedException("#7");
+            minX = 0f;
+            minY = 0f;
+            maxX = HexWorld.instance.worldHexWidth - 1;
+            maxY = HexWorld.instance.worldHexHeight - 1;
         }
 
         /// <summary>

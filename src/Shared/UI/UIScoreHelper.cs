@@ -9,12 +9,18 @@ namespace DalreLor.Shared.UI
     /// </summary>
     public class UIScoreHelper : MonoBehaviour
     {
+        public GameObject playerScorePrefab;
+
         /// <summary>
         /// Adds the player's line to the board and gives it to player.scoreHelper.
         /// </summary>
         public void AddHelper(Player player)
         {
-            throw new NotImplementedException("#7");
+            GameObject line = (GameObject)Instantiate(playerScorePrefab);
+            line.transform.SetParent(transform);
+            player.scoreHelper = line.GetComponent<UIPlayerScoreHelper>();
+            player.scoreHelper.txtLeaderName.text = player.civilization.leaderName;
+            player.scoreHelper.imgBackground.color = player.color;
         }
 
         /// <summary>
