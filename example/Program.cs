@@ -24,6 +24,7 @@ static class Program
             case "territory":
                 return args.Length > 1 ? Territory(args[1]) : Usage();
             case "menu": return MenuScene.Run(args);
+            case "world": return WorldScene.Run(args);
             default:
                 return Usage();
         }
@@ -31,7 +32,7 @@ static class Program
 
     static int Usage()
     {
-        Console.Error.WriteLine("usage: Example.exe resource | ui | territory FILE | menu");
+        Console.Error.WriteLine("usage: Example.exe resource | ui | territory FILE | menu | world 0");
         return 2;
     }
 

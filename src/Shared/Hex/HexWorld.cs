@@ -166,6 +166,8 @@ namespace DalreLor.Shared.Hex {
 			if (Global.customMapSelected != null) {
 				string[] tiles = System.IO.File.ReadAllLines(Global.mapsFolder + Global.customMapSelected);
 				_islands.Add(AddCustomIsland(tiles, _random.NextInt(), _random.NextInt()).GetComponent<HexIsland>());
+				// A custom island builds the map it is handed.
+				_islands[0].hexMap = new HexMap();
 			} else {
 				int side = Mathf.CeilToInt(Mathf.Sqrt(worldParam.nbAI + 1));
 				int size = (int)Mathf.Sqrt(Hex.GetNumPointsFromHexMapSize(HexMapSizeEnum.Medium));

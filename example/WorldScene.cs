@@ -1,0 +1,130 @@
+// The world scene: a new game. The HexWorld, its UI and its art (blank placeholders) are set as the
+// Inspector would hold them; the world's start lays out and generates the islands, places the
+// players and barbarians, and the name box is answered through its OK button.
+using System;
+using System.Linq;
+using DalreLor.MyCiv;
+using DalreLor.Shared.Camera;
+using DalreLor.Shared.Game;
+using DalreLor.Shared.Hex;
+using DalreLor.Shared.Hex.Generator;
+using DalreLor.Shared.UI;
+using DalreLor.Shared.Utils;
+using UnityEngine;
+using UnityEngine.UI;
+
+static class WorldScene
+{
+    public static int Run(string[] args)
+    {
+        Global.ClearVariables();
+        Global.LoadCitiesName();
+        Global.civSelected = Global.civilizations[0];
+        Global.worldParam.nbAI = 2;
+        Global.worldParam.withBarbarians = true;
+        Global.worldParam.barbarianQuantity = 1;
+        Global.worldParam.useFogOfWar = true;
+        Global.worldParam.nbTrees = 4;
+        Global.worldParam.nbBillBoards = 1;
+
+        new GameObject("GameData", typeof(GameData));
+        new GameObject("Camera", typeof(CameraHelper));
+        GameObject water = new GameObject("Water", typeof(MeshFilter), typeof(MeshRenderer));
+        water.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+
+        // Prefabs live under an inactive holder; so does the world until its fields are set.
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        GameObject worldObject = new GameObject("HexWorld");
+        worldObject.SetActive(false);
+        HexWorld world = worldObject.AddComponent<HexWorld>();
+        world.hexSize = 1f;
+        world.islandPrefab = Child(prefabs, "Island", typeof(HexIsland));
+        world.coast = Prefab(prefabs, "Coast");
+        world.mountainObject = Prefab(prefabs, "Mountain");
+        world.mountainHeight = new Texture2D(1, 1);
+        world.hillHeight = world.mountainHeight;
+        world.tessellationLevel = 2;
+        world.numVerticesPerMountain = 61;
+        world.forestObject = Prefab(prefabs, "Forest");
+        world.forestObject.AddComponent<TreeCreator>().material = new Material(Shader.Find("Standard"));
+        world.forests = new[] { new Texture2D(1, 1) };
+        world.forestRects = new[] { new Rect(0f, 0f, 1f, 1f) };
+        world.forestTexture = new Texture2D(1, 1);
+        world.jungleObject = world.forestObject;
+        world.jungles = world.forests;
+        world.jungleRects = world.forestRects;
+        world.jungleTexture = world.forestTexture;
+        world.fogMaterial = new Material(Shader.Find("Standard"));
+        world.progressLoading = Child(prefabs, "ProgressLoading", typeof(ProgressLoading));
+
+        GameObject line = Child(prefabs, "PlayerScore", typeof(UIPlayerScoreHelper), typeof(Image));
+        line.GetComponent<UIPlayerScoreHelper>().txtLeaderName = NewText(line);
+        line.GetComponent<UIPlayerScoreHelper>().imgBackground = line.GetComponent<Image>();
+        world.uiScoreHelper = new GameObject("Score").AddComponent<UIScoreHelper>();
+        world.uiScoreHelper.playerScorePrefab = line;
+        world.strUnknown = "Unknown";
+        world.colorUnknown = Color.black;
+        world.miniMapObject = new GameObject("MiniMap");
+        world.miniMapButtonObject = new GameObject("MiniMapButton");
+        world.uiResourcePanel = new GameObject("ResourcePanel");
+        world.uiResourcePanel.SetActive(false);
+        world.txtGold = NewText(world.uiResourcePanel);
+        world.txtTurnNumber = NewText(world.uiResourcePanel);
+        world.translationManager = worldObject.AddComponent<TranslationManager>();
+        world.inputBoxHelper = new GameObject("InputBox").AddComponent<UIInputBoxHelper>();
+        world.inputBoxHelper.gameObject.SetActive(false);
+        world.inputBoxHelper.txtMessage = NewText(world.inputBoxHelper.gameObject);
+        world.inputBoxHelper.txtInput = NewText(world.inputBoxHelper.gameObject);
+        world.inputBoxHelper.txtPlaceholder = NewText(world.inputBoxHelper.gameObject);
+        world.inputBoxHelper.btnOk = Child(world.inputBoxHelper.gameObject, "Ok", typeof(Button)).GetComponent<Button>();
+        worldObject.SetActive(true);
+
+        if (!EngineLoop.RunUntil(() => Global.gameState == Global.GameStateEnum.World, 100))
+        {
+            Console.Error.WriteLine("the world did not start (see " + Global.errorLogFile + ")");
+            return 1;
+        }
+        Console.WriteLine("name box: " + world.inputBoxHelper.txtMessage.text + " [" + world.inputBoxHelper.txtPlaceholder.text + "] OK");
+        world.inputBoxHelper.btnOk.onClick.Invoke();
+
+        Console.WriteLine(world.maps.Count + " islands of " + world.maps[0].width + "x" + world.maps[0].height + " hexes; world " + world.worldHexWidth + "x" + world.worldHexHeight + " hexes");
+        foreach (Player p in Global.players)
+        {
+            string units = string.Join(", ", p.units.Select(u => u.type.name + " at " + u.position + " (" + u.unitHexData.biome + ")"));
+            if (p.control == PlayerControlEnum.Barbarian)
+                Console.WriteLine(p.name + ": " + p.cities.Count + " villages; units " + units);
+            else
+                Console.WriteLine(p.name + " (" + p.control + "): " + p.civilization.name + ", led by " + p.civilization.leaderName + "; start " + p.units[0].position + "; units " + units);
+        }
+        Console.WriteLine("fog mesh: " + GameObject.Find("FogOfWar").GetComponent<MeshFilter>().sharedMesh.vertexCount + " vertices");
+        Texture2D foam = (Texture2D)water.GetComponent<MeshRenderer>().sharedMaterial.GetTexture("_ShoreGray");
+        Console.WriteLine("foam mask: " + foam.GetPixels().Count(c => c.a > 0) + " lit pixels of " + foam.width + "x" + foam.height);
+        Console.WriteLine("camera bounds: maxX " + CameraHelper.instance.maxX + ", maxZ " + CameraHelper.instance.maxZ);
+        return 0;
+    }
+
+    static GameObject Child(GameObject parent, string name, params Type[] components)
+    {
+        GameObject go = new GameObject(name, components);
+        go.transform.parent = parent.transform;
+        return go;
+    }
+
+    static Text NewText(GameObject parent)
+    {
+        return Child(parent, "Text", typeof(Text)).GetComponent<Text>();
+    }
+
+    // The smallest art that lets the code run: one triangle.
+    static GameObject Prefab(GameObject holder, string name)
+    {
+        GameObject prefab = Child(holder, name, typeof(MeshFilter), typeof(MeshRenderer));
+        Mesh mesh = new Mesh();
+        mesh.vertices = new[] { Vector3.zero, Vector3.right, Vector3.forward };
+        mesh.triangles = new[] { 0, 2, 1 };
+        prefab.GetComponent<MeshFilter>().sharedMesh = mesh;
+        prefab.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        return prefab;
+    }
+}
