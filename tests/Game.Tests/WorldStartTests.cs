@@ -64,10 +64,57 @@ namespace Game.Tests
             return go.GetComponent<Text>();
         }
 
+        // The smallest art that lets an island generate: one triangle.
+        static GameObject Prefab(GameObject holder, string name)
+        {
+            GameObject prefab = new GameObject(name, typeof(MeshFilter), typeof(MeshRenderer));
+            prefab.transform.parent = holder.transform;
+            Mesh mesh = new Mesh();
+            mesh.vertices = new[] { Vector3.zero, Vector3.right, Vector3.forward };
+            mesh.triangles = new[] { 0, 2, 1 };
+            prefab.GetComponent<MeshFilter>().sharedMesh = mesh;
+            prefab.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+            return prefab;
+        }
+
+        /// <summary>
+        /// A HexWorld with the scene's UI and the art its islands are made from, started by the
+        /// engine loop.
+        /// </summary>
+        static HexWorld NewWorldWithIslands()
+        {
+            GameObject water = new GameObject("Water", typeof(MeshRenderer));
+            water.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+            GameObject prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            HexWorld world = NewWorld(false);
+            world.islandPrefab = new GameObject("Island", typeof(HexIsland));
+            world.islandPrefab.transform.parent = prefabs.transform;
+            world.progressLoading = new GameObject("Progress", typeof(ProgressLoading));
+            world.progressLoading.transform.parent = prefabs.transform;
+            world.coast = Prefab(prefabs, "Coast");
+            world.mountainObject = Prefab(prefabs, "Mountain");
+            world.mountainHeight = new Texture2D(1, 1);
+            world.hillHeight = world.mountainHeight;
+            world.tessellationLevel = 2;
+            world.numVerticesPerMountain = 61;
+            world.forestObject = Prefab(prefabs, "Forest");
+            world.forestObject.AddComponent<TreeCreator>().material = new Material((Shader)null);
+            world.forests = new[] { new Texture2D(1, 1) };
+            world.forestRects = new[] { new Rect(0f, 0f, 1f, 1f) };
+            world.forestTexture = new Texture2D(1, 1);
+            world.jungleObject = world.forestObject;
+            world.jungles = world.forests;
+            world.jungleRects = world.forestRects;
+            world.jungleTexture = world.forestTexture;
+            world.gameObject.SetActive(true);
+            return world;
+        }
+
         /// <summary>
         /// A HexWorld with the scene's UI and a Size x Size grid, not started.
         /// </summary>
-        static HexWorld NewWorld()
+        static HexWorld NewWorld(bool handBuilt = true)
         {
             new GameObject("GameData", typeof(GameData));
             new GameObject("Camera", typeof(CameraHelper));
@@ -98,6 +145,8 @@ namespace Game.Tests
             world.inputBoxHelper.txtPlaceholder = NewText(world.inputBoxHelper.transform);
             world.inputBoxHelper.btnOk = new GameObject("Ok", typeof(Button)).GetComponent<Button>();
 
+            if (!handBuilt)
+                return world;
             HexData[,] hexes = new HexData[Size, Size];
             for (int y = 0; y < Size; y++)
                 for (int x = 0; x < Size; x++)
@@ -155,6 +204,35 @@ namespace Game.Tests
             world.inputBoxHelper.btnOk.onClick.Invoke();
             Assert.Equal("Ada", Global.userPlayer.name);
             Assert.False(world.inputBoxHelper.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void NewGameStartsFromTheWorldStartOverGeneratedIslands()
+        {
+            UnityEngine.Random.InitState(3);
+            Global.worldParam.nbAI = 2;
+            Global.worldParam.useFogOfWar = true;
+            HexWorld world = NewWorldWithIslands();
+            Assert.True(EngineLoop.RunUntil(() => Global.gameState == Global.GameStateEnum.World, 100));
+
+            // One island slot per player on a square: 2 x 2 islands make the grid, each hex at its place.
+            Assert.Equal(4, world.maps.Count);
+            Assert.Equal(2 * world.maps[0].width, world.worldHexWidth);
+            Assert.Equal(2 * world.maps[0].height, world.worldHexHeight);
+            for (int y = 0; y < world.worldHexHeight; y++)
+                for (int x = 0; x < world.worldHexWidth; x++)
+                    Assert.Equal(new HexPoint(x, y), world.GetHexData(x, y).worldPosition);
+            Assert.Same(world.maps[3], world.GetHexData(world.worldHexWidth - 1, world.worldHexHeight - 1).map);
+
+            Assert.NotNull(GameObject.Find("FogOfWar"));
+            Texture2D foam = (Texture2D)GameObject.Find("Water").GetComponent<MeshRenderer>().sharedMaterial.GetTexture("_ShoreGray");
+            Assert.Contains(foam.GetPixels(), c => c.a > 0);
+            Assert.Equal(world.worldHexWidth * Mathf.Sqrt(3), CameraHelper.instance.maxX, 3);
+            Assert.Equal(1.5f * (world.worldHexHeight - 1) + 2, CameraHelper.instance.maxZ, 3);
+            Assert.Equal(3, Global.players.Count);
+            Assert.All(Global.players, p => Assert.DoesNotContain(p.units[0].unitHexData.biome,
+                new[] { BiomeEnum.Ocean, BiomeEnum.Coast, BiomeEnum.Lake, BiomeEnum.Mountain }));
+            Assert.True(world.inputBoxHelper.gameObject.activeSelf);
         }
 
         [Fact]
