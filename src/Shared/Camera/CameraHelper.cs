@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 namespace DalreLor.Shared.Camera
@@ -21,7 +22,7 @@ namespace DalreLor.Shared.Camera
         /// </summary>
         public void MovePositionToGameObject(GameObject target)
         {
-            throw new NotImplementedException("#9");
+            transform.position = Above(target);
         }
 
         /// <summary>
@@ -29,7 +30,26 @@ namespace DalreLor.Shared.Camera
         /// </summary>
         public void MovePositionToGameObjectSlowly(GameObject target, float duration)
         {
-            throw new NotImplementedException("#9");
+            StartCoroutine(Glide(Above(target), duration));
+        }
+
+        /// <summary>
+        /// Where the camera looks at the object: over it, at the camera's height.
+        /// </summary>
+        private Vector3 Above(GameObject target)
+        {
+            return new Vector3(target.transform.position.x, transform.position.y, target.transform.position.z);
+        }
+
+        private IEnumerator Glide(Vector3 goal, float duration)
+        {
+            Vector3 start = transform.position;
+            for (float t = 0; t < duration; t += Time.deltaTime)
+            {
+                transform.position = Vector3.Lerp(start, goal, t / duration);
+                yield return null;
+            }
+            transform.position = goal;
         }
     }
 }

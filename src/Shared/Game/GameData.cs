@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Xml.Serialization;
 using UnityEngine;
 
 namespace DalreLor.Shared.Game
@@ -35,17 +37,46 @@ namespace DalreLor.Shared.Game
 
         public NotificationType GetNotification(NotificationTypeEnum type)
         {
-            throw new NotImplementedException("#9");
+            if (notificationTypes == null)
+                notificationTypes = Load<List<NotificationType>>("Notifications");
+            return notificationTypes.Find(n => n.type == type);
         }
 
+        /// <summary>
+        /// The technology of that type; None gives a technology that nothing searches.
+        /// </summary>
         public TechnologyType GetTechnologyType(TechnologyTypeEnum type)
         {
-            throw new NotImplementedException("#9");
+            return technologyTypes.Find(t => t.type == type) ?? new TechnologyType() { type = type };
         }
 
         public TerrainImprovementType GetTerrainImprovement(TerrainImprovementTypeEnum type)
         {
-            throw new NotImplementedException("#9");
+            return GetTerrainImprovement(type, ResourceTypeEnum.None);
+        }
+
+        /// <summary>
+        /// The improvement of that type built on resource, or its plain form when the data has no
+        /// entry for that resource.
+        /// </summary>
+        public TerrainImprovementType GetTerrainImprovement(TerrainImprovementTypeEnum type, ResourceTypeEnum resource)
+        {
+            if (terrainImprovementTypes == null)
+                terrainImprovementTypes = Load<List<TerrainImprovementType>>("TerrainImprovements");
+            return terrainImprovementTypes.Find(t => t.type == type && t.resource == resource)
+                ?? terrainImprovementTypes.Find(t => t.type == type && t.resource == ResourceTypeEnum.None);
+        }
+
+        private List<NotificationType> notificationTypes;
+        private List<TerrainImprovementType> terrainImprovementTypes;
+
+        /// <summary>
+        /// The data of a resource file as XmlSerializer writes it.
+        /// </summary>
+        private static T Load<T>(string resource)
+        {
+            using (StringReader reader = new StringReader(Resources.Load(resource).ToString()))
+                return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DalreLor.Shared.Hex;
+using DalreLor.Shared.Hex.Pathfinding;
 using DalreLor.Shared.Net;
 using DalreLor.Shared.UI;
 using UnityEngine;
@@ -109,7 +110,7 @@ namespace DalreLor.Shared.Game
 
         public List<TechnologyType> GetAvailableSearches()
         {
-            throw new NotImplementedException("#9");
+            return GameData.instance.technologyTypes.FindAll(t => t.type != TechnologyTypeEnum.None && !technologies.Exists(k => k.type == t.type));
         }
 
         /// <summary>
@@ -117,7 +118,19 @@ namespace DalreLor.Shared.Game
         /// </summary>
         public List<HexData> GetUnitPath(Unit unit)
         {
-            throw new NotImplementedException("#9");
+            HexData target = HexWorld.instance.GetHexData(unit.targetPosition.Value);
+            HexPath<HexData> path;
+            if (unit.type.dimension == UnitDimensionEnum.Land)
+                path = HexPathFinder.FindLandPath(unit.unitHexData, target, unit);
+            else if (unit.type.dimension == UnitDimensionEnum.Naval)
+                path = HexPathFinder.FindWaterPathToNearestCoast(unit.unitHexData, target, unit);
+            else
+                path = HexPathFinder.FindPath(unit.unitHexData, target);
+            if (path == null)
+                return null;
+            List<HexData> hexes = path.GetPath();
+            hexes.RemoveAt(0);
+            return hexes;
         }
 
         #endregion

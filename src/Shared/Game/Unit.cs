@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DalreLor.Shared.Hex;
+using DalreLor.Shared.Hex.Generator;
 using UnityEngine;
 
 namespace DalreLor.Shared.Game
@@ -20,7 +21,22 @@ namespace DalreLor.Shared.Game
         public HexPoint position;
         public HexData unitHexData;
         public GameObject unityMainObject;
-        public UnitController unitController;
+        /// <summary>
+        /// The controller of unityMainObject, added to it on first use.
+        /// </summary>
+        public UnitController unitController
+        {
+            get
+            {
+                if (_unitController == null)
+                {
+                    _unitController = unityMainObject.AddComponent<UnitController>();
+                    _unitController.unit = this;
+                }
+                return _unitController;
+            }
+        }
+        private UnitController _unitController;
 
         public int attack;
         public int rangedAttack;
@@ -54,22 +70,82 @@ namespace DalreLor.Shared.Game
 
         public CombatInfo AttackCity(City city, UnitActionEnum action)
         {
-            throw new NotImplementedException("#9");
+            return Fight(Strength(action), 2 + 2 * city.size, 0, hitPoints, action);
         }
 
         public CombatInfo AttackUnit(Unit unit, UnitActionEnum action)
         {
-            throw new NotImplementedException("#9");
+            return Fight(Strength(action), unit.DefenceStrength(), TerrainBonus(unit.unitHexData), unit.hitPoints, action);
         }
 
+        /// <summary>
+        /// Resets the move points and, after a turn without fighting, heals.
+        /// </summary>
         public void DoEndOfTurn()
         {
-            throw new NotImplementedException("#9");
+            if (!lastTurnAttacked)
+                HealItSelf();
+            currentMovePoints = movePoints;
         }
 
+        /// <summary>
+        /// Gets back one hit point, two in its owner's territory.
+        /// </summary>
         public void HealItSelf()
         {
-            throw new NotImplementedException("#9");
+            bool home = unitHexData.territory != null && unitHexData.territory.owner == owner;
+            currentHitPoints = Math.Min(hitPoints, currentHitPoints + (home ? 2 : 1));
+        }
+
+        /// <summary>
+        /// The attack (ranged when bombarding), weakened down to half by lost hit points.
+        /// </summary>
+        private float Strength(UnitActionEnum action)
+        {
+            return (action == UnitActionEnum.Bombarde ? rangedAttack : attack) * (0.5f + 0.5f * currentHitPoints / hitPoints);
+        }
+
+        public float DefenceStrength()
+        {
+            return type.defense * (0.5f + 0.5f * currentHitPoints / hitPoints);
+        }
+
+        /// <summary>
+        /// The defence bonus of the terrain, in percent.
+        /// </summary>
+        public static int TerrainBonus(HexData hex)
+        {
+            if (hex.city != null || hex.biome == BiomeEnum.Mountain)
+                return 50;
+            if (hex.biome == BiomeEnum.Hill || hex.biome == BiomeEnum.Forest || hex.biome == BiomeEnum.Jungle)
+                return 25;
+            return 0;
+        }
+
+        /// <summary>
+        /// Each side loses 60% of the defender's or the attacker's full hit points times the ratio
+        /// of the other's strength to its own; a ranged attack takes no damage back.
+        /// </summary>
+        private CombatInfo Fight(float attackStrength, float defence, int defenceBonus, int defenderHitPoints, UnitActionEnum action)
+        {
+            CombatInfo info = new CombatInfo();
+            info.bonusToDefender = defenceBonus;
+            float att = Math.Max(attackStrength, 0.1f);
+            float def = Math.Max(defence * (100 + defenceBonus) / 100f, 0.1f);
+            info.damageToDefender = Mathf.RoundToInt(0.6f * defenderHitPoints * att / def);
+            info.damageToAttacker = action == UnitActionEnum.Bombarde ? 0 : Mathf.RoundToInt(0.6f * hitPoints * def / att);
+            int balance = info.damageToDefender - info.damageToAttacker;
+            if (balance == 0)
+                info.result = CombatResultTypeEnum.Balance;
+            else if (info.damageToAttacker >= currentHitPoints)
+                info.result = CombatResultTypeEnum.CompleteDefeat;
+            else if (info.damageToDefender >= defenderHitPoints)
+                info.result = CombatResultTypeEnum.CompleteVictory;
+            else if (Math.Abs(balance) * 4 >= Math.Max(defenderHitPoints, hitPoints))
+                info.result = balance > 0 ? CombatResultTypeEnum.HighVictory : CombatResultTypeEnum.HighDefeat;
+            else
+                info.result = balance > 0 ? CombatResultTypeEnum.LowVictory : CombatResultTypeEnum.LowDefeat;
+            return info;
         }
     }
 }

@@ -54,7 +54,11 @@ namespace DalreLor.Shared.Hex
         /// </summary>
         public Unit GetBestDefendingUnit(Unit attacker)
         {
-            throw new NotImplementedException("#9");
+            Unit best = null;
+            foreach (Unit unit in units)
+                if (best == null || unit.DefenceStrength() > best.DefenceStrength())
+                    best = unit;
+            return best;
         }
     }
 }

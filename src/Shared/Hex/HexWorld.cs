@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using DalreLor.MyCiv;
 using System.Linq;
@@ -69,6 +70,14 @@ namespace DalreLor.Shared.Hex {
 		public CameraHelper cameraTutorial;
 		public Button unitsNoActionButton;
 		public Button noSearchNotificationButton;
+		/// <summary>
+		/// The five parts of the unit action panel and the panels hidden when a turn ends.
+		/// </summary>
+		public GameObject[] unitActionParts = new GameObject[5];
+		public GameObject uiCities;
+		public GameObject uiPlayers;
+		public GameObject uiTroops;
+		public GameObject uiCommBoard;
 
 		/// <summary>
 		/// Shown for an opponent not met yet, in place of its leader's name and colour.
@@ -949,7 +958,8 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public void MoveUnit(Unit unit, HexPoint position)
 		{
-			throw new NotImplementedException("#9");
+			unit.position = position;
+			unit.unitHexData = GetHexData(position);
 		}
 
 		/// <summary>
@@ -957,12 +967,37 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public void MoveUnitToHex(Unit unit, HexData hex, bool instantly)
 		{
-			throw new NotImplementedException("#9");
+			unit.unitHexData.units.Remove(unit);
+			hex.units.Add(unit);
+			unit.unitHexData = hex;
+			unit.position = hex.worldPosition;
+			unit.currentMovePoints--;
+			if (unit.owner == Global.userPlayer)
+				SetMapVisibility(hex.worldPosition.x, hex.worldPosition.y, HexVisibility.Visible, unit.distanceVisibility);
+			Vector3 target = HexToPixel3(hex.worldPosition.x, hex.worldPosition.y);
+			if (instantly)
+				unit.unityMainObject.transform.position = target;
+			else
+			{
+				unitIsMoving = true;
+				StartCoroutine(Glide(unit.unityMainObject.transform, target));
+			}
 		}
 
 		public void DeleteUnit(Unit unit)
 		{
-			throw new NotImplementedException("#9");
+			unit.owner.units.Remove(unit);
+			unit.unitHexData.units.Remove(unit);
+			if (unit.transportedInUnit != null)
+				unit.transportedInUnit.transportedUnits.Remove(unit);
+			foreach (Unit carried in unit.transportedUnits.ToArray())
+				DeleteUnit(carried);
+			if (unit.tactical != null)
+				unit.tactical.units.Remove(unit);
+			lstUnitsNoAction.Remove(unit);
+			if (unitSelected == unit)
+				unitSelected = null;
+			Destroy(unit.unityMainObject);
 		}
 
 		/// <summary>
@@ -970,27 +1005,42 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public void DeleteUnit(Unit unit, Unit killer)
 		{
-			throw new NotImplementedException("#9");
+			DeleteUnit(unit);
 		}
 
 		public void DestroyCity(City city)
 		{
-			throw new NotImplementedException("#9");
+			city.owner.cities.Remove(city);
+			city.cityHexData.city = null;
+			foreach (HexData hex in city.ownedTerrains)
+				if (hex.territory == city)
+					hex.territory = null;
+			Destroy(city.unityCityObject);
 		}
 
 		public void SetCityOwner(City city, Player owner)
 		{
-			throw new NotImplementedException("#9");
+			city.owner.cities.Remove(city);
+			owner.cities.Add(city);
+			city.owner = owner;
+			city.constructType = ConstructTypeEnum.Nothing;
+			city.unitInConstruction = null;
+			city.buildingInConstruction = null;
+			city.productionStock = 0;
+			city.UpdateNumbers();
 		}
 
 		public void PlaceTerrainImprovement(HexPoint position, TerrainImprovementTypeEnum improvement)
 		{
-			throw new NotImplementedException("#9");
+			HexData hex = GetHexData(position);
+			hex.terrainImprovement = GetTerrainImprovementTypeWithResource(improvement, hex.resourceType);
+			if (hex.territory != null)
+				hex.territory.UpdateNumbers();
 		}
 
 		public void PlaceUrbanImprovement(HexPoint position, UrbanImprovementTypeEnum improvement)
 		{
-			throw new NotImplementedException("#9");
+			GetHexData(position).urbanImprovement = new UrbanImprovementType() { type = improvement };
 		}
 
 		/// <summary>
@@ -998,12 +1048,14 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public TerrainImprovementType GetTerrainImprovementTypeWithResource(TerrainImprovementTypeEnum improvement, ResourceTypeEnum resource)
 		{
-			throw new NotImplementedException("#9");
+			return GameData.instance.GetTerrainImprovement(improvement, resource);
 		}
 
 		public void PlayUnitAnimation(Unit unit, UnitActionEnum action)
 		{
-			throw new NotImplementedException("#9");
+			unit.unitController.animation = action;
+			// The stand-in has no clips: an attack plays for one second, other animations loop.
+			unit.unitController.animationEnd = action == UnitActionEnum.Attack ? Time.time + 1f : 0f;
 		}
 
 		/// <summary>
@@ -1011,12 +1063,12 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public void PlayUnitAnimation(Unit unit, UnitActionEnum action, Unit target)
 		{
-			throw new NotImplementedException("#9");
+			PlayUnitAnimation(unit, action);
 		}
 
 		public bool UnitIsPlaying(Unit unit)
 		{
-			throw new NotImplementedException("#9");
+			return Time.time < unit.unitController.animationEnd;
 		}
 
 		/// <summary>
@@ -1024,17 +1076,21 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public float GetAngleBetweenHex(HexData from, HexData to)
 		{
-			throw new NotImplementedException("#9");
+			Vector3 a = HexToPixel3(from.worldPosition.x, from.worldPosition.y);
+			Vector3 b = HexToPixel3(to.worldPosition.x, to.worldPosition.y);
+			return Mathf.Atan2(b.x - a.x, b.z - a.z) * Mathf.Rad2Deg;
 		}
 
 		public void RotateUnit(Unit unit, float angle)
 		{
-			throw new NotImplementedException("#9");
+			unit.unityMainObject.transform.rotation = Quaternion.Euler(0, angle, 0);
 		}
 
 		public void SelectUnitAndSeeIt(Unit unit)
 		{
-			throw new NotImplementedException("#9");
+			unitSelected = unit;
+			Global.gameState = Global.GameStateEnum.UnitSelected;
+			_camHelper.MovePositionToGameObject(unit.unityMainObject);
 		}
 
 		/// <summary>
@@ -1042,62 +1098,85 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public void HideUnitActionPanel(bool hidePart1, bool hidePart2, bool hidePart3, bool hidePart4, bool hidePart5)
 		{
-			throw new NotImplementedException("#9");
+			bool[] hide = { hidePart1, hidePart2, hidePart3, hidePart4, hidePart5 };
+			for (int i = 0; i < hide.Length; i++)
+				if (hide[i])
+					unitActionParts[i].SetActive(false);
 		}
 
 		public void HideUICities()
 		{
-			throw new NotImplementedException("#9");
+			uiCities.SetActive(false);
 		}
 
 		public void HideUIPlayers()
 		{
-			throw new NotImplementedException("#9");
+			uiPlayers.SetActive(false);
 		}
 
 		public void HideUITroops()
 		{
-			throw new NotImplementedException("#9");
+			uiTroops.SetActive(false);
 		}
 
 		public void HideUICommBoard()
 		{
-			throw new NotImplementedException("#9");
+			uiCommBoard.SetActive(false);
 		}
 
 		public void ShowNotificationWindow()
 		{
-			throw new NotImplementedException("#9");
+			notificationHelper.gameObject.SetActive(true);
 		}
 
 		public void HideNotificationWindow()
 		{
-			throw new NotImplementedException("#9");
+			notificationHelper.gameObject.SetActive(false);
 		}
 
 		public void ClearNotificationWindow()
 		{
-			throw new NotImplementedException("#9");
+			Transform grid = notificationHelper.gridNotification.transform;
+			for (int i = 0; i < grid.childCount; i++)
+				Destroy(grid.GetChild(i).gameObject);
 		}
 
 		public void ShowWaitingMessage(string message)
 		{
-			throw new NotImplementedException("#9");
+			if (_waitingHelper == null)
+				_waitingHelper = (UIWaitingHelper)FindObjectOfType(typeof(UIWaitingHelper));
+			_waitingHelper.gameObject.SetActive(true);
+			_waitingHelper.SetText(message);
 		}
 
 		public void HideWaitingMessage()
 		{
-			throw new NotImplementedException("#9");
+			_waitingHelper.gameObject.SetActive(false);
 		}
 
 		public void OpenTechnologyUI()
 		{
-			throw new NotImplementedException("#9");
+			technologyUIHelper.gameObject.SetActive(true);
+		}
+
+		/// <summary>
+		/// Slides a unit's object to target over a sixth of a second, unitIsMoving meanwhile.
+		/// </summary>
+		IEnumerator Glide(Transform unitTransform, Vector3 target)
+		{
+			Vector3 start = unitTransform.position;
+			for (int frame = 1; frame <= 10; frame++)
+			{
+				yield return null;
+				unitTransform.position = Vector3.Lerp(start, target, frame / 10f);
+			}
+			unitIsMoving = false;
 		}
 
 		public void QuitGame()
 		{
-			throw new NotImplementedException("#9");
+			Global.ClearVariables();
+			UnityEngine.SceneManagement.SceneManager.LoadScene(Global.mainMenuScene);
 		}
 
 		/// <summary>

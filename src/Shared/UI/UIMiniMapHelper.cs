@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using DalreLor.Shared.Hex;
 
 namespace DalreLor.Shared.UI
 {
@@ -25,12 +26,29 @@ namespace DalreLor.Shared.UI
         /// </summary>
         public void SwitchMap()
         {
-            throw new NotImplementedException("#9");
+            panelBigMap.gameObject.SetActive(!panelBigMap.gameObject.activeSelf);
         }
 
+        /// <summary>
+        /// Narrows the bounds to the hexes the user has discovered (the whole world when the
+        /// mini map is on error).
+        /// </summary>
         public void UpdateBigMap()
         {
-            throw new NotImplementedException("#9");
+            HexWorld world = HexWorld.instance;
+            if (isOnError)
+                return;
+            minX = minY = float.MaxValue;
+            maxX = maxY = 0f;
+            for (int x = 0; x < world.worldHexWidth; x++)
+                for (int y = 0; y < world.worldHexHeight; y++)
+                    if (world.GetHexData(x, y).visibility != HexVisibility.Hidden)
+                    {
+                        minX = Mathf.Min(minX, x);
+                        minY = Mathf.Min(minY, y);
+                        maxX = Mathf.Max(maxX, x);
+                        maxY = Mathf.Max(maxY, y);
+                    }
         }
     }
 }

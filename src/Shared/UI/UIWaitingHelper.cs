@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace DalreLor.Shared.UI
 {
@@ -8,9 +9,11 @@ namespace DalreLor.Shared.UI
     /// </summary>
     public class UIWaitingHelper : MonoBehaviour
     {
+        public Text txtMessage;
+
         public void SetText(string text)
         {
-            throw new NotImplementedException("#9");
+            txtMessage.text = text;
         }
     }
 }

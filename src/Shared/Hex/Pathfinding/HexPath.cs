@@ -8,12 +8,19 @@ namespace DalreLor.Shared.Hex.Pathfinding
     /// </summary>
     public class HexPath<T>
     {
+        private readonly List<T> _steps;
+
+        public HexPath(List<T> steps)
+        {
+            _steps = steps;
+        }
+
         /// <summary>
         /// The steps of the path in order, the start first.
         /// </summary>
         public List<T> GetPath()
         {
-            throw new NotImplementedException("#9");
+            return new List<T>(_steps);
         }
     }
 }

@@ -1,0 +1,251 @@
+using System.Collections.Generic;
+using DalreLor.MyCiv;
+using DalreLor.Shared.Game;
+using DalreLor.Shared.Hex;
+using DalreLor.Shared.Hex.Generator;
+using DalreLor.Shared.Hex.Pathfinding;
+using DalreLor.Shared.UI;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class EndOfTurnTests : System.IDisposable
+    {
+        public EndOfTurnTests()
+        {
+            EngineLoop.Reset();
+        }
+
+        public void Dispose()
+        {
+            EngineLoop.Reset();
+            Global.players.Clear();
+            Global.userPlayer = null;
+            Global.gameState = Global.GameStateEnum.Nothing;
+            Global.uniqueBuildings.Clear();
+            HexWorld.instance = null;
+        }
+
+        /// <summary>
+        /// A grid from rows of '.' (grassland), '^' (hill) and '~' (ocean), odd rows shifted right.
+        /// </summary>
+        static HexData[,] Grid(params string[] rows)
+        {
+            HexData[,] hexes = new HexData[rows[0].Length, rows.Length];
+            for (int y = 0; y < rows.Length; y++)
+                for (int x = 0; x < rows[y].Length; x++)
+                    hexes[x, y] = new HexData(x, y, null, HexTypeEnum.SixVertices,
+                        rows[y][x] == '~' ? BiomeEnum.Ocean : rows[y][x] == '^' ? BiomeEnum.Hill : BiomeEnum.Grassland);
+            foreach (HexData hex in hexes)
+            {
+                int x = hex.worldPosition.x, y = hex.worldPosition.y, s = y % 2;
+                int[,] d = { { 1, 0 }, { -1, 0 }, { s, -1 }, { s - 1, -1 }, { s, 1 }, { s - 1, 1 } };
+                for (int i = 0; i < 6; i++)
+                {
+                    int nx = x + d[i, 0], ny = y + d[i, 1];
+                    if (nx >= 0 && ny >= 0 && nx < hexes.GetLength(0) && ny < hexes.GetLength(1))
+                        hex.neighbors[i] = hexes[nx, ny];
+                }
+            }
+            return hexes;
+        }
+
+        static Unit NewUnit(Player owner, HexData hex, UnitDimensionEnum dimension, int attack, int defense)
+        {
+            Unit unit = new Unit() { owner = owner, position = hex.worldPosition, unitHexData = hex, attack = attack, hitPoints = 10, currentHitPoints = 10,
+                movePoints = 2, currentMovePoints = 2, type = new UnitType() { dimension = dimension, attack = attack, defense = defense } };
+            unit.unityMainObject = new GameObject("unit");
+            hex.units.Add(unit);
+            owner.units.Add(unit);
+            return unit;
+        }
+
+        static Player NewPlayer()
+        {
+            return new Player("P", new Race(), Color.red, PlayerControlEnum.Human);
+        }
+
+        /// <summary>
+        /// A world as the scene holds it (its start not run), with the human player in Global.
+        /// </summary>
+        static HexWorld NewWorld()
+        {
+            HexWorld world = new GameObject("World").AddComponent<HexWorld>();
+            world.enabled = false;
+            HexWorld.instance = world;
+            world.worldParam = new HexWorldParam();
+            world.gameObject.AddComponent<GameData>();
+            GameData.instance = world.GetComponent<GameData>();
+            world.miniMapHelper = new GameObject("MiniMap").AddComponent<UIMiniMapHelper>();
+            world.miniMapHelper.gameObject.SetActive(false);
+            for (int i = 0; i < 5; i++)
+                world.unitActionParts[i] = new GameObject("UnitAction" + i);
+            world.uiCities = new GameObject("Cities");
+            world.uiPlayers = new GameObject("Players");
+            world.uiTroops = new GameObject("Troops");
+            world.uiCommBoard = new GameObject("CommBoard");
+            world.notificationHelper = new GameObject("Notifications").AddComponent<UINotificationHelper>();
+            world.notificationHelper.gridNotification = new GameObject("Grid");
+            new GameObject("Waiting").AddComponent<UIWaitingHelper>().txtMessage = new GameObject("Text").AddComponent<UnityEngine.UI.Text>();
+            Global.userPlayer = NewPlayer();
+            Global.players.Add(Global.userPlayer);
+            Global.gameState = Global.GameStateEnum.World;
+            return world;
+        }
+
+        [Fact]
+        public void EndTurnPressedDuringATurnDoesNothing()
+        {
+            HexWorld world = NewWorld();
+            Unit unit = NewUnit(Global.userPlayer, Grid(".")[0, 0], UnitDimensionEnum.Land, 1, 1);
+            unit.currentAction = UnitActionEnum.Nothing;
+
+            world.DoEndOfTurn();
+            EngineLoop.Run(3);
+            Assert.True(world.isEndOfTurn);
+            Assert.False(world.uiCities.activeSelf);
+            Assert.Equal(1, unit.nbTurnDoingNothing);
+
+            world.uiCities.SetActive(true);
+            unit.currentAction = UnitActionEnum.Nothing;
+            world.DoEndOfTurn();
+            EngineLoop.Run(3);
+            Assert.True(world.uiCities.activeSelf);
+            Assert.Equal(1, unit.nbTurnDoingNothing);
+        }
+
+        [Fact]
+        public void LandPathIsShortestAndGoesAroundWater()
+        {
+            HexData[,] g = Grid(
+                ".....",
+                ".~~~.",
+                ".....");
+            Unit unit = NewUnit(NewPlayer(), g[0, 0], UnitDimensionEnum.Land, 1, 1);
+
+            List<HexData> path = HexPathFinder.FindLandPath(g[0, 0], g[4, 0], unit).GetPath();
+            Assert.Equal(new[] { g[0, 0], g[1, 0], g[2, 0], g[3, 0], g[4, 0] }, path);
+
+            path = HexPathFinder.FindLandPath(g[0, 1], g[4, 1], unit).GetPath();
+            Assert.Equal(6, path.Count);
+            Assert.DoesNotContain(path, HexPathFinder.IsWater);
+            Assert.True(HexPathFinder.PathTraverseOcean(HexPathFinder.FindPath(g[0, 1], g[4, 1])));
+        }
+
+        [Fact]
+        public void WaterBlocksLandUnitsAndOtherPlayersUnitsBlockTheWay()
+        {
+            HexData[,] g = Grid(
+                "..~..",
+                "..~..");
+            Unit unit = NewUnit(NewPlayer(), g[0, 0], UnitDimensionEnum.Land, 1, 1);
+            Assert.Null(HexPathFinder.FindLandPath(g[0, 0], g[4, 0], unit));
+            Assert.NotNull(HexPathFinder.FindPath(g[0, 0], g[4, 0]));
+
+            g = Grid(".", ".", ".");
+            unit = NewUnit(NewPlayer(), g[0, 0], UnitDimensionEnum.Land, 1, 1);
+            NewUnit(NewPlayer(), g[0, 1], UnitDimensionEnum.Land, 1, 1);
+            Assert.Null(HexPathFinder.FindLandPath(g[0, 0], g[0, 2], unit));
+            Assert.Equal(2, HexPathFinder.FindLandPath(g[0, 0], g[0, 1], unit).GetPath().Count);
+        }
+
+        [Fact]
+        public void PathsToTheNearestCoastCrossFromOneMediumToTheOther()
+        {
+            HexData[,] g = Grid("...~~~");
+            Player owner = NewPlayer();
+            Unit settler = NewUnit(owner, g[0, 0], UnitDimensionEnum.Land, 0, 1);
+            Unit ship = NewUnit(owner, g[5, 0], UnitDimensionEnum.Naval, 1, 1);
+
+            List<HexData> land = HexPathFinder.FindLandPathToNearestCoast(g[0, 0], g[5, 0], settler).GetPath();
+            Assert.Equal(new[] { g[0, 0], g[1, 0], g[2, 0], g[3, 0], g[4, 0], g[5, 0] }, land);
+            List<HexData> water = HexPathFinder.FindWaterPathToNearestCoast(g[5, 0], g[0, 0], ship).GetPath();
+            Assert.Equal(6, water.Count);
+
+            g = Grid(".~.~");
+            Assert.Null(HexPathFinder.FindLandPathToNearestCoast(g[0, 0], g[3, 0], settler));
+        }
+
+        [Fact]
+        public void StrongerAttackerWinsAndDamageGoesBothWays()
+        {
+            HexData[,] g = Grid("..^");
+            Unit attacker = NewUnit(NewPlayer(), g[0, 0], UnitDimensionEnum.Land, 4, 1);
+            Unit defender = NewUnit(NewPlayer(), g[1, 0], UnitDimensionEnum.Land, 1, 2);
+
+            CombatInfo info = attacker.AttackUnit(defender, UnitActionEnum.Attack);
+            Assert.Equal(12, info.damageToDefender);
+            Assert.Equal(3, info.damageToAttacker);
+            Assert.Equal(CombatResultTypeEnum.CompleteVictory, info.result);
+
+            Unit weakAttacker = NewUnit(attacker.owner, g[0, 0], UnitDimensionEnum.Land, 1, 1);
+            info = weakAttacker.AttackUnit(defender, UnitActionEnum.Attack);
+            Assert.True(info.damageToAttacker > info.damageToDefender);
+            Assert.Equal(CombatResultTypeEnum.CompleteDefeat, info.result);
+
+            Unit onHill = NewUnit(NewPlayer(), g[2, 0], UnitDimensionEnum.Land, 1, 2);
+            attacker.currentHitPoints = 10;
+            info = attacker.AttackUnit(onHill, UnitActionEnum.Attack);
+            Assert.Equal(25, info.bonusToDefender);
+            Assert.Equal(10, info.damageToDefender);
+            Assert.Equal(0, attacker.AttackUnit(onHill, UnitActionEnum.Bombarde).damageToAttacker);
+
+            Unit weak = NewUnit(defender.owner, g[1, 0], UnitDimensionEnum.Land, 1, 1);
+            Assert.Same(defender, g[1, 0].GetBestDefendingUnit(attacker));
+        }
+
+        [Fact]
+        public void DeadUnitIsDeletedWithWhatItCarries()
+        {
+            HexWorld world = new GameObject("World").AddComponent<HexWorld>();
+            HexData[,] g = Grid("~");
+            Unit ship = NewUnit(NewPlayer(), g[0, 0], UnitDimensionEnum.Naval, 1, 1);
+            Unit carried = NewUnit(ship.owner, g[0, 0], UnitDimensionEnum.Land, 1, 1);
+            g[0, 0].units.Remove(carried);
+            ship.transportedUnits.Add(carried);
+            carried.transportedInUnit = ship;
+
+            world.DeleteUnit(ship, null);
+
+            Assert.Empty(ship.owner.units);
+            Assert.Empty(g[0, 0].units);
+            Assert.True(ship.unityMainObject == null && carried.unityMainObject == null);
+        }
+
+        [Fact]
+        public void CityGrowsAndFinishesABuilding()
+        {
+            HexData[,] g = Grid("^..", "...");
+            Player owner = NewPlayer();
+            City city = new City() { owner = owner, size = 1, cityHexData = g[1, 0], position = g[1, 0].worldPosition };
+            foreach (HexData hex in g)
+            {
+                city.ownedTerrains.Add(hex);
+                hex.territory = city;
+            }
+            owner.cities.Add(city);
+            BuildingType granary = new BuildingType() { type = BuildingTypeEnum.Granary, constructionCost = 5, food = 50, foodIsPercent = true, gold = 2 };
+            city.constructType = ConstructTypeEnum.Building;
+            city.buildingInConstruction = granary;
+
+            city.DoEndOfTurn();
+            Assert.Equal(3, city.production);
+            Assert.Equal(3, city.food);
+            Assert.Equal(1, city.foodStock);
+            Assert.Equal(ConstructTypeEnum.Building, city.constructType);
+            Assert.Equal(2 * Global.constructionCostRatio, city.GetPriceToBuyBuilding(granary));
+
+            city.DoEndOfTurn();
+            Assert.Equal(new[] { granary }, city.buildings);
+            Assert.Equal(ConstructTypeEnum.Nothing, city.constructType);
+            Assert.Equal(4, city.food);
+            Assert.Equal(2, owner.goldPerTurn);
+
+            city.foodStock = 20;
+            city.DoEndOfTurn();
+            Assert.Equal(2, city.size);
+            Assert.Equal(0, city.foodStock);
+        }
+    }
+}
