@@ -106,6 +106,10 @@ namespace Game.Tests
             Assert.True(world.isEndOfTurn);
             Assert.False(world.uiCities.activeSelf);
             Assert.Equal(1, unit.nbTurnDoingNothing);
+            Transform grid = world.notificationHelper.gridNotification.transform;
+            Assert.Equal(1, grid.childCount);
+            Assert.Equal("Units are waiting for orders", grid.GetChild(0).gameObject.GetComponentInChildren<UnityEngine.UI.Text>().text);
+            Assert.Same(world.unitsNoActionButton, grid.GetChild(0).GetComponent<UnityEngine.UI.Button>());
 
             world.uiCities.SetActive(true);
             unit.currentAction = UnitActionEnum.Nothing;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Xml.Serialization;
 using UnityEngine;
 
 namespace DalreLor.Shared.Game
@@ -38,7 +36,7 @@ namespace DalreLor.Shared.Game
         public NotificationType GetNotification(NotificationTypeEnum type)
         {
             if (notificationTypes == null)
-                notificationTypes = Load<List<NotificationType>>("Notifications");
+                notificationTypes = Utils.Utils.Deserialize<List<NotificationType>>(Resources.Load("Notifications").ToString());
             return notificationTypes.Find(n => n.type == type);
         }
 
@@ -62,21 +60,12 @@ namespace DalreLor.Shared.Game
         public TerrainImprovementType GetTerrainImprovement(TerrainImprovementTypeEnum type, ResourceTypeEnum resource)
         {
             if (terrainImprovementTypes == null)
-                terrainImprovementTypes = Load<List<TerrainImprovementType>>("TerrainImprovements");
+                terrainImprovementTypes = Utils.Utils.Deserialize<List<TerrainImprovementType>>(Resources.Load("TerrainImprovements").ToString());
             return terrainImprovementTypes.Find(t => t.type == type && t.resource == resource)
                 ?? terrainImprovementTypes.Find(t => t.type == type && t.resource == ResourceTypeEnum.None);
         }
 
         private List<NotificationType> notificationTypes;
         private List<TerrainImprovementType> terrainImprovementTypes;
-
-        /// <summary>
-        /// The data of a resource file as XmlSerializer writes it.
-        /// </summary>
-        private static T Load<T>(string resource)
-        {
-            using (StringReader reader = new StringReader(Resources.Load(resource).ToString()))
-                return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
-        }
     }
 }
