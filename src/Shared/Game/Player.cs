@@ -38,9 +38,9 @@ namespace DalreLor.Shared.Game
 
         // Research
         /// <summary>
-        /// The technology searched, or null.
+        /// The technology searched; one of type None while nothing is searched.
         /// </summary>
-        public TechnologyType currentSearch;
+        public TechnologyType currentSearch = new TechnologyType();
         public int searchPoint;
         public int searchPointPerTurn;
         public List<TechnologyType> technologies = new List<TechnologyType>();
