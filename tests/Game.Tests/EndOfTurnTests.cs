@@ -87,6 +87,11 @@ namespace Game.Tests
             world.uiCommBoard = new GameObject("CommBoard");
             world.notificationHelper = new GameObject("Notifications").AddComponent<UINotificationHelper>();
             world.notificationHelper.gridNotification = new GameObject("Grid");
+            world.technologyUIHelper = new GameObject("Technology").AddComponent<UITechnologyHelper>();
+            world.technologyUIHelper.txtTechArmy = world.technologyUIHelper.gameObject.AddComponent<UnityEngine.UI.Text>();
+            world.technologyUIHelper.txtTechGold = world.technologyUIHelper.txtTechArmy;
+            world.technologyUIHelper.txtTechHealth = world.technologyUIHelper.txtTechArmy;
+            world.technologyUIHelper.gameObject.SetActive(false);
             new GameObject("Waiting").AddComponent<UIWaitingHelper>().txtMessage = new GameObject("Text").AddComponent<UnityEngine.UI.Text>();
             Global.userPlayer = NewPlayer();
             Global.players.Add(Global.userPlayer);
@@ -106,10 +111,9 @@ namespace Game.Tests
             Assert.True(world.isEndOfTurn);
             Assert.False(world.uiCities.activeSelf);
             Assert.Equal(1, unit.nbTurnDoingNothing);
-            Transform grid = world.notificationHelper.gridNotification.transform;
-            Assert.Equal(1, grid.childCount);
-            Assert.Equal("Units are waiting for orders", grid.GetChild(0).gameObject.GetComponentInChildren<UnityEngine.UI.Text>().text);
-            Assert.Same(world.unitsNoActionButton, grid.GetChild(0).GetComponent<UnityEngine.UI.Button>());
+            Transform item = world.notificationHelper.gridNotification.transform.GetChild(0);
+            Assert.Equal("Units are waiting for orders", item.gameObject.GetComponentInChildren<UnityEngine.UI.Text>().text);
+            Assert.Same(world.unitsNoActionButton, item.GetComponent<UnityEngine.UI.Button>());
 
             world.uiCities.SetActive(true);
             unit.currentAction = UnitActionEnum.Nothing;

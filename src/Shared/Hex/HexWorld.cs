@@ -53,6 +53,14 @@ namespace DalreLor.Shared.Hex {
 		public GameObject progressLoading;
 		public GameObject messageBoxObject;
 		public GameObject diplomacyObject;
+		/// <summary>
+		/// The five parts of the unit action panel and the panels hidden when a turn ends.
+		/// </summary>
+		public GameObject[] unitActionParts = new GameObject[5];
+		public GameObject uiCities;
+		public GameObject uiPlayers;
+		public GameObject uiTroops;
+		public GameObject uiCommBoard;
 		public GameObject uiResourcePanel;
 		public GameObject miniMapObject;
 		public GameObject miniMapButtonObject;
@@ -70,14 +78,6 @@ namespace DalreLor.Shared.Hex {
 		public CameraHelper cameraTutorial;
 		public Button unitsNoActionButton;
 		public Button noSearchNotificationButton;
-		/// <summary>
-		/// The five parts of the unit action panel and the panels hidden when a turn ends.
-		/// </summary>
-		public GameObject[] unitActionParts = new GameObject[5];
-		public GameObject uiCities;
-		public GameObject uiPlayers;
-		public GameObject uiTroops;
-		public GameObject uiCommBoard;
 
 		/// <summary>
 		/// Shown for an opponent not met yet, in place of its leader's name and colour.
