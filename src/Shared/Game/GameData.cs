@@ -42,17 +42,37 @@ namespace DalreLor.Shared.Game
 
         public NotificationType GetNotification(NotificationTypeEnum type)
         {
-            throw new NotImplementedException("#9");
+            if (notificationTypes == null)
+                notificationTypes = Utils.Utils.Deserialize<List<NotificationType>>(Resources.Load("Notifications").ToString());
+            return notificationTypes.Find(n => n.type == type);
         }
 
+        /// <summary>
+        /// The technology of that type; None gives a technology that nothing searches.
+        /// </summary>
         public TechnologyType GetTechnologyType(TechnologyTypeEnum type)
         {
-            return technologyTypes.Find(t => t.type == type);
+            return technologyTypes.Find(t => t.type == type) ?? new TechnologyType() { type = type };
         }
 
         public TerrainImprovementType GetTerrainImprovement(TerrainImprovementTypeEnum type)
         {
-            throw new NotImplementedException("#9");
+            return GetTerrainImprovement(type, ResourceTypeEnum.None);
         }
+
+        /// <summary>
+        /// The improvement of that type built on resource, or its plain form when the data has no
+        /// entry for that resource.
+        /// </summary>
+        public TerrainImprovementType GetTerrainImprovement(TerrainImprovementTypeEnum type, ResourceTypeEnum resource)
+        {
+            if (terrainImprovementTypes == null)
+                terrainImprovementTypes = Utils.Utils.Deserialize<List<TerrainImprovementType>>(Resources.Load("TerrainImprovements").ToString());
+            return terrainImprovementTypes.Find(t => t.type == type && t.resource == resource)
+                ?? terrainImprovementTypes.Find(t => t.type == type && t.resource == ResourceTypeEnum.None);
+        }
+
+        private List<NotificationType> notificationTypes;
+        private List<TerrainImprovementType> terrainImprovementTypes;
     }
 }
