@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Reflection;
 using DalreLor.MyCiv;
+using DalreLor.Shared.Camera;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.Hex;
 using DalreLor.Shared.Hex.Generator;
@@ -254,6 +256,85 @@ namespace Game.Tests
             city.DoEndOfTurn();
             Assert.Equal(2, city.size);
             Assert.Equal(0, city.foodStock);
+        }
+
+        static void SetField(HexWorld world, string name, object value)
+        {
+            typeof(HexWorld).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(world, value);
+        }
+
+        /// <summary>
+        /// Puts the grid in the world as its start would, with a camera.
+        /// </summary>
+        static HexData[,] SetGrid(HexWorld world, HexData[,] g)
+        {
+            SetField(world, "_hexes", g);
+            SetField(world, "_worldHexWidth", g.GetLength(0));
+            SetField(world, "_worldHexHeight", g.GetLength(1));
+            SetField(world, "_camHelper", new GameObject("Camera").AddComponent<CameraHelper>());
+            return g;
+        }
+
+        [Fact]
+        public void MoveOrderWalksToItsTargetOverTwoTurns()
+        {
+            HexWorld world = NewWorld();
+            HexData[,] g = SetGrid(world, Grid("......"));
+            Unit warrior = world.PlaceUnit(UnitTypeEnum.Warrior, g[0, 0].worldPosition, Global.userPlayer);
+            warrior.currentAction = UnitActionEnum.Move;
+            warrior.targetPosition = g[4, 0].worldPosition;
+
+            world.DoEndOfTurn();
+            EngineLoop.RunUntil(() => warrior.currentMovePoints == warrior.movePoints && !warrior.unitController.isMoving, 600);
+            Assert.Same(g[2, 0], warrior.unitHexData);
+            Assert.Equal(new[] { warrior }, g[2, 0].units);
+            Assert.Equal(UnitActionEnum.Move, warrior.currentAction);
+            Assert.Equal(HexVisibility.Visible, g[4, 0].visibility);
+
+            // CheckCommercialExchanges (issue 10) still ends the coroutine before isEndOfTurn is cleared.
+            world.isEndOfTurn = false;
+            world.DoEndOfTurn();
+            EngineLoop.RunUntil(() => warrior.currentAction != UnitActionEnum.Move, 600);
+            Assert.Same(g[4, 0], warrior.unitHexData);
+            Assert.Equal(UnitActionEnum.None, warrior.currentAction);
+        }
+
+        [Fact]
+        public void CityFinishesAUnitAndPlacesItOnItsHex()
+        {
+            HexWorld world = NewWorld();
+            HexData[,] g = SetGrid(world, Grid("^.."));
+            City city = world.PlaceCity(Vector3.zero, g[1, 0].worldPosition, CivilizationAgeEnum.Ancien, 1, "City", Global.userPlayer);
+            city.constructType = ConstructTypeEnum.Unit;
+            city.unitInConstruction = GameData.instance.unitTypes.Find(u => u.type == UnitTypeEnum.Warrior);
+            city.productionStock = city.unitInConstruction.cost - 1;
+
+            city.DoEndOfTurn();
+
+            Unit warrior = Assert.Single(Global.userPlayer.units);
+            Assert.Equal(UnitTypeEnum.Warrior, warrior.type.type);
+            Assert.Same(city, warrior.origin);
+            Assert.Same(g[1, 0], warrior.unitHexData);
+            Assert.Equal(ConstructTypeEnum.Nothing, city.constructType);
+        }
+
+        [Fact]
+        public void ResearchCompletesATechnology()
+        {
+            HexWorld world = NewWorld();
+            Player user = Global.userPlayer;
+            user.currentSearch = GameData.instance.GetTechnologyType(TechnologyTypeEnum.Pottery);
+            user.searchPoint = user.currentSearch.cost - 1;
+            user.searchPointPerTurn = 3;
+            world.txtGold = new GameObject("Gold").AddComponent<UnityEngine.UI.Text>();
+
+            typeof(HexWorld).GetMethod("EndOfTurnResourcesUpdate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(world, null);
+
+            Assert.Equal(TechnologyTypeEnum.Pottery, Assert.Single(user.technologies).type);
+            Assert.Equal(2, user.searchPoint);
+            Assert.Equal(TechnologyTypeEnum.None, user.currentSearch.type);
+            Assert.DoesNotContain(user.GetAvailableSearches(), t => t.type == TechnologyTypeEnum.Pottery);
+            Assert.True(world.technologyUIHelper.gameObject.activeSelf);
         }
     }
 }
