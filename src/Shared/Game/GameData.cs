@@ -15,6 +15,13 @@ namespace DalreLor.Shared.Game
         public List<UnitType> unitTypes = new List<UnitType>();
         public List<TechnologyType> technologyTypes = new List<TechnologyType>();
 
+        void Awake()
+        {
+            instance = this;
+            unitTypes = Utils.Utils.Deserialize<List<UnitType>>(Resources.Load("UnitTypes").ToString());
+            technologyTypes = Utils.Utils.Deserialize<List<TechnologyType>>(Resources.Load("TechnologyTypes").ToString());
+        }
+
         public Advisor GetAdvisor(Advisor advisor)
         {
             throw new NotImplementedException("#11");
@@ -35,17 +42,37 @@ namespace DalreLor.Shared.Game
 
         public NotificationType GetNotification(NotificationTypeEnum type)
         {
-            throw new NotImplementedException("#9");
+            if (notificationTypes == null)
+                notificationTypes = Utils.Utils.Deserialize<List<NotificationType>>(Resources.Load("Notifications").ToString());
+            return notificationTypes.Find(n => n.type == type);
         }
 
+        /// <summary>
+        /// The technology of that type; None gives a technology that nothing searches.
+        /// </summary>
         public TechnologyType GetTechnologyType(TechnologyTypeEnum type)
         {
-            throw new NotImplementedException("#9");
+            return technologyTypes.Find(t => t.type == type) ?? new TechnologyType() { type = type };
         }
 
         public TerrainImprovementType GetTerrainImprovement(TerrainImprovementTypeEnum type)
         {
-            throw new NotImplementedException("#9");
+            return GetTerrainImprovement(type, ResourceTypeEnum.None);
         }
+
+        /// <summary>
+        /// The improvement of that type built on resource, or its plain form when the data has no
+        /// entry for that resource.
+        /// </summary>
+        public TerrainImprovementType GetTerrainImprovement(TerrainImprovementTypeEnum type, ResourceTypeEnum resource)
+        {
+            if (terrainImprovementTypes == null)
+                terrainImprovementTypes = Utils.Utils.Deserialize<List<TerrainImprovementType>>(Resources.Load("TerrainImprovements").ToString());
+            return terrainImprovementTypes.Find(t => t.type == type && t.resource == resource)
+                ?? terrainImprovementTypes.Find(t => t.type == type && t.resource == ResourceTypeEnum.None);
+        }
+
+        private List<NotificationType> notificationTypes;
+        private List<TerrainImprovementType> terrainImprovementTypes;
     }
 }

@@ -14,6 +14,9 @@ namespace DalreLor.Shared.UI
             YesNo
         }
 
+        public Text txtMessage;
+        public Text txtInput;
+        public Text txtPlaceholder;
         public Button btnOk;
         public Button btnYes;
         public Button btnNo;
