@@ -27,6 +27,7 @@ static class Program
             case "server": return ServerScene.Run(args);
             case "island": return IslandScene.Run(args);
             case "world": return WorldScene.Run(args);
+            case "crash": return CrashScene.Run(args);
             default:
                 return Usage();
         }
@@ -34,7 +35,7 @@ static class Program
 
     static int Usage()
     {
-        Console.Error.WriteLine("usage: Example.exe resource | ui | territory FILE | menu | server [SECONDS] | world 0");
+        Console.Error.WriteLine("usage: Example.exe resource | ui | territory FILE | menu | server [SECONDS] | world 0 | crash yes|no");
         Console.Error.WriteLine("       Example.exe island SEED ISLANDSEED SIZE SHAPE | island SEED ISLANDSEED TILEFILE");
         return 2;
     }

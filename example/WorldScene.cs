@@ -78,6 +78,8 @@ static class WorldScene
         world.inputBoxHelper.txtInput = NewText(world.inputBoxHelper.gameObject);
         world.inputBoxHelper.txtPlaceholder = NewText(world.inputBoxHelper.gameObject);
         world.inputBoxHelper.btnOk = Child(world.inputBoxHelper.gameObject, "Ok", typeof(Button)).GetComponent<Button>();
+        world.inputBoxHelper.btnYes = Child(world.inputBoxHelper.gameObject, "Yes", typeof(Button)).GetComponent<Button>();
+        world.inputBoxHelper.btnNo = Child(world.inputBoxHelper.gameObject, "No", typeof(Button)).GetComponent<Button>();
         worldObject.SetActive(true);
 
         if (!EngineLoop.RunUntil(() => Global.gameState == Global.GameStateEnum.World, 100))

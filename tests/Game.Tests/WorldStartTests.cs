@@ -144,6 +144,8 @@ namespace Game.Tests
             world.inputBoxHelper.txtInput = NewText(world.inputBoxHelper.transform);
             world.inputBoxHelper.txtPlaceholder = NewText(world.inputBoxHelper.transform);
             world.inputBoxHelper.btnOk = new GameObject("Ok", typeof(Button)).GetComponent<Button>();
+            world.inputBoxHelper.btnYes = new GameObject("Yes", typeof(Button)).GetComponent<Button>();
+            world.inputBoxHelper.btnNo = new GameObject("No", typeof(Button)).GetComponent<Button>();
 
             if (!handBuilt)
                 return world;

@@ -1076,6 +1076,8 @@ namespace DalreLor.Shared.Hex {
 			inputBoxHelper.txtInput.text = inputText;
 			inputBoxHelper.txtPlaceholder.text = placeholder;
 			inputBoxHelper.btnOk.gameObject.SetActive(type == UIInputBoxHelper.InputBoxTypeEnum.Ok);
+			inputBoxHelper.btnYes.gameObject.SetActive(type == UIInputBoxHelper.InputBoxTypeEnum.YesNo);
+			inputBoxHelper.btnNo.gameObject.SetActive(type == UIInputBoxHelper.InputBoxTypeEnum.YesNo);
 			inputBoxHelper.gameObject.SetActive(true);
 		}
 
@@ -1366,7 +1368,7 @@ namespace DalreLor.Shared.Hex {
 				gameVersion = Global.version,
 				deviceId = Global.deviceId,
 				platform = Application.platform.ToString(),
-				date = DateTime.Now.ToString("u")
+				date = DateTime.UtcNow.ToString("u")
 			};
 			inputBoxHelper.btnYes.onClick.AddListener(sendErrorLogConfirmed);
 			inputBoxHelper.btnNo.onClick.AddListener(sendErrorLogCanceled);
