@@ -15,15 +15,20 @@ namespace DalreLor.Shared.Game
         public List<UnitType> unitTypes = new List<UnitType>();
         public List<TechnologyType> technologyTypes = new List<TechnologyType>();
 
-        private List<Advisor> advisors;
-        private List<AdvisorEventType> advisorEventTypes;
+        void Awake()
+        {
+            instance = this;
+            unitTypes = Utils.Utils.Deserialize<List<UnitType>>(Resources.Load("UnitTypes").ToString());
+            technologyTypes = Utils.Utils.Deserialize<List<TechnologyType>>(Resources.Load("TechnologyTypes").ToString());
+            advisors = Utils.Utils.Deserialize<List<Advisor>>(Resources.Load("Advisors").ToString());
+            advisorEventTypes = Utils.Utils.Deserialize<List<AdvisorEventType>>(Resources.Load("AdvisorEvents").ToString());
+        }
 
         /// <summary>
         /// The game's advisor of the same type as advisor.
         /// </summary>
         public Advisor GetAdvisor(Advisor advisor)
         {
-            LoadAdvisors();
             return advisors.Find(a => a.type == advisor.type);
         }
 
@@ -32,7 +37,6 @@ namespace DalreLor.Shared.Game
         /// </summary>
         public AdvisorEventType GetAdvisorEventType(AdvisorTypeEnum advisor, string name)
         {
-            LoadAdvisors();
             return advisorEventTypes.Find(e => e.advisor.type == advisor && e.name == name);
         }
 
@@ -41,32 +45,44 @@ namespace DalreLor.Shared.Game
         /// </summary>
         public void GetSubEvents(AdvisorEventType e, List<AdvisorEventType> childs)
         {
-            LoadAdvisors();
             childs.AddRange(advisorEventTypes.FindAll(c => c.parent == e.name));
-        }
-
-        private void LoadAdvisors()
-        {
-            if (advisors == null)
-            {
-                advisors = Utils.Utils.Deserialize<List<Advisor>>(Resources.Load("Advisors").ToString());
-                advisorEventTypes = Utils.Utils.Deserialize<List<AdvisorEventType>>(Resources.Load("AdvisorEvents").ToString());
-            }
         }
 
         public NotificationType GetNotification(NotificationTypeEnum type)
         {
-            throw new NotImplementedException("#9");
+            if (notificationTypes == null)
+                notificationTypes = Utils.Utils.Deserialize<List<NotificationType>>(Resources.Load("Notifications").ToString());
+            return notificationTypes.Find(n => n.type == type);
         }
 
+        /// <summary>
+        /// The technology of that type; None gives a technology that nothing searches.
+        /// </summary>
         public TechnologyType GetTechnologyType(TechnologyTypeEnum type)
         {
-            throw new NotImplementedException("#9");
+            return technologyTypes.Find(t => t.type == type) ?? new TechnologyType() { type = type };
         }
 
         public TerrainImprovementType GetTerrainImprovement(TerrainImprovementTypeEnum type)
         {
-            throw new NotImplementedException("#9");
+            return GetTerrainImprovement(type, ResourceTypeEnum.None);
         }
+
+        /// <summary>
+        /// The improvement of that type built on resource, or its plain form when the data has no
+        /// entry for that resource.
+        /// </summary>
+        public TerrainImprovementType GetTerrainImprovement(TerrainImprovementTypeEnum type, ResourceTypeEnum resource)
+        {
+            if (terrainImprovementTypes == null)
+                terrainImprovementTypes = Utils.Utils.Deserialize<List<TerrainImprovementType>>(Resources.Load("TerrainImprovements").ToString());
+            return terrainImprovementTypes.Find(t => t.type == type && t.resource == resource)
+                ?? terrainImprovementTypes.Find(t => t.type == type && t.resource == ResourceTypeEnum.None);
+        }
+
+        private List<NotificationType> notificationTypes;
+        private List<TerrainImprovementType> terrainImprovementTypes;
+        private List<Advisor> advisors;
+        private List<AdvisorEventType> advisorEventTypes;
     }
 }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using DalreLor.MyCiv;
 using System.Linq;
@@ -52,6 +53,14 @@ namespace DalreLor.Shared.Hex {
 		public GameObject progressLoading;
 		public GameObject messageBoxObject;
 		public GameObject diplomacyObject;
+		/// <summary>
+		/// The five parts of the unit action panel and the panels hidden when a turn ends.
+		/// </summary>
+		public GameObject[] unitActionParts = new GameObject[5];
+		public GameObject uiCities;
+		public GameObject uiPlayers;
+		public GameObject uiTroops;
+		public GameObject uiCommBoard;
 		public GameObject uiResourcePanel;
 		public GameObject miniMapObject;
 		public GameObject miniMapButtonObject;
@@ -69,6 +78,8 @@ namespace DalreLor.Shared.Hex {
 		public CameraHelper cameraTutorial;
 		public Button unitsNoActionButton;
 		public Button noSearchNotificationButton;
+		public Text txtGold;
+		public Text txtTurnNumber;
 
 		/// <summary>
 		/// Shown for an opponent not met yet, in place of its leader's name and colour.
@@ -120,15 +131,15 @@ namespace DalreLor.Shared.Hex {
 
 		/// <summary>
 		/// Tile geometry derived from hexSize: _tile_s is the radius (center to corner), _tile_h
-		/// the height, _tile_w the width and _tile_h_75 the distance between two rows. The whole
-		/// sizes are ints, as the camera bounds they give (CameraHelper.maxX, maxZ) are.
+		/// the height, _tile_w the width and _tile_h_75 the distance between two rows, the same
+		/// as the islands' (HexMap) so that the fog and the camera bounds fit them.
 		/// </summary>
 		private float _tile_s;
 		private float _tile_s_med;
-		private int _tile_w;
+		private float _tile_w;
 		private float _tile_w_med;
-		private int _tile_h;
-		private int _tile_h_75;
+		private float _tile_h;
+		private float _tile_h_75;
 
 		private DalreLor.Shared.Utils.Random _random;
 		private ProgressLoading _progress;
@@ -137,6 +148,82 @@ namespace DalreLor.Shared.Hex {
 		private GameObject _waterObj;
 		private GameObject _fogObj;
 		private MeshFilter _fogFilter;
+		private List<HexIsland> _islands = new List<HexIsland>();
+
+		void Awake () {
+			instance = this;
+			worldParam = Global.worldParam;
+			_tile_s = hexSize;
+			_tile_s_med = _tile_s * 0.5f;
+			_tile_h = _tile_s * 2;
+			_tile_w = Mathf.Sqrt(3) / 2 * _tile_h;
+			_tile_w_med = _tile_w * 0.5f;
+			_tile_h_75 = _tile_h * 0.75f;
+			usernameentered = UserNameEntered;
+		}
+
+		/// <summary>
+		/// Lays out the islands: the custom map chosen, or one island slot per player on a square.
+		/// They generate in their own start; Update joins them into the world.
+		/// </summary>
+		void Start () {
+			_random = new DalreLor.Shared.Utils.Random();
+			_random.seed = (uint)UnityEngine.Random.Range(1, int.MaxValue);
+			_camHelper = CameraHelper.instance;
+			_waterObj = GameObject.Find("Water");
+			InitProgressLoading();
+			if (Global.customMapSelected != null) {
+				string[] tiles = System.IO.File.ReadAllLines(Global.mapsFolder + Global.customMapSelected);
+				_islands.Add(AddCustomIsland(tiles, _random.NextInt(), _random.NextInt()).GetComponent<HexIsland>());
+				// A custom island builds the map it is handed.
+				_islands[0].hexMap = new HexMap();
+			} else {
+				int side = Mathf.CeilToInt(Mathf.Sqrt(worldParam.nbAI + 1));
+				int size = (int)Mathf.Sqrt(Hex.GetNumPointsFromHexMapSize(HexMapSizeEnum.Medium));
+				for (int y = 0; y < side; y++)
+					for (int x = 0; x < side; x++)
+						_islands.Add(AddIsland(x * size * _tile_w, y * size * _tile_h_75, x * size, y * size, HexMapSizeEnum.Medium).GetComponent<HexIsland>());
+			}
+			ResizeCoast();
+		}
+
+		/// <summary>
+		/// While loading: once every island has its mesh, builds the world grid from their maps,
+		/// the fog, the shore foam and the camera bounds, then completes the progress (StartGame).
+		/// </summary>
+		void Update () {
+			if (_hexes != null)
+				return;
+			int ready = _islands.FindAll(i => i._filter != null && i._filter.sharedMesh != null).Count;
+			if (ready == _islands.Count) {
+				maps = _islands.ConvertAll(i => i.hexMap);
+				foreach (HexMap map in maps) {
+					_worldHexWidth = Math.Max(_worldHexWidth, map.hexOffset.x + map.width);
+					_worldHexHeight = Math.Max(_worldHexHeight, map.hexOffset.y + map.height);
+				}
+				_hexes = new HexData[_worldHexWidth, _worldHexHeight];
+				foreach (HexMap map in maps) {
+					foreach (HexData hd in map.lstHexes) {
+						hd.worldPosition = new HexPoint(hd.worldPosition.x + map.hexOffset.x, hd.worldPosition.y + map.hexOffset.y);
+						_hexes[hd.worldPosition.x, hd.worldPosition.y] = hd;
+					}
+				}
+				if (worldParam.useFogOfWar)
+					CreateFogOfWar();
+				GenerateMapFoam();
+				SetMinMaxCamera();
+			}
+			_progress.SetPercent(100 * ready / _islands.Count, null);
+		}
+
+		/// <summary>
+		/// The OK of the name box: the name typed, or the placeholder's when none was.
+		/// </summary>
+		void UserNameEntered () {
+			inputBoxHelper.btnOk.onClick.RemoveListener(usernameentered);
+			inputBoxHelper.gameObject.SetActive(false);
+			Global.userPlayer.name = inputBoxHelper.txtInput.text != string.Empty ? inputBoxHelper.txtInput.text : inputBoxHelper.txtPlaceholder.text;
+		}
 
 		/// <summary>
 		/// Draws the shoreline foam mask: each border loop of every map is traced as a closed chain
@@ -847,12 +934,14 @@ namespace DalreLor.Shared.Hex {
 
 		public HexData GetHexData(int x, int y)
 		{
-			throw new NotImplementedException("#7");
+			if (x < 0 || y < 0 || x >= _worldHexWidth || y >= _worldHexHeight)
+				return null;
+			return _hexes[x, y];
 		}
 
 		public HexData GetHexData(HexPoint point)
 		{
-			throw new NotImplementedException("#7");
+			return GetHexData(point.x, point.y);
 		}
 
 		/// <summary>
@@ -860,7 +949,16 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public List<HexData> GetHexDataInRadius(HexPoint center, int radius)
 		{
-			throw new NotImplementedException("#7");
+			List<HexData> hexes = new List<HexData>();
+			HexPoint c = new HexPoint(center.x, center.y);
+			for (int y = c.y - radius; y <= c.y + radius; y++) {
+				for (int x = c.x - radius; x <= c.x + radius; x++) {
+					HexData hd = GetHexData(x, y);
+					if (hd != null && hd.worldPosition.DistanceTo(c) <= radius)
+						hexes.Add(hd);
+				}
+			}
+			return hexes;
 		}
 
 		/// <summary>
@@ -868,7 +966,8 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public List<HexData> GetHexDataInRadius(HexPoint center, int radius, int maxHexes)
 		{
-			throw new NotImplementedException("#7");
+			HexPoint c = new HexPoint(center.x, center.y);
+			return GetHexDataInRadius(c, radius).OrderBy(hd => hd.worldPosition.DistanceTo(c)).Take(maxHexes).ToList();
 		}
 
 		/// <summary>
@@ -876,17 +975,18 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public Vector2 HexToPixel(int x, int y)
 		{
-			throw new NotImplementedException("#7");
+			return new Vector2(x * _tile_w + y % 2 * _tile_w_med + _tile_w_med, y * _tile_s * 1.5f + _tile_s);
 		}
 
 		public Vector3 HexToPixel3(int x, int y)
 		{
-			throw new NotImplementedException("#7");
+			Vector2 p = HexToPixel(x, y);
+			return new Vector3(p.x, 0, p.y);
 		}
 
 		public Unit PlaceUnit(UnitTypeEnum type, HexPoint position, Player owner)
 		{
-			throw new NotImplementedException("#7");
+			return PlaceUnit(type, position, owner, null);
 		}
 
 		/// <summary>
@@ -894,17 +994,42 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public Unit PlaceUnit(UnitTypeEnum type, HexPoint position, Player owner, City origin)
 		{
-			throw new NotImplementedException("#7");
+			UnitType unitType = GameData.instance.unitTypes.Find(u => u.type == type);
+			HexData hd = GetHexData(position);
+			Unit unit = new Unit() {
+				id = ++Global.currentUnitId, type = unitType, owner = owner, origin = origin,
+				position = hd.worldPosition, unitHexData = hd,
+				attack = unitType.attack, rangedAttack = unitType.rangedAttack, rangedAttackDistance = unitType.rangedAttackDistance,
+				hitPoints = 10, currentHitPoints = 10, movePoints = unitType.mp, currentMovePoints = unitType.mp,
+				distanceVisibility = unitType.distanceVisibility
+			};
+			unit.unityMainObject = new GameObject(unitType.name);
+			unit.unityMainObject.transform.position = HexToPixel3(hd.worldPosition.x, hd.worldPosition.y);
+			hd.units.Add(unit);
+			owner.units.Add(unit);
+			return unit;
 		}
 
 		public City PlaceCity(Vector3 position, HexPoint point, CivilizationAgeEnum age, int size, string name, Player owner)
 		{
-			throw new NotImplementedException("#7");
+			HexData hd = GetHexData(point);
+			City city = new City() { owner = owner, name = name, position = hd.worldPosition, cityHexData = hd, size = size };
+			city.unityCityObject = new GameObject(name);
+			city.unityCityObject.transform.position = position;
+			hd.city = city;
+			foreach (HexData owned in GetHexDataInRadius(point, 1)) {
+				if (owned.territory == null) {
+					owned.territory = city;
+					city.ownedTerrains.Add(owned);
+				}
+			}
+			owner.cities.Add(city);
+			return city;
 		}
 
 		public City PlaceBarbarianVillage(Vector3 position, HexPoint point, CivilizationAgeEnum age, int size, string name, Player owner)
 		{
-			throw new NotImplementedException("#7");
+			return PlaceCity(position, point, age, size, name, owner);
 		}
 
 		/// <summary>
@@ -912,17 +1037,32 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public void SetMapVisibility(int x, int y, HexVisibility visibility, int radius)
 		{
-			throw new NotImplementedException("#7");
+			List<HexData> hexes = GetHexDataInRadius(new HexPoint(x, y), radius);
+			foreach (HexData hd in hexes)
+				hd.visibility = visibility;
+			if (_fogFilter == null || visibility != HexVisibility.Visible)
+				return;
+			// The fog clears at the corners of the hexes now seen.
+			Mesh mesh = _fogFilter.sharedMesh;
+			Vector3[] verts = mesh.vertices;
+			Color[] colors = mesh.colors;
+			List<Vector3> centers = hexes.ConvertAll(hd => HexToPixel3(hd.worldPosition.x, hd.worldPosition.y));
+			for (int i = 0; i < verts.Length; i++) {
+				if (centers.Exists(c => (c - verts[i]).magnitude <= _tile_s * 1.01f))
+					colors[i].a = 0;
+			}
+			mesh.colors = colors;
 		}
 
 		public void UpdateResources()
 		{
-			throw new NotImplementedException("#7");
+			txtGold.text = Global.userPlayer.gold + " (+" + Global.userPlayer.goldPerTurn + ")";
 		}
 
 		public void UpdateTurnNumber()
 		{
-			throw new NotImplementedException("#7");
+			Global.turnNumber++;
+			txtTurnNumber.text = Global.turnNumber.ToString();
 		}
 
 		/// <summary>
@@ -931,7 +1071,14 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public void ShowInputBox(string message, bool showInputField, UIInputBoxHelper.InputBoxTypeEnum type, string inputText, string placeholder)
 		{
-			throw new NotImplementedException("#7");
+			inputBoxHelper.txtMessage.text = message;
+			inputBoxHelper.txtInput.gameObject.SetActive(showInputField);
+			inputBoxHelper.txtInput.text = inputText;
+			inputBoxHelper.txtPlaceholder.text = placeholder;
+			inputBoxHelper.btnOk.gameObject.SetActive(type == UIInputBoxHelper.InputBoxTypeEnum.Ok);
+			inputBoxHelper.btnYes.gameObject.SetActive(type == UIInputBoxHelper.InputBoxTypeEnum.YesNo);
+			inputBoxHelper.btnNo.gameObject.SetActive(type == UIInputBoxHelper.InputBoxTypeEnum.YesNo);
+			inputBoxHelper.gameObject.SetActive(true);
 		}
 
 		public void SaveGame(string file, string name, FilePlaceEnum filePlace)
@@ -949,7 +1096,8 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public void MoveUnit(Unit unit, HexPoint position)
 		{
-			throw new NotImplementedException("#9");
+			unit.position = position;
+			unit.unitHexData = GetHexData(position);
 		}
 
 		/// <summary>
@@ -957,12 +1105,37 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public void MoveUnitToHex(Unit unit, HexData hex, bool instantly)
 		{
-			throw new NotImplementedException("#9");
+			unit.unitHexData.units.Remove(unit);
+			hex.units.Add(unit);
+			unit.unitHexData = hex;
+			unit.position = hex.worldPosition;
+			unit.currentMovePoints--;
+			if (unit.owner == Global.userPlayer)
+				SetMapVisibility(hex.worldPosition.x, hex.worldPosition.y, HexVisibility.Visible, unit.distanceVisibility);
+			Vector3 target = HexToPixel3(hex.worldPosition.x, hex.worldPosition.y);
+			if (instantly)
+				unit.unityMainObject.transform.position = target;
+			else
+			{
+				unitIsMoving = true;
+				StartCoroutine(Glide(unit.unityMainObject.transform, target));
+			}
 		}
 
 		public void DeleteUnit(Unit unit)
 		{
-			throw new NotImplementedException("#9");
+			unit.owner.units.Remove(unit);
+			unit.unitHexData.units.Remove(unit);
+			if (unit.transportedInUnit != null)
+				unit.transportedInUnit.transportedUnits.Remove(unit);
+			foreach (Unit carried in unit.transportedUnits.ToArray())
+				DeleteUnit(carried);
+			if (unit.tactical != null)
+				unit.tactical.units.Remove(unit);
+			lstUnitsNoAction.Remove(unit);
+			if (unitSelected == unit)
+				unitSelected = null;
+			Destroy(unit.unityMainObject);
 		}
 
 		/// <summary>
@@ -970,27 +1143,42 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public void DeleteUnit(Unit unit, Unit killer)
 		{
-			throw new NotImplementedException("#9");
+			DeleteUnit(unit);
 		}
 
 		public void DestroyCity(City city)
 		{
-			throw new NotImplementedException("#9");
+			city.owner.cities.Remove(city);
+			city.cityHexData.city = null;
+			foreach (HexData hex in city.ownedTerrains)
+				if (hex.territory == city)
+					hex.territory = null;
+			Destroy(city.unityCityObject);
 		}
 
 		public void SetCityOwner(City city, Player owner)
 		{
-			throw new NotImplementedException("#9");
+			city.owner.cities.Remove(city);
+			owner.cities.Add(city);
+			city.owner = owner;
+			city.constructType = ConstructTypeEnum.Nothing;
+			city.unitInConstruction = null;
+			city.buildingInConstruction = null;
+			city.productionStock = 0;
+			city.UpdateNumbers();
 		}
 
 		public void PlaceTerrainImprovement(HexPoint position, TerrainImprovementTypeEnum improvement)
 		{
-			throw new NotImplementedException("#9");
+			HexData hex = GetHexData(position);
+			hex.terrainImprovement = GetTerrainImprovementTypeWithResource(improvement, hex.resourceType);
+			if (hex.territory != null)
+				hex.territory.UpdateNumbers();
 		}
 
 		public void PlaceUrbanImprovement(HexPoint position, UrbanImprovementTypeEnum improvement)
 		{
-			throw new NotImplementedException("#9");
+			GetHexData(position).urbanImprovement = new UrbanImprovementType() { type = improvement };
 		}
 
 		/// <summary>
@@ -998,12 +1186,14 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public TerrainImprovementType GetTerrainImprovementTypeWithResource(TerrainImprovementTypeEnum improvement, ResourceTypeEnum resource)
 		{
-			throw new NotImplementedException("#9");
+			return GameData.instance.GetTerrainImprovement(improvement, resource);
 		}
 
 		public void PlayUnitAnimation(Unit unit, UnitActionEnum action)
 		{
-			throw new NotImplementedException("#9");
+			unit.unitController.animation = action;
+			// The stand-in has no clips: an attack plays for one second, other animations loop.
+			unit.unitController.animationEnd = action == UnitActionEnum.Attack ? Time.time + 1f : 0f;
 		}
 
 		/// <summary>
@@ -1011,12 +1201,12 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public void PlayUnitAnimation(Unit unit, UnitActionEnum action, Unit target)
 		{
-			throw new NotImplementedException("#9");
+			PlayUnitAnimation(unit, action);
 		}
 
 		public bool UnitIsPlaying(Unit unit)
 		{
-			throw new NotImplementedException("#9");
+			return Time.time < unit.unitController.animationEnd;
 		}
 
 		/// <summary>
@@ -1024,17 +1214,21 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public float GetAngleBetweenHex(HexData from, HexData to)
 		{
-			throw new NotImplementedException("#9");
+			Vector3 a = HexToPixel3(from.worldPosition.x, from.worldPosition.y);
+			Vector3 b = HexToPixel3(to.worldPosition.x, to.worldPosition.y);
+			return Mathf.Atan2(b.x - a.x, b.z - a.z) * Mathf.Rad2Deg;
 		}
 
 		public void RotateUnit(Unit unit, float angle)
 		{
-			throw new NotImplementedException("#9");
+			unit.unityMainObject.transform.rotation = Quaternion.Euler(0, angle, 0);
 		}
 
 		public void SelectUnitAndSeeIt(Unit unit)
 		{
-			throw new NotImplementedException("#9");
+			unitSelected = unit;
+			Global.gameState = Global.GameStateEnum.UnitSelected;
+			_camHelper.MovePositionToGameObject(unit.unityMainObject);
 		}
 
 		/// <summary>
@@ -1042,62 +1236,85 @@ namespace DalreLor.Shared.Hex {
 		/// </summary>
 		public void HideUnitActionPanel(bool hidePart1, bool hidePart2, bool hidePart3, bool hidePart4, bool hidePart5)
 		{
-			throw new NotImplementedException("#9");
+			bool[] hide = { hidePart1, hidePart2, hidePart3, hidePart4, hidePart5 };
+			for (int i = 0; i < hide.Length; i++)
+				if (hide[i])
+					unitActionParts[i].SetActive(false);
 		}
 
 		public void HideUICities()
 		{
-			throw new NotImplementedException("#9");
+			uiCities.SetActive(false);
 		}
 
 		public void HideUIPlayers()
 		{
-			throw new NotImplementedException("#9");
+			uiPlayers.SetActive(false);
 		}
 
 		public void HideUITroops()
 		{
-			throw new NotImplementedException("#9");
+			uiTroops.SetActive(false);
 		}
 
 		public void HideUICommBoard()
 		{
-			throw new NotImplementedException("#9");
+			uiCommBoard.SetActive(false);
 		}
 
 		public void ShowNotificationWindow()
 		{
-			throw new NotImplementedException("#9");
+			notificationHelper.gameObject.SetActive(true);
 		}
 
 		public void HideNotificationWindow()
 		{
-			throw new NotImplementedException("#9");
+			notificationHelper.gameObject.SetActive(false);
 		}
 
 		public void ClearNotificationWindow()
 		{
-			throw new NotImplementedException("#9");
+			Transform grid = notificationHelper.gridNotification.transform;
+			for (int i = 0; i < grid.childCount; i++)
+				Destroy(grid.GetChild(i).gameObject);
 		}
 
 		public void ShowWaitingMessage(string message)
 		{
-			throw new NotImplementedException("#9");
+			if (_waitingHelper == null)
+				_waitingHelper = (UIWaitingHelper)FindObjectOfType(typeof(UIWaitingHelper));
+			_waitingHelper.gameObject.SetActive(true);
+			_waitingHelper.SetText(message);
 		}
 
 		public void HideWaitingMessage()
 		{
-			throw new NotImplementedException("#9");
+			_waitingHelper.gameObject.SetActive(false);
 		}
 
 		public void OpenTechnologyUI()
 		{
-			throw new NotImplementedException("#9");
+			technologyUIHelper.gameObject.SetActive(true);
+		}
+
+		/// <summary>
+		/// Slides a unit's object to target over a sixth of a second, unitIsMoving meanwhile.
+		/// </summary>
+		IEnumerator Glide(Transform unitTransform, Vector3 target)
+		{
+			Vector3 start = unitTransform.position;
+			for (int frame = 1; frame <= 10; frame++)
+			{
+				yield return null;
+				unitTransform.position = Vector3.Lerp(start, target, frame / 10f);
+			}
+			unitIsMoving = false;
 		}
 
 		public void QuitGame()
 		{
-			throw new NotImplementedException("#9");
+			Global.ClearVariables();
+			UnityEngine.SceneManagement.SceneManager.LoadScene(Global.mainMenuScene);
 		}
 
 		/// <summary>
@@ -1132,6 +1349,48 @@ namespace DalreLor.Shared.Hex {
 		{
 			yield return new WaitForSeconds(seconds);
 			messageBoxObject.SetActive(false);
+		}
+
+		void OnEnable () {
+			sendErrorLogConfirmed = SendErrorLogConfirmed;
+			sendErrorLogCanceled = SendErrorLogCanceled;
+			Application.logMessageReceived += CheckCrash;
+		}
+
+		void OnDisable () {
+			Application.logMessageReceived -= CheckCrash;
+		}
+
+		/// <summary>
+		/// The first exception logged during play crashes the game: the error report is made and
+		/// the running world (the one Global's answers act on) asks whether to send it.
+		/// </summary>
+		void CheckCrash (string condition, string stackTrace, LogType type) {
+			if (type != LogType.Exception || bGameCrashed || instance != this)
+				return;
+			bGameCrashed = true;
+			Global.gameCrashed = true;
+			Global.errorLog = new ErrorLogAPI() {
+				message = condition,
+				stackTrace = stackTrace,
+				gameVersion = Global.version,
+				deviceId = Global.deviceId,
+				platform = Application.platform.ToString(),
+				date = DateTime.UtcNow.ToString("u")
+			};
+			inputBoxHelper.btnYes.onClick.AddListener(sendErrorLogConfirmed);
+			inputBoxHelper.btnNo.onClick.AddListener(sendErrorLogCanceled);
+			ShowInputBox(translationManager.GetTranslation("SendErrorLog"), false, UIInputBoxHelper.InputBoxTypeEnum.YesNo, string.Empty, string.Empty);
+		}
+
+		void SendErrorLogConfirmed () {
+			inputBoxHelper.gameObject.SetActive(false);
+			Global.CallMyCivAPIErrorLog();
+		}
+
+		void SendErrorLogCanceled () {
+			inputBoxHelper.gameObject.SetActive(false);
+			Global.DontCallMyCivAPI();
 		}
 	}
 }

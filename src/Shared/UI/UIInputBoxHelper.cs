@@ -10,9 +10,13 @@ namespace DalreLor.Shared.UI
     {
         public enum InputBoxTypeEnum
         {
-            Ok
+            Ok,
+            YesNo
         }
 
+        public Text txtMessage;
+        public Text txtInput;
+        public Text txtPlaceholder;
         public Button btnOk;
         public Button btnYes;
         public Button btnNo;

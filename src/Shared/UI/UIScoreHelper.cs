@@ -11,6 +11,7 @@ namespace DalreLor.Shared.UI
     /// </summary>
     public class UIScoreHelper : MonoBehaviour
     {
+        public GameObject playerScorePrefab;
         public Text txtTitle;
 
         /// <summary>
@@ -18,7 +19,11 @@ namespace DalreLor.Shared.UI
         /// </summary>
         public void AddHelper(Player player)
         {
-            throw new NotImplementedException("#7");
+            GameObject line = (GameObject)Instantiate(playerScorePrefab);
+            line.transform.SetParent(transform);
+            player.scoreHelper = line.GetComponent<UIPlayerScoreHelper>();
+            player.scoreHelper.txtLeaderName.text = player.civilization.leaderName;
+            player.scoreHelper.imgBackground.color = player.color;
         }
 
         /// <summary>
