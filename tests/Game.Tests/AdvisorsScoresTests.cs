@@ -6,6 +6,7 @@ using DalreLor.MyCiv;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.Hex;
 using DalreLor.Shared.Hex.Generator;
+using DalreLor.Shared.Hex.Pathfinding;
 using DalreLor.Shared.UI;
 using DalreLor.Shared.Utils;
 using UnityEngine;
@@ -223,6 +224,13 @@ namespace Game.Tests
             owner.gold = 159;
             item.UpdateConstructInfo();
             Assert.False(mgr.btnBuy.interactable);
+            mgr.citySelected.constructType = ConstructTypeEnum.Building;
+            mgr.citySelected.buildingInConstruction = item.buildingType;
+            mgr.citySelected.productionStock = 30;
+            item.UpdateConstructInfo();
+            Assert.Equal("Buy: 40 $", mgr.txtBuy.text);
+            Assert.True(mgr.btnBuy.interactable);
+            mgr.citySelected.constructType = ConstructTypeEnum.Nothing;
             owner.gold = 1000;
             mgr.citySelected.alreadyBought = true;
             item.UpdateConstructInfo();
@@ -258,16 +266,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CoastPathsStopWhereTheirMediumEnds()
+        public void PathsToTheNearestCoastStopWhereTheirMediumEnds()
         {
-            Func<BiomeEnum, HexData> hex = b => new HexData(0, 0, null, HexTypeEnum.SixVertices, b);
-            List<HexData> path = new[] { BiomeEnum.Ocean, BiomeEnum.Coast, BiomeEnum.Grassland, BiomeEnum.Coast }.Select(hex).ToList();
-            _world.UpdateWaterPathToNearestCoast(path);
-            Assert.Equal(new[] { BiomeEnum.Ocean, BiomeEnum.Coast }, path.Select(h => h.biome).ToArray());
-
-            path = new[] { BiomeEnum.Grassland, BiomeEnum.Forest, BiomeEnum.Coast, BiomeEnum.Grassland }.Select(hex).ToList();
+            // One row: two land hexes then two ocean hexes, each the left/right neighbour of the next.
+            HexData[] row = new[] { BiomeEnum.Grassland, BiomeEnum.Forest, BiomeEnum.Ocean, BiomeEnum.Ocean }
+                .Select((b, x) => new HexData(x, 0, null, HexTypeEnum.SixVertices, b)).ToArray();
+            for (int x = 0; x < 3; x++)
+            {
+                row[x].neighbors[0] = row[x + 1];
+                row[x + 1].neighbors[1] = row[x];
+            }
+            List<HexData> path = HexPathFinder.FindLandPathToNearestCoast(row[0], row[3], null).GetPath();
             _world.UpdateLandPathToNearestCoast(path);
-            Assert.Equal(new[] { BiomeEnum.Grassland, BiomeEnum.Forest }, path.Select(h => h.biome).ToArray());
+            Assert.Equal(new[] { row[0], row[1] }, path.ToArray());
+
+            path = HexPathFinder.FindWaterPathToNearestCoast(row[3], row[0], null).GetPath();
+            _world.UpdateWaterPathToNearestCoast(path);
+            Assert.Equal(new[] { row[3], row[2] }, path.ToArray());
         }
     }
 }

@@ -1431,7 +1431,7 @@ namespace DalreLor.Shared.Hex
                                                     if(path != null)
                                                     {
                                                         List<HexData> landPath = path.GetPath();
-                                                        UpdateLandPathToNearestCoast(landPath);
+                                                        UpdateWaterPathToNearestCoast(landPath);
 
                                                         if (landPath.Count > 0)
                                                         {
