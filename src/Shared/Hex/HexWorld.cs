@@ -3,6 +3,10 @@ using System;
 using System.Collections.Generic;
 using DalreLor.MyCiv;
 using System.Linq;
+using System.IO;
+using System.Xml;
+using System.Security;
+using System.Globalization;
 using DalreLor.Shared.Utils;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.UI;
@@ -934,14 +938,55 @@ namespace DalreLor.Shared.Hex {
 			throw new NotImplementedException("#7");
 		}
 
+		/// <summary>
+		/// Writes the game to file: its name on the first line (what the saved games list shows),
+		/// then the XML that the load reads. Players, cities and diplomacy refer to each other by
+		/// their place in Global.players and in their owner's cities.
+		/// </summary>
 		public void SaveGame(string file, string name, FilePlaceEnum filePlace)
 		{
-			throw new NotImplementedException("#8");
+			CultureInfo ic = CultureInfo.InvariantCulture;
+			StreamWriter sw = new StreamWriter(file, false, System.Text.Encoding.UTF8);
+			sw.WriteLine(name);
+			sw.WriteLine(string.Format(ic, "<SavedGame Version=\"{0}\" TurnNumber=\"{1}\">", Global.saveGameVersion, Global.turnNumber));
+			sw.WriteLine(string.Format(ic, "<WorldParam NbAI=\"{0}\" OnlyAI=\"{1}\" UseFogOfWar=\"{2}\" WithBarbarians=\"{3}\" BarbarianQuantity=\"{4}\" DifficultyLevel=\"{5}\" WorldClimat=\"{6}\" Percents=\"{7};{8};{9};{10};{11};{12};{13};{14};{15}\"/>",
+				worldParam.nbAI, worldParam.onlyAI, worldParam.useFogOfWar, worldParam.withBarbarians, worldParam.barbarianQuantity, worldParam.difficultyLevel, worldParam.worldClimat,
+				worldParam.desertPercent, worldParam.tundraPercent, worldParam.mountainPercent, worldParam.plainPercent, worldParam.grassPercent, worldParam.forestPercent,
+				worldParam.junglePercent, worldParam.lakePercent, worldParam.marshPercent));
+			// Floats are written to read back exactly, so each island is generated again the same.
+			foreach (HexMap map in maps)
+				sw.WriteLine(string.Format(ic, "<Island Id=\"{0}\" Seed=\"{1}\" IslandSeed=\"{2}\" Shape=\"{3}\" Factor=\"{4:R}\" Size=\"{5}\" RandomBiome=\"{6}\" X=\"{7:R}\" Z=\"{8:R}\" HexX=\"{9}\" HexY=\"{10}\"/>",
+					map.id, map._seed, map._islandSeed, map._shape, map._islandFactor, map._mapSize, map._randomBiome, map.offset.x, map.offset.y, map.hexOffset.x, map.hexOffset.y));
+			foreach (Player player in Global.players) {
+				sw.WriteLine(string.Format(ic, "<Player Name=\"{0}\" Control=\"{1}\" Civilization=\"{2}\" Color=\"{3:R};{4:R};{5:R};{6:R}\" DifficultyLevel=\"{7}\" Age=\"{8}\" Gold=\"{9}\" Search=\"{10}\" SearchPoint=\"{11}\">",
+					SecurityElement.Escape(player.name), player.control, player.civilization != null ? player.civilization.race.ToString() : string.Empty, player.color.r, player.color.g,
+					player.color.b, player.color.a, player.difficultyLevel, player.civilizationAge.age, player.gold,
+					player.currentSearch != null ? player.currentSearch.type : TechnologyTypeEnum.None, player.searchPoint));
+				foreach (CivilizationAbility ability in player.abilities)
+					sw.WriteLine("<Ability Value=\"" + ability.value + "\">" + ability.ability + "</Ability>");
+				foreach (TechnologyType technology in player.technologies)
+					sw.WriteLine("<Technology>" + technology.type + "</Technology>");
+				foreach (PlayerDiplomacy pd in player.diplomacy)
+					sw.WriteLine("<Diplomacy Player=\"" + Global.players.IndexOf(pd.player) + "\" LastCommunication=\"" + pd.lastCommunication + "\">" + pd.diplomacy + "</Diplomacy>");
+				foreach (City city in player.cities)
+					sw.WriteLine(string.Format(ic, "<City X=\"{0}\" Y=\"{1}\" Size=\"{2}\" Hp=\"{3}\"/>", city.position.x, city.position.y, city.size, city.hp));
+				// Origin is the place of the unit's city among its owner's cities (-1: none).
+				foreach (Unit unit in player.units)
+					sw.WriteLine(string.Format(ic, "<Unit Type=\"{0}\" X=\"{1}\" Y=\"{2}\" Origin=\"{3}\" Hp=\"{4}\" Mp=\"{5}\" Action=\"{6}\" Target=\"{7}\" Improvement=\"{8}\" UrbanImprovement=\"{9}\" Turns=\"{10}\"/>",
+						unit.type.type, unit.position.x, unit.position.y, player.cities.IndexOf(unit.origin), unit.currentHitPoints, unit.currentMovePoints, unit.currentAction,
+						unit.targetPosition.HasValue ? unit.targetPosition.Value.x + ";" + unit.targetPosition.Value.y : string.Empty, unit.improvement, unit.urbanImprovement, unit.turnsForEndingAction));
+				sw.WriteLine("</Player>");
+			}
+			sw.WriteLine("</SavedGame>");
+			sw.Close();
 		}
 
+		/// <summary>
+		/// Saves the game that crashed into its own file of Global.savedGameError.
+		/// </summary>
 		public void SaveCrashedGame()
 		{
-			throw new NotImplementedException("#8");
+			SaveGame(Global.savedGameError + DateTime.Now.ToString("yyyyMMddHHmmss") + ".myciv", "Crash " + DateTime.Now.ToString("yyyy-MM-dd HH:mm") + " Turn " + Global.turnNumber, FilePlaceEnum.Local);
 		}
 
 		/// <summary>
