@@ -990,6 +990,128 @@ namespace DalreLor.Shared.Hex {
 		}
 
 		/// <summary>
+		/// The saved game being loaded: read by LoadIslands, used again by LoadPlayers.
+		/// </summary>
+		private XmlDocument _savedGame;
+
+		/// <summary>
+		/// The start of the saved game Global.savedGameToLoad, before the islands' own start: the
+		/// save's XML (after its name line), the world's settings, and each island with its saved
+		/// HexMap, which HexIsland.LoadIsland generates again.
+		/// </summary>
+		List<HexIsland> LoadIslands () {
+			string[] lines = File.ReadAllLines(Global.savedGameToLoad);
+			_savedGame = new XmlDocument();
+			_savedGame.LoadXml(string.Join("\n", lines, 1, lines.Length - 1));
+			XmlElement wp = _savedGame.DocumentElement["WorldParam"];
+			worldParam.nbAI = Attr<int>(wp, "NbAI");
+			worldParam.onlyAI = Attr<bool>(wp, "OnlyAI");
+			worldParam.useFogOfWar = Attr<bool>(wp, "UseFogOfWar");
+			worldParam.withBarbarians = Attr<bool>(wp, "WithBarbarians");
+			worldParam.barbarianQuantity = Attr<int>(wp, "BarbarianQuantity");
+			worldParam.difficultyLevel = Attr<AIDifficultyLevelEnum>(wp, "DifficultyLevel");
+			worldParam.worldClimat = Attr<HexWorldParam.WorldClimatEnum>(wp, "WorldClimat");
+			int[] percents = Array.ConvertAll(wp.GetAttribute("Percents").Split(';'), int.Parse);
+			worldParam.desertPercent = percents[0];
+			worldParam.tundraPercent = percents[1];
+			worldParam.mountainPercent = percents[2];
+			worldParam.plainPercent = percents[3];
+			worldParam.grassPercent = percents[4];
+			worldParam.forestPercent = percents[5];
+			worldParam.junglePercent = percents[6];
+			worldParam.lakePercent = percents[7];
+			worldParam.marshPercent = percents[8];
+			List<HexIsland> islands = new List<HexIsland>();
+			foreach (XmlElement e in _savedGame.DocumentElement.SelectNodes("Island")) {
+				HexIsland island = AddIsland(Attr<float>(e, "X"), Attr<float>(e, "Z"), Attr<int>(e, "HexX"), Attr<int>(e, "HexY"), Attr<HexMapSizeEnum>(e, "Size")).GetComponent<HexIsland>();
+				island.seed = Attr<uint>(e, "Seed");
+				island.islandSeed = Attr<uint>(e, "IslandSeed");
+				island.islandShape = Attr<HexMapShapeEnum>(e, "Shape");
+				island.islandFactor = Attr<double>(e, "Factor");
+				island.randiomBiome = Attr<bool>(e, "RandomBiome");
+				island.id = Attr<int>(e, "Id");
+				island.hexMap = new HexMap(island.hexSize, island.offset, island.hexOffset, this, island.seed, island.islandSeed, island.islandShape, island.islandFactor, island.islandSize, island, island.randiomBiome);
+				island.hexMap.id = island.id;
+				islands.Add(island);
+			}
+			return islands;
+		}
+
+		/// <summary>
+		/// The rest of the saved game, once the world grid is built: the players with their
+		/// cities and units, then their diplomacy (it names players by their place), and the turn
+		/// number. StartGame then goes on without InitPlayers.
+		/// </summary>
+		void LoadPlayers () {
+			InitMiniMap();
+			InitTradeUI();
+			XmlNodeList nodes = _savedGame.DocumentElement.SelectNodes("Player");
+			foreach (XmlElement e in nodes) {
+				float[] color = Array.ConvertAll(e.GetAttribute("Color").Split(';'), c => float.Parse(c, CultureInfo.InvariantCulture));
+				Player player = new Player(e.GetAttribute("Name"), new Race(), new Color(color[0], color[1], color[2], color[3]), Attr<PlayerControlEnum>(e, "Control"));
+				player.civilization = Global.civilizations.Find(c => c.race.ToString() == e.GetAttribute("Civilization"));
+				player.difficultyLevel = Attr<AIDifficultyLevelEnum>(e, "DifficultyLevel");
+				player.civilizationAge.age = Attr<CivilizationAgeEnum>(e, "Age");
+				player.gold = Attr<int>(e, "Gold");
+				player.currentSearch = GameData.instance.technologyTypes.Find(t => t.type == Attr<TechnologyTypeEnum>(e, "Search"));
+				player.searchPoint = Attr<int>(e, "SearchPoint");
+				Global.players.Add(player);
+				if (player.control == PlayerControlEnum.Human)
+					Global.userPlayer = player;
+				if (player.control == PlayerControlEnum.Barbarian)
+					barbarianPlayer = player;
+				else
+					uiScoreHelper.AddHelper(player);
+				foreach (XmlElement a in e.SelectNodes("Ability"))
+					player.abilities.Add(new CivilizationAbility() { ability = (CivilizationAbilityEnum)Enum.Parse(typeof(CivilizationAbilityEnum), a.InnerText), value = Attr<int>(a, "Value") });
+				foreach (XmlElement t in e.SelectNodes("Technology"))
+					player.technologies.Add(GameData.instance.technologyTypes.Find(tt => tt.type.ToString() == t.InnerText));
+				foreach (XmlElement c in e.SelectNodes("City")) {
+					HexPoint point = new HexPoint(Attr<int>(c, "X"), Attr<int>(c, "Y"));
+					City city = PlaceCity(HexToPixel3(point.x, point.y), point, player.civilizationAge.age, Attr<int>(c, "Size"), c.GetAttribute("Name"), player);
+					city.hp = Attr<int>(c, "Hp");
+					if (player == Global.userPlayer)
+						SetMapVisibility(point.x, point.y, HexVisibility.Visible, 1);
+				}
+				foreach (XmlElement u in e.SelectNodes("Unit")) {
+					int origin = Attr<int>(u, "Origin");
+					Unit unit = PlaceUnit(Attr<UnitTypeEnum>(u, "Type"), new HexPoint(Attr<int>(u, "X"), Attr<int>(u, "Y")), player, origin >= 0 ? player.cities[origin] : null);
+					unit.currentHitPoints = Attr<int>(u, "Hp");
+					unit.currentMovePoints = Attr<int>(u, "Mp");
+					unit.currentAction = Attr<UnitActionEnum>(u, "Action");
+					string[] target = u.GetAttribute("Target").Split(';');
+					if (target.Length == 2)
+						unit.targetPosition = new HexPoint(int.Parse(target[0]), int.Parse(target[1]));
+					unit.improvement = Attr<TerrainImprovementTypeEnum>(u, "Improvement");
+					unit.urbanImprovement = Attr<UrbanImprovementTypeEnum>(u, "UrbanImprovement");
+					unit.turnsForEndingAction = Attr<int>(u, "Turns");
+					if (player == Global.userPlayer)
+						SetMapVisibility(unit.position.x, unit.position.y, HexVisibility.Visible, 1);
+				}
+			}
+			for (int i = 0; i < nodes.Count; i++) {
+				foreach (XmlElement d in nodes[i].SelectNodes("Diplomacy"))
+					Global.players[i].diplomacy.Add(new PlayerDiplomacy() { player = Global.players[Attr<int>(d, "Player")], diplomacy = (DiplomacyTypeEnum)Enum.Parse(typeof(DiplomacyTypeEnum), d.InnerText), lastCommunication = Attr<int>(d, "LastCommunication") });
+			}
+			// Before UpdateTurnNumber counts it on, as in InitPlayers.
+			Global.turnNumber = Attr<int>(_savedGame.DocumentElement, "TurnNumber") - 1;
+			UpdateResources();
+			UpdateTurnNumber();
+			uiResourcePanel.SetActive(true);
+		}
+
+		/// <summary>
+		/// An attribute of the save read as T: an enum by its name, anything else in the invariant
+		/// culture that wrote it.
+		/// </summary>
+		static T Attr<T>(XmlElement e, string name) {
+			string value = e.GetAttribute(name);
+			if (typeof(T).IsEnum)
+				return (T)Enum.Parse(typeof(T), value);
+			return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>
 		/// Moves a unit to position at once (a unit carried by a moving transport).
 		/// </summary>
 		public void MoveUnit(Unit unit, HexPoint position)
