@@ -1093,6 +1093,13 @@ namespace DalreLor.Shared.Hex {
 				foreach (XmlElement d in nodes[i].SelectNodes("Diplomacy"))
 					Global.players[i].diplomacy.Add(new PlayerDiplomacy() { player = Global.players[Attr<int>(d, "Player")], diplomacy = (DiplomacyTypeEnum)Enum.Parse(typeof(DiplomacyTypeEnum), d.InnerText), lastCommunication = Attr<int>(d, "LastCommunication") });
 			}
+			// The computer players the user has not met are shown unknown, as InitPlayers shows them.
+			foreach (PlayerDiplomacy pd in Global.userPlayer.diplomacy) {
+				if (pd.diplomacy == DiplomacyTypeEnum.Unknown && pd.player.control == PlayerControlEnum.IA) {
+					pd.player.scoreHelper.txtLeaderName.text = strUnknown;
+					pd.player.scoreHelper.imgBackground.color = colorUnknown;
+				}
+			}
 			// Before UpdateTurnNumber counts it on, as in InitPlayers.
 			Global.turnNumber = Attr<int>(_savedGame.DocumentElement, "TurnNumber") - 1;
 			UpdateResources();
