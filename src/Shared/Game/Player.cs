@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using DalreLor.MyCiv;
 using DalreLor.Shared.Hex;
+using DalreLor.Shared.Hex.Pathfinding;
 using DalreLor.Shared.Net;
 using DalreLor.Shared.UI;
 using UnityEngine;
@@ -37,9 +39,9 @@ namespace DalreLor.Shared.Game
 
         // Research
         /// <summary>
-        /// The technology searched, or null.
+        /// The technology searched; one of type None while nothing is searched.
         /// </summary>
-        public TechnologyType currentSearch;
+        public TechnologyType currentSearch = new TechnologyType();
         public int searchPoint;
         public int searchPointPerTurn;
         public List<TechnologyType> technologies = new List<TechnologyType>();
@@ -80,9 +82,22 @@ namespace DalreLor.Shared.Game
 
         #region Start of the game
 
+        /// <summary>
+        /// Spends the civilisation points, one at a time, on abilities the user could choose.
+        /// </summary>
         public void ChooseRandomAbilities()
         {
-            throw new NotImplementedException("#7");
+            for (int i = 0; i < Global.civilizationPoints; i++)
+            {
+                CivilizationAbilityEnum ability = Global.abilities[UnityEngine.Random.Range(0, Global.abilities.Count)].ability;
+                CivilizationAbility ca = abilities.Find(a => a.ability == ability);
+                if (ca == null)
+                {
+                    ca = new CivilizationAbility() { ability = ability };
+                    abilities.Add(ca);
+                }
+                ca.value++;
+            }
         }
 
         /// <summary>
@@ -90,17 +105,19 @@ namespace DalreLor.Shared.Game
         /// </summary>
         public Civilization ChooseRandomCivilization(List<Civilization> civilizations)
         {
-            throw new NotImplementedException("#7");
+            civilization = civilizations[UnityEngine.Random.Range(0, civilizations.Count)];
+            abilities.AddRange(civilization.abilities);
+            return civilization;
         }
 
         public void EarnTechnology(TechnologyTypeEnum technology)
         {
-            throw new NotImplementedException("#7");
+            technologies.Add(GameData.instance.GetTechnologyType(technology));
         }
 
         public void SetDiplomacy(Player player, DiplomacyTypeEnum diplomacyType)
         {
-            throw new NotImplementedException("#7");
+            diplomacy.Find(pd => pd.player == player).diplomacy = diplomacyType;
         }
 
         #endregion
@@ -109,7 +126,7 @@ namespace DalreLor.Shared.Game
 
         public List<TechnologyType> GetAvailableSearches()
         {
-            throw new NotImplementedException("#9");
+            return GameData.instance.technologyTypes.FindAll(t => t.type != TechnologyTypeEnum.None && !technologies.Exists(k => k.type == t.type));
         }
 
         /// <summary>
@@ -117,7 +134,19 @@ namespace DalreLor.Shared.Game
         /// </summary>
         public List<HexData> GetUnitPath(Unit unit)
         {
-            throw new NotImplementedException("#9");
+            HexData target = HexWorld.instance.GetHexData(unit.targetPosition.Value);
+            HexPath<HexData> path;
+            if (unit.type.dimension == UnitDimensionEnum.Land)
+                path = HexPathFinder.FindLandPath(unit.unitHexData, target, unit);
+            else if (unit.type.dimension == UnitDimensionEnum.Naval)
+                path = HexPathFinder.FindWaterPathToNearestCoast(unit.unitHexData, target, unit);
+            else
+                path = HexPathFinder.FindPath(unit.unitHexData, target);
+            if (path == null)
+                return null;
+            List<HexData> hexes = path.GetPath();
+            hexes.RemoveAt(0);
+            return hexes;
         }
 
         #endregion
