@@ -27,6 +27,7 @@ static class Program
             case "server": return ServerScene.Run(args);
             case "island": return IslandScene.Run(args);
             case "world": return WorldScene.Run(args);
+            case "world-load": return WorldLoadScene.Run(args);
             default:
                 return Usage();
         }
@@ -35,7 +36,7 @@ static class Program
     static int Usage()
     {
         Console.Error.WriteLine("usage: Example.exe resource | ui | territory FILE | menu | server [SECONDS] | world 0");
-        Console.Error.WriteLine("       Example.exe island SEED ISLANDSEED SIZE SHAPE | island SEED ISLANDSEED TILEFILE");
+        Console.Error.WriteLine("       Example.exe island SEED ISLANDSEED SIZE SHAPE | island SEED ISLANDSEED TILEFILE | world-load FILE [TURNS]");
         return 2;
     }
 

@@ -15,9 +15,15 @@ using UnityEngine.UI;
 
 static class WorldScene
 {
+    // Set by world-load: the saved game the menu would have chosen.
+    public static string savedGame = string.Empty;
+
     public static int Run(string[] args)
     {
         Global.ClearVariables();
+        // As the menu does: the saved games listed (their folders made), the one chosen to load.
+        Global.LoadSavedGamesInfo();
+        Global.savedGameToLoad = savedGame;
         Global.LoadCitiesName();
         Global.civSelected = Global.civilizations[0];
         Global.worldParam.nbAI = 2;
@@ -85,8 +91,11 @@ static class WorldScene
             Console.Error.WriteLine("the world did not start (see " + Global.errorLogFile + ")");
             return 1;
         }
-        Console.WriteLine("name box: " + world.inputBoxHelper.txtMessage.text + " [" + world.inputBoxHelper.txtPlaceholder.text + "] OK");
-        world.inputBoxHelper.btnOk.onClick.Invoke();
+        if (Global.savedGameToLoad == string.Empty)
+        {
+            Console.WriteLine("name box: " + world.inputBoxHelper.txtMessage.text + " [" + world.inputBoxHelper.txtPlaceholder.text + "] OK");
+            world.inputBoxHelper.btnOk.onClick.Invoke();
+        }
 
         Console.WriteLine(world.maps.Count + " islands of " + world.maps[0].width + "x" + world.maps[0].height + " hexes; world " + world.worldHexWidth + "x" + world.worldHexHeight + " hexes");
         foreach (Player p in Global.players)

@@ -1,9 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using DalreLor.MyCiv;
+using DalreLor.Shared.Camera;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.Hex;
+using DalreLor.Shared.Hex.Generator;
 using DalreLor.Shared.UI;
+using DalreLor.Shared.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -14,6 +20,7 @@ namespace Game.Tests
     {
         readonly string _dir = Path.Combine(Path.GetTempPath(), "save-" + Guid.NewGuid().ToString("N")) + "/";
         readonly string[] _folders = { Global.savedGameFolder, Global.savedGameError };
+        readonly List<Civilization> _oldCivilizations = Global.civilizations;
 
         public SaveGameTests()
         {
@@ -22,6 +29,9 @@ namespace Game.Tests
             Global.savedGameFolder = _dir + "SavedGames/";
             Global.savedGameError = _dir + "SavedGamesError/";
             Global.LoadSavedGamesInfo();
+            Global.civilizations = new List<Civilization>();
+            foreach (CivilizationEnum race in new[] { CivilizationEnum.American, CivilizationEnum.English, CivilizationEnum.French })
+                Global.civilizations.Add(new Civilization() { race = race, name = race.ToString(), leaderName = "Leader " + race });
         }
 
         public void Dispose()
@@ -29,6 +39,7 @@ namespace Game.Tests
             Global.savedGameFolder = _folders[0];
             Global.savedGameError = _folders[1];
             Global.savedGames.Clear();
+            Global.civilizations = _oldCivilizations;
             Directory.Delete(_dir, true);
             Global.ClearVariables();
             EngineLoop.Reset();
@@ -38,7 +49,154 @@ namespace Game.Tests
         {
             HexWorld world = new GameObject("HexWorld").AddComponent<HexWorld>();
             world.worldParam = new HexWorldParam();
+            typeof(HexWorld).GetField("_hexes", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(world, new HexData[0, 0]);
             return world;
+        }
+
+        static GameObject Child(GameObject parent, string name, params Type[] components)
+        {
+            GameObject go = new GameObject(name, components);
+            go.transform.parent = parent.transform;
+            return go;
+        }
+
+        static GameObject Art(GameObject prefabs)
+        {
+            GameObject art = Child(prefabs, "Art", typeof(MeshFilter), typeof(MeshRenderer));
+            Mesh mesh = new Mesh();
+            mesh.vertices = new[] { Vector3.zero, Vector3.right, Vector3.forward };
+            mesh.triangles = new[] { 0, 2, 1 };
+            art.GetComponent<MeshFilter>().sharedMesh = mesh;
+            return art;
+        }
+
+        /// <summary>
+        /// A world scene as the game holds it (placeholder art), started until the game is on.
+        /// </summary>
+        static HexWorld StartWorld()
+        {
+            Global.civSelected = Global.civilizations[0];
+            new GameObject("GameData", typeof(GameData));
+            new GameObject("Camera", typeof(CameraHelper));
+            new GameObject("Water", typeof(MeshFilter), typeof(MeshRenderer)).GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            GameObject prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            GameObject go = new GameObject("HexWorld");
+            go.SetActive(false);
+            HexWorld world = go.AddComponent<HexWorld>();
+            world.hexSize = 1f;
+            world.islandPrefab = Child(prefabs, "Island", typeof(HexIsland));
+            world.coast = world.mountainObject = Art(prefabs);
+            world.mountainHeight = world.hillHeight = new Texture2D(1, 1);
+            world.tessellationLevel = 2;
+            world.numVerticesPerMountain = 61;
+            world.forestObject = world.jungleObject = Art(prefabs);
+            world.forestObject.AddComponent<TreeCreator>().material = new Material(Shader.Find("Standard"));
+            world.forests = world.jungles = new[] { new Texture2D(1, 1) };
+            world.forestRects = world.jungleRects = new[] { new Rect(0f, 0f, 1f, 1f) };
+            world.forestTexture = world.jungleTexture = new Texture2D(1, 1);
+            world.fogMaterial = new Material(Shader.Find("Standard"));
+            world.progressLoading = Child(prefabs, "ProgressLoading", typeof(ProgressLoading));
+            GameObject line = Child(prefabs, "PlayerScore", typeof(UIPlayerScoreHelper), typeof(Image));
+            line.GetComponent<UIPlayerScoreHelper>().txtLeaderName = Child(line, "Text", typeof(Text)).GetComponent<Text>();
+            line.GetComponent<UIPlayerScoreHelper>().imgBackground = line.GetComponent<Image>();
+            world.uiScoreHelper = new GameObject("Score").AddComponent<UIScoreHelper>();
+            world.uiScoreHelper.playerScorePrefab = line;
+            world.strUnknown = "???";
+            world.miniMapObject = new GameObject("MiniMap");
+            world.miniMapButtonObject = new GameObject("MiniMapButton");
+            world.uiResourcePanel = new GameObject("ResourcePanel");
+            world.txtGold = Child(world.uiResourcePanel, "Gold", typeof(Text)).GetComponent<Text>();
+            world.txtTurnNumber = Child(world.uiResourcePanel, "Turn", typeof(Text)).GetComponent<Text>();
+            world.translationManager = go.AddComponent<TranslationManager>();
+            world.inputBoxHelper = new GameObject("InputBox").AddComponent<UIInputBoxHelper>();
+            world.inputBoxHelper.gameObject.SetActive(false);
+            world.inputBoxHelper.txtMessage = Child(world.inputBoxHelper.gameObject, "Message", typeof(Text)).GetComponent<Text>();
+            world.inputBoxHelper.txtInput = Child(world.inputBoxHelper.gameObject, "Input", typeof(Text)).GetComponent<Text>();
+            world.inputBoxHelper.txtPlaceholder = Child(world.inputBoxHelper.gameObject, "Placeholder", typeof(Text)).GetComponent<Text>();
+            world.inputBoxHelper.btnOk = Child(world.inputBoxHelper.gameObject, "Ok", typeof(Button)).GetComponent<Button>();
+            go.SetActive(true);
+            Assert.True(EngineLoop.RunUntil(() => Global.gameState == Global.GameStateEnum.World, 100));
+            return world;
+        }
+
+        /// <summary>
+        /// All that a save must give back: each island's biomes, the turn, each player with its
+        /// research, diplomacy, cities and units.
+        /// </summary>
+        static string Describe(HexWorld world)
+        {
+            string s = "turn " + Global.turnNumber + "\n";
+            foreach (HexMap map in world.maps)
+                s += map.hexOffset + ": " + string.Join(",", map.lstHexes.Select(h => (int)h.biome + (h.terrainImprovement != null ? "/" + h.terrainImprovement.type : "")
+                    + (h.urbanImprovement != null ? "/" + h.urbanImprovement.type : ""))) + "\n";
+            foreach (Player p in Global.players)
+            {
+                s += string.Join(" ", p.name, p.control, p.civilization != null ? p.civilization.name : "-", p.color, p.gold, p.goldPerTurn, p.difficultyLevel, p.searchPoint,
+                    p.currentSearch != null ? p.currentSearch.type.ToString() : "-", p.scoreHelper != null ? p.scoreHelper.txtLeaderName.text : "-") + "\n";
+                s += string.Join(",", p.abilities.Select(a => a.ability + "=" + a.value)) + " | " + string.Join(",", p.technologies.Select(t => t.type))
+                    + " | " + string.Join(",", p.diplomacy.Select(d => Global.players.IndexOf(d.player) + ":" + d.diplomacy)) + "\n";
+                foreach (City c in p.cities)
+                    s += "city " + c.name + " " + c.position + " " + c.size + " " + c.hp + " " + c.ownedTerrains.Count + " " + c.foodStock + " " + c.productionStock + " "
+                        + c.constructType + " " + (c.unitInConstruction != null ? c.unitInConstruction.name : "-") + " " + c.food + "\n";
+                foreach (Unit u in p.units)
+                    s += "unit " + u.type.type + " " + u.position + " " + p.cities.IndexOf(u.origin) + " " + u.currentHitPoints + " " + u.currentMovePoints + " "
+                        + u.currentAction + " " + u.targetPosition + " " + u.turnsForEndingAction + " " + u.unitHexData.units.Contains(u) + " "
+                        + p.units.IndexOf(u.transportedInUnit) + " " + u.transportedUnits.Count + "\n";
+            }
+            return s;
+        }
+
+        [Fact]
+        public void SaveThenLoadGivesTheSameWorldPlayersCitiesAndUnits()
+        {
+            UnityEngine.Random.InitState(3);
+            Global.worldParam.nbAI = 2;
+            Global.worldParam.withBarbarians = true;
+            Global.worldParam.barbarianQuantity = 1;
+            Global.worldParam.useFogOfWar = true;
+            HexWorld world = StartWorld();
+            world.inputBoxHelper.txtInput.text = "Ada <&>";
+            world.inputBoxHelper.btnOk.onClick.Invoke();
+            Player user = Global.userPlayer;
+            user.gold = 120;
+            user.searchPoint = 7;
+            user.EarnTechnology(TechnologyTypeEnum.Pottery);
+            user.currentSearch = GameData.instance.technologyTypes.Find(t => t.type == TechnologyTypeEnum.Mining);
+            Global.players[1].SetDiplomacy(Global.players[2], DiplomacyTypeEnum.War);
+            Unit settler = user.units[0];
+            City city = world.PlaceCity(world.HexToPixel3(settler.position.x, settler.position.y), settler.position, user.civilizationAge.age, 3, "Adaville", user);
+            city.hp = 15;
+            city.foodStock = 4;
+            city.productionStock = 9;
+            city.constructType = ConstructTypeEnum.Unit;
+            city.unitInConstruction = GameData.instance.unitTypes.Find(t => t.type == UnitTypeEnum.Archer);
+            world.PlaceTerrainImprovement(settler.position, TerrainImprovementTypeEnum.Farm);
+            world.PlaceUrbanImprovement(settler.position, UrbanImprovementTypeEnum.Roads);
+            Unit ship = world.PlaceUnit(UnitTypeEnum.CargoShip, settler.position, user);
+            settler.transportedInUnit = ship;
+            ship.transportedUnits.Add(settler);
+            Unit warrior = world.PlaceUnit(UnitTypeEnum.Warrior, settler.position, user, city);
+            warrior.currentMovePoints = 0;
+            warrior.currentAction = UnitActionEnum.Move;
+            warrior.targetPosition = new HexPoint(2, 3);
+            warrior.turnsForEndingAction = 2;
+            Global.turnNumber = 5;
+            // The yields of every city, as an end of turn leaves them.
+            Global.players.ForEach(p => p.cities.ForEach(c => c.UpdateNumbers()));
+            string saved = Describe(world);
+            string file = Global.savedGameFolder + "game.myciv";
+            world.SaveGame(file, "My game", FilePlaceEnum.Local);
+
+            EngineLoop.Reset();
+            Global.ClearVariables();
+            Global.savedGameToLoad = file;
+            world = StartWorld();
+
+            Assert.Equal(saved, Describe(world));
+            Assert.Equal("5", world.txtTurnNumber.text);
+            Assert.False(world.inputBoxHelper.gameObject.activeSelf);
+            Assert.Equal(HexVisibility.Visible, Global.userPlayer.units[0].unitHexData.visibility);
         }
 
         [Fact]

@@ -181,6 +181,8 @@ namespace DalreLor.Shared.Hex {
 				_islands.Add(AddCustomIsland(tiles, _random.NextInt(), _random.NextInt()).GetComponent<HexIsland>());
 				// A custom island builds the map it is handed.
 				_islands[0].hexMap = new HexMap();
+			} else if (Global.savedGameToLoad != string.Empty) {
+				LoadIslands();
 			} else {
 				int side = Mathf.CeilToInt(Mathf.Sqrt(worldParam.nbAI + 1));
 				int size = (int)Mathf.Sqrt(Hex.GetNumPointsFromHexMapSize(HexMapSizeEnum.Medium));
@@ -216,6 +218,8 @@ namespace DalreLor.Shared.Hex {
 					CreateFogOfWar();
 				GenerateMapFoam();
 				SetMinMaxCamera();
+				if (Global.savedGameToLoad != string.Empty)
+					LoadPlayers();
 			}
 			_progress.SetPercent(100 * ready / _islands.Count, null);
 		}
@@ -1113,14 +1117,25 @@ namespace DalreLor.Shared.Hex {
 					sw.WriteLine("<Technology>" + technology.type + "</Technology>");
 				foreach (PlayerDiplomacy pd in player.diplomacy)
 					sw.WriteLine("<Diplomacy Player=\"" + Global.players.IndexOf(pd.player) + "\" LastCommunication=\"" + pd.lastCommunication + "\">" + pd.diplomacy + "</Diplomacy>");
+				// Of the construction only a unit is kept, and no buildings: the game has no building
+				// data to find one by.
 				foreach (City city in player.cities)
-					sw.WriteLine(string.Format(ic, "<City X=\"{0}\" Y=\"{1}\" Size=\"{2}\" Hp=\"{3}\"/>", city.position.x, city.position.y, city.size, city.hp));
-				// Origin is the place of the unit's city among its owner's cities (-1: none).
+					sw.WriteLine(string.Format(ic, "<City Name=\"{0}\" X=\"{1}\" Y=\"{2}\" Size=\"{3}\" Hp=\"{4}\" FoodStock=\"{5}\" ProductionStock=\"{6}\" Construct=\"{7}\"/>",
+						SecurityElement.Escape(city.name), city.position.x, city.position.y, city.size, city.hp, city.foodStock, city.productionStock,
+						city.constructType == ConstructTypeEnum.Unit ? city.unitInConstruction.type.ToString() : string.Empty));
+				// Origin and Transport are the places of the unit's city and ship among its owner's
+				// cities and units (-1: none).
 				foreach (Unit unit in player.units)
-					sw.WriteLine(string.Format(ic, "<Unit Type=\"{0}\" X=\"{1}\" Y=\"{2}\" Origin=\"{3}\" Hp=\"{4}\" Mp=\"{5}\" Action=\"{6}\" Target=\"{7}\" Improvement=\"{8}\" UrbanImprovement=\"{9}\" Turns=\"{10}\"/>",
-						unit.type.type, unit.position.x, unit.position.y, player.cities.IndexOf(unit.origin), unit.currentHitPoints, unit.currentMovePoints, unit.currentAction,
-						unit.targetPosition.HasValue ? unit.targetPosition.Value.x + ";" + unit.targetPosition.Value.y : string.Empty, unit.improvement, unit.urbanImprovement, unit.turnsForEndingAction));
+					sw.WriteLine(string.Format(ic, "<Unit Type=\"{0}\" X=\"{1}\" Y=\"{2}\" Origin=\"{3}\" Transport=\"{4}\" Hp=\"{5}\" Mp=\"{6}\" Action=\"{7}\" Target=\"{8}\" Improvement=\"{9}\" UrbanImprovement=\"{10}\" Turns=\"{11}\"/>",
+						unit.type.type, unit.position.x, unit.position.y, player.cities.IndexOf(unit.origin), player.units.IndexOf(unit.transportedInUnit), unit.currentHitPoints,
+						unit.currentMovePoints, unit.currentAction, unit.targetPosition.HasValue ? unit.targetPosition.Value.x + ";" + unit.targetPosition.Value.y : string.Empty,
+						unit.improvement, unit.urbanImprovement, unit.turnsForEndingAction));
 				sw.WriteLine("</Player>");
+			}
+			foreach (HexData hd in _hexes) {
+				if (hd.terrainImprovement != null || hd.urbanImprovement != null)
+					sw.WriteLine(string.Format(ic, "<Improvement X=\"{0}\" Y=\"{1}\" Terrain=\"{2}\" Urban=\"{3}\"/>", hd.worldPosition.x, hd.worldPosition.y,
+						hd.terrainImprovement != null ? hd.terrainImprovement.type : TerrainImprovementTypeEnum.None, hd.urbanImprovement != null ? hd.urbanImprovement.type : UrbanImprovementTypeEnum.None));
 			}
 			sw.WriteLine("</SavedGame>");
 			sw.Close();
@@ -1144,7 +1159,7 @@ namespace DalreLor.Shared.Hex {
 		/// save's XML (after its name line), the world's settings, and each island with its saved
 		/// HexMap, which HexIsland.LoadIsland generates again.
 		/// </summary>
-		List<HexIsland> LoadIslands () {
+		void LoadIslands () {
 			string[] lines = File.ReadAllLines(Global.savedGameToLoad);
 			_savedGame = new XmlDocument();
 			_savedGame.LoadXml(string.Join("\n", lines, 1, lines.Length - 1));
@@ -1166,7 +1181,6 @@ namespace DalreLor.Shared.Hex {
 			worldParam.junglePercent = percents[6];
 			worldParam.lakePercent = percents[7];
 			worldParam.marshPercent = percents[8];
-			List<HexIsland> islands = new List<HexIsland>();
 			foreach (XmlElement e in _savedGame.DocumentElement.SelectNodes("Island")) {
 				HexIsland island = AddIsland(Attr<float>(e, "X"), Attr<float>(e, "Z"), Attr<int>(e, "HexX"), Attr<int>(e, "HexY"), Attr<HexMapSizeEnum>(e, "Size")).GetComponent<HexIsland>();
 				island.seed = Attr<uint>(e, "Seed");
@@ -1177,9 +1191,8 @@ namespace DalreLor.Shared.Hex {
 				island.id = Attr<int>(e, "Id");
 				island.hexMap = new HexMap(island.hexSize, island.offset, island.hexOffset, this, island.seed, island.islandSeed, island.islandShape, island.islandFactor, island.islandSize, island, island.randiomBiome);
 				island.hexMap.id = island.id;
-				islands.Add(island);
+				_islands.Add(island);
 			}
-			return islands;
 		}
 
 		/// <summary>
@@ -1198,7 +1211,7 @@ namespace DalreLor.Shared.Hex {
 				player.difficultyLevel = Attr<AIDifficultyLevelEnum>(e, "DifficultyLevel");
 				player.civilizationAge.age = Attr<CivilizationAgeEnum>(e, "Age");
 				player.gold = Attr<int>(e, "Gold");
-				player.currentSearch = GameData.instance.technologyTypes.Find(t => t.type == Attr<TechnologyTypeEnum>(e, "Search"));
+				player.currentSearch = GameData.instance.GetTechnologyType(Attr<TechnologyTypeEnum>(e, "Search"));
 				player.searchPoint = Attr<int>(e, "SearchPoint");
 				Global.players.Add(player);
 				if (player.control == PlayerControlEnum.Human)
@@ -1210,15 +1223,22 @@ namespace DalreLor.Shared.Hex {
 				foreach (XmlElement a in e.SelectNodes("Ability"))
 					player.abilities.Add(new CivilizationAbility() { ability = (CivilizationAbilityEnum)Enum.Parse(typeof(CivilizationAbilityEnum), a.InnerText), value = Attr<int>(a, "Value") });
 				foreach (XmlElement t in e.SelectNodes("Technology"))
-					player.technologies.Add(GameData.instance.technologyTypes.Find(tt => tt.type.ToString() == t.InnerText));
+					player.EarnTechnology((TechnologyTypeEnum)Enum.Parse(typeof(TechnologyTypeEnum), t.InnerText));
 				foreach (XmlElement c in e.SelectNodes("City")) {
 					HexPoint point = new HexPoint(Attr<int>(c, "X"), Attr<int>(c, "Y"));
 					City city = PlaceCity(HexToPixel3(point.x, point.y), point, player.civilizationAge.age, Attr<int>(c, "Size"), c.GetAttribute("Name"), player);
 					city.hp = Attr<int>(c, "Hp");
+					city.foodStock = Attr<int>(c, "FoodStock");
+					city.productionStock = Attr<int>(c, "ProductionStock");
+					if (c.GetAttribute("Construct") != string.Empty) {
+						city.constructType = ConstructTypeEnum.Unit;
+						city.unitInConstruction = GameData.instance.unitTypes.Find(t => t.type == Attr<UnitTypeEnum>(c, "Construct"));
+					}
 					if (player == Global.userPlayer)
 						SetMapVisibility(point.x, point.y, HexVisibility.Visible, 1);
 				}
-				foreach (XmlElement u in e.SelectNodes("Unit")) {
+				XmlNodeList units = e.SelectNodes("Unit");
+				foreach (XmlElement u in units) {
 					int origin = Attr<int>(u, "Origin");
 					Unit unit = PlaceUnit(Attr<UnitTypeEnum>(u, "Type"), new HexPoint(Attr<int>(u, "X"), Attr<int>(u, "Y")), player, origin >= 0 ? player.cities[origin] : null);
 					unit.currentHitPoints = Attr<int>(u, "Hp");
@@ -1233,6 +1253,13 @@ namespace DalreLor.Shared.Hex {
 					if (player == Global.userPlayer)
 						SetMapVisibility(unit.position.x, unit.position.y, HexVisibility.Visible, 1);
 				}
+				for (int i = 0; i < units.Count; i++) {
+					int transport = Attr<int>((XmlElement)units[i], "Transport");
+					if (transport >= 0) {
+						player.units[i].transportedInUnit = player.units[transport];
+						player.units[transport].transportedUnits.Add(player.units[i]);
+					}
+				}
 			}
 			for (int i = 0; i < nodes.Count; i++) {
 				foreach (XmlElement d in nodes[i].SelectNodes("Diplomacy"))
@@ -1245,6 +1272,17 @@ namespace DalreLor.Shared.Hex {
 					pd.player.scoreHelper.imgBackground.color = colorUnknown;
 				}
 			}
+			foreach (XmlElement i in _savedGame.DocumentElement.SelectNodes("Improvement")) {
+				HexPoint point = new HexPoint(Attr<int>(i, "X"), Attr<int>(i, "Y"));
+				if (Attr<TerrainImprovementTypeEnum>(i, "Terrain") != TerrainImprovementTypeEnum.None)
+					PlaceTerrainImprovement(point, Attr<TerrainImprovementTypeEnum>(i, "Terrain"));
+				if (Attr<UrbanImprovementTypeEnum>(i, "Urban") != UrbanImprovementTypeEnum.None)
+					PlaceUrbanImprovement(point, Attr<UrbanImprovementTypeEnum>(i, "Urban"));
+			}
+			// The yields per turn, from the cities as they were.
+			foreach (Player player in Global.players)
+				foreach (City city in player.cities)
+					city.UpdateNumbers();
 			// Before UpdateTurnNumber counts it on, as in InitPlayers.
 			Global.turnNumber = Attr<int>(_savedGame.DocumentElement, "TurnNumber") - 1;
 			UpdateResources();
