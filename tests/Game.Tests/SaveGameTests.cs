@@ -40,6 +40,7 @@ namespace Game.Tests
             Global.savedGameError = _folders[1];
             Global.savedGames.Clear();
             Global.civilizations = _oldCivilizations;
+            Global.civSelected = null;
             Directory.Delete(_dir, true);
             Global.ClearVariables();
             EngineLoop.Reset();
