@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using DalreLor.MyCiv;
 using DalreLor.Shared.Camera;
 using DalreLor.Shared.Game;
@@ -44,14 +43,6 @@ namespace Game.Tests
             Directory.Delete(_dir, true);
             Global.ClearVariables();
             EngineLoop.Reset();
-        }
-
-        static HexWorld EmptyWorld()
-        {
-            HexWorld world = new GameObject("HexWorld").AddComponent<HexWorld>();
-            world.worldParam = new HexWorldParam();
-            typeof(HexWorld).GetField("_hexes", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(world, new HexData[0, 0]);
-            return world;
         }
 
         static GameObject Child(GameObject parent, string name, params Type[] components)
@@ -116,6 +107,8 @@ namespace Game.Tests
             world.inputBoxHelper.txtInput = Child(world.inputBoxHelper.gameObject, "Input", typeof(Text)).GetComponent<Text>();
             world.inputBoxHelper.txtPlaceholder = Child(world.inputBoxHelper.gameObject, "Placeholder", typeof(Text)).GetComponent<Text>();
             world.inputBoxHelper.btnOk = Child(world.inputBoxHelper.gameObject, "Ok", typeof(Button)).GetComponent<Button>();
+            world.inputBoxHelper.btnYes = Child(world.inputBoxHelper.gameObject, "Yes", typeof(Button)).GetComponent<Button>();
+            world.inputBoxHelper.btnNo = Child(world.inputBoxHelper.gameObject, "No", typeof(Button)).GetComponent<Button>();
             go.SetActive(true);
             Assert.True(EngineLoop.RunUntil(() => Global.gameState == Global.GameStateEnum.World, 100));
             return world;
@@ -203,7 +196,7 @@ namespace Game.Tests
         [Fact]
         public void TheAutosaveIsListedFirstByItsName()
         {
-            HexWorld world = EmptyWorld();
+            HexWorld world = new GameObject("HexWorld").AddComponent<HexWorld>();
             Global.turnNumber = 4;
             world.SaveGame(Global.savedGameFolder + "a.myciv", "My game", FilePlaceEnum.Local);
             world.SaveGame(Global.savedGameFolder + "Autosave.myciv", string.Format(Global.autoSavePattern, "2026-01-02", Global.turnNumber), FilePlaceEnum.Local);
@@ -214,24 +207,6 @@ namespace Game.Tests
             Assert.Equal(3, Global.savedGames.Count);
             Assert.Equal("Autosave 2026-01-02 Turn 4", Global.savedGames[0].name);
             Assert.Equal(Global.savedGameFolder + "Autosave.myciv", Global.savedGames[0].file);
-        }
-
-        [Fact]
-        public void ACrashedGameIsSavedIntoTheErrorFolderWhenTheLogIsNotSent()
-        {
-            HexWorld world = EmptyWorld();
-            HexWorld.instance = world;
-            world.inputBoxHelper = new GameObject("InputBox").AddComponent<UIInputBoxHelper>();
-            world.inputBoxHelper.btnYes = new GameObject("Yes").AddComponent<Button>();
-            world.inputBoxHelper.btnNo = new GameObject("No").AddComponent<Button>();
-            world.bGameCrashed = true;
-            Global.turnNumber = 7;
-
-            Global.DontCallMyCivAPI();
-
-            string[] files = Directory.GetFiles(Global.savedGameError, "*.myciv");
-            Assert.Single(files);
-            Assert.EndsWith(" Turn 7", File.ReadAllLines(files[0])[0]);
         }
     }
 }

@@ -1084,6 +1084,8 @@ namespace DalreLor.Shared.Hex {
 			inputBoxHelper.txtInput.text = inputText;
 			inputBoxHelper.txtPlaceholder.text = placeholder;
 			inputBoxHelper.btnOk.gameObject.SetActive(type == UIInputBoxHelper.InputBoxTypeEnum.Ok);
+			inputBoxHelper.btnYes.gameObject.SetActive(type == UIInputBoxHelper.InputBoxTypeEnum.YesNo);
+			inputBoxHelper.btnNo.gameObject.SetActive(type == UIInputBoxHelper.InputBoxTypeEnum.YesNo);
 			inputBoxHelper.gameObject.SetActive(true);
 		}
 
@@ -1132,7 +1134,7 @@ namespace DalreLor.Shared.Hex {
 						unit.improvement, unit.urbanImprovement, unit.turnsForEndingAction));
 				sw.WriteLine("</Player>");
 			}
-			foreach (HexData hd in _hexes) {
+			foreach (HexData hd in maps.SelectMany(m => m.lstHexes)) {
 				if (hd.terrainImprovement != null || hd.urbanImprovement != null)
 					sw.WriteLine(string.Format(ic, "<Improvement X=\"{0}\" Y=\"{1}\" Terrain=\"{2}\" Urban=\"{3}\"/>", hd.worldPosition.x, hd.worldPosition.y,
 						hd.terrainImprovement != null ? hd.terrainImprovement.type : TerrainImprovementTypeEnum.None, hd.urbanImprovement != null ? hd.urbanImprovement.type : UrbanImprovementTypeEnum.None));
@@ -1551,6 +1553,48 @@ namespace DalreLor.Shared.Hex {
 		public void ShowMessageBox(string message, float seconds)
 		{
 			throw new NotImplementedException("#11");
+		}
+
+		void OnEnable () {
+			sendErrorLogConfirmed = SendErrorLogConfirmed;
+			sendErrorLogCanceled = SendErrorLogCanceled;
+			Application.logMessageReceived += CheckCrash;
+		}
+
+		void OnDisable () {
+			Application.logMessageReceived -= CheckCrash;
+		}
+
+		/// <summary>
+		/// The first exception logged during play crashes the game: the error report is made and
+		/// the running world (the one Global's answers act on) asks whether to send it.
+		/// </summary>
+		void CheckCrash (string condition, string stackTrace, LogType type) {
+			if (type != LogType.Exception || bGameCrashed || instance != this)
+				return;
+			bGameCrashed = true;
+			Global.gameCrashed = true;
+			Global.errorLog = new ErrorLogAPI() {
+				message = condition,
+				stackTrace = stackTrace,
+				gameVersion = Global.version,
+				deviceId = Global.deviceId,
+				platform = Application.platform.ToString(),
+				date = DateTime.UtcNow.ToString("u")
+			};
+			inputBoxHelper.btnYes.onClick.AddListener(sendErrorLogConfirmed);
+			inputBoxHelper.btnNo.onClick.AddListener(sendErrorLogCanceled);
+			ShowInputBox(translationManager.GetTranslation("SendErrorLog"), false, UIInputBoxHelper.InputBoxTypeEnum.YesNo, string.Empty, string.Empty);
+		}
+
+		void SendErrorLogConfirmed () {
+			inputBoxHelper.gameObject.SetActive(false);
+			Global.CallMyCivAPIErrorLog();
+		}
+
+		void SendErrorLogCanceled () {
+			inputBoxHelper.gameObject.SetActive(false);
+			Global.DontCallMyCivAPI();
 		}
 	}
 }
