@@ -28,6 +28,7 @@ namespace Game.Tests
             EngineLoop.Reset();
             Global.ClearVariables();
             Global.savedGameError = Path.Combine(Path.GetTempPath(), "crashed-" + Guid.NewGuid().ToString("N")) + "/";
+            Directory.CreateDirectory(Global.savedGameError);
             GameObject go = new GameObject("HexWorld");
             go.SetActive(false);
             _world = go.AddComponent<HexWorld>();
@@ -50,6 +51,7 @@ namespace Game.Tests
             WebRequest.DefaultWebProxy = _proxy;
             _api?.Stop();
             UnityEngine.Object.Destroy(_world.gameObject);
+            Directory.Delete(Global.savedGameError, true);
             Global.savedGameError = _savedGameError;
             Global.errorLog = null;
             Global.ClearVariables();
@@ -80,10 +82,11 @@ namespace Game.Tests
             yield break;
         }
 
-        // Issue 8 (SaveCrashedGame) has not landed: its throw is the sign the crashed game is saved.
+        // The crashed game is saved into Global.savedGameError.
         static void ClickAndSave(Button button)
         {
-            Assert.Equal("#8", Assert.Throws<NotImplementedException>(() => button.onClick.Invoke()).Message);
+            button.onClick.Invoke();
+            Assert.Single(Directory.GetFiles(Global.savedGameError, "*.myciv"));
         }
 
         [Fact]

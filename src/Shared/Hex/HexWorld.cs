@@ -4,6 +4,10 @@ using System.Collections;
 using System.Collections.Generic;
 using DalreLor.MyCiv;
 using System.Linq;
+using System.IO;
+using System.Xml;
+using System.Security;
+using System.Globalization;
 using DalreLor.Shared.Utils;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.UI;
@@ -177,6 +181,8 @@ namespace DalreLor.Shared.Hex {
 				_islands.Add(AddCustomIsland(tiles, _random.NextInt(), _random.NextInt()).GetComponent<HexIsland>());
 				// A custom island builds the map it is handed.
 				_islands[0].hexMap = new HexMap();
+			} else if (Global.savedGameToLoad != string.Empty) {
+				LoadIslands();
 			} else {
 				int side = Mathf.CeilToInt(Mathf.Sqrt(worldParam.nbAI + 1));
 				int size = (int)Mathf.Sqrt(Hex.GetNumPointsFromHexMapSize(HexMapSizeEnum.Medium));
@@ -212,6 +218,8 @@ namespace DalreLor.Shared.Hex {
 					CreateFogOfWar();
 				GenerateMapFoam();
 				SetMinMaxCamera();
+				if (Global.savedGameToLoad != string.Empty)
+					LoadPlayers();
 			}
 			_progress.SetPercent(100 * ready / _islands.Count, null);
 		}
@@ -1081,14 +1089,218 @@ namespace DalreLor.Shared.Hex {
 			inputBoxHelper.gameObject.SetActive(true);
 		}
 
+		/// <summary>
+		/// Writes the game to file: its name on the first line (what the saved games list shows),
+		/// then the XML that the load reads. Players, cities and diplomacy refer to each other by
+		/// their place in Global.players and in their owner's cities.
+		/// </summary>
 		public void SaveGame(string file, string name, FilePlaceEnum filePlace)
 		{
-			throw new NotImplementedException("#8");
+			CultureInfo ic = CultureInfo.InvariantCulture;
+			StreamWriter sw = new StreamWriter(file, false, System.Text.Encoding.UTF8);
+			sw.WriteLine(name);
+			sw.WriteLine(string.Format(ic, "<SavedGame Version=\"{0}\" TurnNumber=\"{1}\">", Global.saveGameVersion, Global.turnNumber));
+			sw.WriteLine(string.Format(ic, "<WorldParam NbAI=\"{0}\" OnlyAI=\"{1}\" UseFogOfWar=\"{2}\" WithBarbarians=\"{3}\" BarbarianQuantity=\"{4}\" DifficultyLevel=\"{5}\" WorldClimat=\"{6}\" Percents=\"{7};{8};{9};{10};{11};{12};{13};{14};{15}\"/>",
+				worldParam.nbAI, worldParam.onlyAI, worldParam.useFogOfWar, worldParam.withBarbarians, worldParam.barbarianQuantity, worldParam.difficultyLevel, worldParam.worldClimat,
+				worldParam.desertPercent, worldParam.tundraPercent, worldParam.mountainPercent, worldParam.plainPercent, worldParam.grassPercent, worldParam.forestPercent,
+				worldParam.junglePercent, worldParam.lakePercent, worldParam.marshPercent));
+			// Floats are written to read back exactly, so each island is generated again the same.
+			foreach (HexMap map in maps)
+				sw.WriteLine(string.Format(ic, "<Island Id=\"{0}\" Seed=\"{1}\" IslandSeed=\"{2}\" Shape=\"{3}\" Factor=\"{4:R}\" Size=\"{5}\" RandomBiome=\"{6}\" X=\"{7:R}\" Z=\"{8:R}\" HexX=\"{9}\" HexY=\"{10}\"/>",
+					map.id, map._seed, map._islandSeed, map._shape, map._islandFactor, map._mapSize, map._randomBiome, map.offset.x, map.offset.y, map.hexOffset.x, map.hexOffset.y));
+			foreach (Player player in Global.players) {
+				sw.WriteLine(string.Format(ic, "<Player Name=\"{0}\" Control=\"{1}\" Civilization=\"{2}\" Color=\"{3:R};{4:R};{5:R};{6:R}\" DifficultyLevel=\"{7}\" Age=\"{8}\" Gold=\"{9}\" Search=\"{10}\" SearchPoint=\"{11}\">",
+					SecurityElement.Escape(player.name), player.control, player.civilization != null ? player.civilization.race.ToString() : string.Empty, player.color.r, player.color.g,
+					player.color.b, player.color.a, player.difficultyLevel, player.civilizationAge.age, player.gold,
+					player.currentSearch != null ? player.currentSearch.type : TechnologyTypeEnum.None, player.searchPoint));
+				foreach (CivilizationAbility ability in player.abilities)
+					sw.WriteLine("<Ability Value=\"" + ability.value + "\">" + ability.ability + "</Ability>");
+				foreach (TechnologyType technology in player.technologies)
+					sw.WriteLine("<Technology>" + technology.type + "</Technology>");
+				foreach (PlayerDiplomacy pd in player.diplomacy)
+					sw.WriteLine("<Diplomacy Player=\"" + Global.players.IndexOf(pd.player) + "\" LastCommunication=\"" + pd.lastCommunication + "\">" + pd.diplomacy + "</Diplomacy>");
+				// Of the construction only a unit is kept, and no buildings: the game has no building
+				// data to find one by.
+				foreach (City city in player.cities)
+					sw.WriteLine(string.Format(ic, "<City Name=\"{0}\" X=\"{1}\" Y=\"{2}\" Size=\"{3}\" Hp=\"{4}\" FoodStock=\"{5}\" ProductionStock=\"{6}\" Construct=\"{7}\"/>",
+						SecurityElement.Escape(city.name), city.position.x, city.position.y, city.size, city.hp, city.foodStock, city.productionStock,
+						city.constructType == ConstructTypeEnum.Unit ? city.unitInConstruction.type.ToString() : string.Empty));
+				// Origin and Transport are the places of the unit's city and ship among its owner's
+				// cities and units (-1: none).
+				foreach (Unit unit in player.units)
+					sw.WriteLine(string.Format(ic, "<Unit Type=\"{0}\" X=\"{1}\" Y=\"{2}\" Origin=\"{3}\" Transport=\"{4}\" Hp=\"{5}\" Mp=\"{6}\" Action=\"{7}\" Target=\"{8}\" Improvement=\"{9}\" UrbanImprovement=\"{10}\" Turns=\"{11}\"/>",
+						unit.type.type, unit.position.x, unit.position.y, player.cities.IndexOf(unit.origin), player.units.IndexOf(unit.transportedInUnit), unit.currentHitPoints,
+						unit.currentMovePoints, unit.currentAction, unit.targetPosition.HasValue ? unit.targetPosition.Value.x + ";" + unit.targetPosition.Value.y : string.Empty,
+						unit.improvement, unit.urbanImprovement, unit.turnsForEndingAction));
+				sw.WriteLine("</Player>");
+			}
+			foreach (HexData hd in maps.SelectMany(m => m.lstHexes)) {
+				if (hd.terrainImprovement != null || hd.urbanImprovement != null)
+					sw.WriteLine(string.Format(ic, "<Improvement X=\"{0}\" Y=\"{1}\" Terrain=\"{2}\" Urban=\"{3}\"/>", hd.worldPosition.x, hd.worldPosition.y,
+						hd.terrainImprovement != null ? hd.terrainImprovement.type : TerrainImprovementTypeEnum.None, hd.urbanImprovement != null ? hd.urbanImprovement.type : UrbanImprovementTypeEnum.None));
+			}
+			sw.WriteLine("</SavedGame>");
+			sw.Close();
 		}
 
+		/// <summary>
+		/// Saves the game that crashed into its own file of Global.savedGameError.
+		/// </summary>
 		public void SaveCrashedGame()
 		{
-			throw new NotImplementedException("#8");
+			SaveGame(Global.savedGameError + DateTime.Now.ToString("yyyyMMddHHmmss") + ".myciv", "Crash " + DateTime.Now.ToString("yyyy-MM-dd HH:mm") + " Turn " + Global.turnNumber, FilePlaceEnum.Local);
+		}
+
+		/// <summary>
+		/// The saved game being loaded: read by LoadIslands, used again by LoadPlayers.
+		/// </summary>
+		private XmlDocument _savedGame;
+
+		/// <summary>
+		/// The start of the saved game Global.savedGameToLoad, before the islands' own start: the
+		/// save's XML (after its name line), the world's settings, and each island with its saved
+		/// HexMap, which HexIsland.LoadIsland generates again.
+		/// </summary>
+		void LoadIslands () {
+			string[] lines = File.ReadAllLines(Global.savedGameToLoad);
+			_savedGame = new XmlDocument();
+			_savedGame.LoadXml(string.Join("\n", lines, 1, lines.Length - 1));
+			XmlElement wp = _savedGame.DocumentElement["WorldParam"];
+			worldParam.nbAI = Attr<int>(wp, "NbAI");
+			worldParam.onlyAI = Attr<bool>(wp, "OnlyAI");
+			worldParam.useFogOfWar = Attr<bool>(wp, "UseFogOfWar");
+			worldParam.withBarbarians = Attr<bool>(wp, "WithBarbarians");
+			worldParam.barbarianQuantity = Attr<int>(wp, "BarbarianQuantity");
+			worldParam.difficultyLevel = Attr<AIDifficultyLevelEnum>(wp, "DifficultyLevel");
+			worldParam.worldClimat = Attr<HexWorldParam.WorldClimatEnum>(wp, "WorldClimat");
+			int[] percents = Array.ConvertAll(wp.GetAttribute("Percents").Split(';'), int.Parse);
+			worldParam.desertPercent = percents[0];
+			worldParam.tundraPercent = percents[1];
+			worldParam.mountainPercent = percents[2];
+			worldParam.plainPercent = percents[3];
+			worldParam.grassPercent = percents[4];
+			worldParam.forestPercent = percents[5];
+			worldParam.junglePercent = percents[6];
+			worldParam.lakePercent = percents[7];
+			worldParam.marshPercent = percents[8];
+			foreach (XmlElement e in _savedGame.DocumentElement.SelectNodes("Island")) {
+				HexIsland island = AddIsland(Attr<float>(e, "X"), Attr<float>(e, "Z"), Attr<int>(e, "HexX"), Attr<int>(e, "HexY"), Attr<HexMapSizeEnum>(e, "Size")).GetComponent<HexIsland>();
+				island.seed = Attr<uint>(e, "Seed");
+				island.islandSeed = Attr<uint>(e, "IslandSeed");
+				island.islandShape = Attr<HexMapShapeEnum>(e, "Shape");
+				island.islandFactor = Attr<double>(e, "Factor");
+				island.randiomBiome = Attr<bool>(e, "RandomBiome");
+				island.id = Attr<int>(e, "Id");
+				island.hexMap = new HexMap(island.hexSize, island.offset, island.hexOffset, this, island.seed, island.islandSeed, island.islandShape, island.islandFactor, island.islandSize, island, island.randiomBiome);
+				island.hexMap.id = island.id;
+				_islands.Add(island);
+			}
+		}
+
+		/// <summary>
+		/// The rest of the saved game, once the world grid is built: the players with their
+		/// cities and units, then their diplomacy (it names players by their place), and the turn
+		/// number. StartGame then goes on without InitPlayers.
+		/// </summary>
+		void LoadPlayers () {
+			InitMiniMap();
+			InitTradeUI();
+			XmlNodeList nodes = _savedGame.DocumentElement.SelectNodes("Player");
+			foreach (XmlElement e in nodes) {
+				float[] color = Array.ConvertAll(e.GetAttribute("Color").Split(';'), c => float.Parse(c, CultureInfo.InvariantCulture));
+				Player player = new Player(e.GetAttribute("Name"), new Race(), new Color(color[0], color[1], color[2], color[3]), Attr<PlayerControlEnum>(e, "Control"));
+				player.civilization = Global.civilizations.Find(c => c.race.ToString() == e.GetAttribute("Civilization"));
+				player.difficultyLevel = Attr<AIDifficultyLevelEnum>(e, "DifficultyLevel");
+				player.civilizationAge.age = Attr<CivilizationAgeEnum>(e, "Age");
+				player.gold = Attr<int>(e, "Gold");
+				player.currentSearch = GameData.instance.GetTechnologyType(Attr<TechnologyTypeEnum>(e, "Search"));
+				player.searchPoint = Attr<int>(e, "SearchPoint");
+				Global.players.Add(player);
+				if (player.control == PlayerControlEnum.Human)
+					Global.userPlayer = player;
+				if (player.control == PlayerControlEnum.Barbarian)
+					barbarianPlayer = player;
+				else
+					uiScoreHelper.AddHelper(player);
+				foreach (XmlElement a in e.SelectNodes("Ability"))
+					player.abilities.Add(new CivilizationAbility() { ability = (CivilizationAbilityEnum)Enum.Parse(typeof(CivilizationAbilityEnum), a.InnerText), value = Attr<int>(a, "Value") });
+				foreach (XmlElement t in e.SelectNodes("Technology"))
+					player.EarnTechnology((TechnologyTypeEnum)Enum.Parse(typeof(TechnologyTypeEnum), t.InnerText));
+				foreach (XmlElement c in e.SelectNodes("City")) {
+					HexPoint point = new HexPoint(Attr<int>(c, "X"), Attr<int>(c, "Y"));
+					City city = PlaceCity(HexToPixel3(point.x, point.y), point, player.civilizationAge.age, Attr<int>(c, "Size"), c.GetAttribute("Name"), player);
+					city.hp = Attr<int>(c, "Hp");
+					city.foodStock = Attr<int>(c, "FoodStock");
+					city.productionStock = Attr<int>(c, "ProductionStock");
+					if (c.GetAttribute("Construct") != string.Empty) {
+						city.constructType = ConstructTypeEnum.Unit;
+						city.unitInConstruction = GameData.instance.unitTypes.Find(t => t.type == Attr<UnitTypeEnum>(c, "Construct"));
+					}
+					if (player == Global.userPlayer)
+						SetMapVisibility(point.x, point.y, HexVisibility.Visible, 1);
+				}
+				XmlNodeList units = e.SelectNodes("Unit");
+				foreach (XmlElement u in units) {
+					int origin = Attr<int>(u, "Origin");
+					Unit unit = PlaceUnit(Attr<UnitTypeEnum>(u, "Type"), new HexPoint(Attr<int>(u, "X"), Attr<int>(u, "Y")), player, origin >= 0 ? player.cities[origin] : null);
+					unit.currentHitPoints = Attr<int>(u, "Hp");
+					unit.currentMovePoints = Attr<int>(u, "Mp");
+					unit.currentAction = Attr<UnitActionEnum>(u, "Action");
+					string[] target = u.GetAttribute("Target").Split(';');
+					if (target.Length == 2)
+						unit.targetPosition = new HexPoint(int.Parse(target[0]), int.Parse(target[1]));
+					unit.improvement = Attr<TerrainImprovementTypeEnum>(u, "Improvement");
+					unit.urbanImprovement = Attr<UrbanImprovementTypeEnum>(u, "UrbanImprovement");
+					unit.turnsForEndingAction = Attr<int>(u, "Turns");
+					if (player == Global.userPlayer)
+						SetMapVisibility(unit.position.x, unit.position.y, HexVisibility.Visible, 1);
+				}
+				for (int i = 0; i < units.Count; i++) {
+					int transport = Attr<int>((XmlElement)units[i], "Transport");
+					if (transport >= 0) {
+						player.units[i].transportedInUnit = player.units[transport];
+						player.units[transport].transportedUnits.Add(player.units[i]);
+					}
+				}
+			}
+			for (int i = 0; i < nodes.Count; i++) {
+				foreach (XmlElement d in nodes[i].SelectNodes("Diplomacy"))
+					Global.players[i].diplomacy.Add(new PlayerDiplomacy() { player = Global.players[Attr<int>(d, "Player")], diplomacy = (DiplomacyTypeEnum)Enum.Parse(typeof(DiplomacyTypeEnum), d.InnerText), lastCommunication = Attr<int>(d, "LastCommunication") });
+			}
+			// The computer players the user has not met are shown unknown, as InitPlayers shows them.
+			foreach (PlayerDiplomacy pd in Global.userPlayer.diplomacy) {
+				if (pd.diplomacy == DiplomacyTypeEnum.Unknown && pd.player.control == PlayerControlEnum.IA) {
+					pd.player.scoreHelper.txtLeaderName.text = strUnknown;
+					pd.player.scoreHelper.imgBackground.color = colorUnknown;
+				}
+			}
+			foreach (XmlElement i in _savedGame.DocumentElement.SelectNodes("Improvement")) {
+				HexPoint point = new HexPoint(Attr<int>(i, "X"), Attr<int>(i, "Y"));
+				if (Attr<TerrainImprovementTypeEnum>(i, "Terrain") != TerrainImprovementTypeEnum.None)
+					PlaceTerrainImprovement(point, Attr<TerrainImprovementTypeEnum>(i, "Terrain"));
+				if (Attr<UrbanImprovementTypeEnum>(i, "Urban") != UrbanImprovementTypeEnum.None)
+					PlaceUrbanImprovement(point, Attr<UrbanImprovementTypeEnum>(i, "Urban"));
+			}
+			// The yields per turn, from the cities as they were.
+			foreach (Player player in Global.players)
+				foreach (City city in player.cities)
+					city.UpdateNumbers();
+			// Before UpdateTurnNumber counts it on, as in InitPlayers.
+			Global.turnNumber = Attr<int>(_savedGame.DocumentElement, "TurnNumber") - 1;
+			UpdateResources();
+			UpdateTurnNumber();
+			uiResourcePanel.SetActive(true);
+		}
+
+		/// <summary>
+		/// An attribute of the save read as T: an enum by its name, anything else in the invariant
+		/// culture that wrote it.
+		/// </summary>
+		static T Attr<T>(XmlElement e, string name) {
+			string value = e.GetAttribute(name);
+			if (typeof(T).IsEnum)
+				return (T)Enum.Parse(typeof(T), value);
+			return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>
