@@ -5,6 +5,10 @@ namespace DalreLor.Shared.Game
     /// </summary>
     public class DiplomacyOffer
     {
+        public Player player;
+        /// <summary>
+        /// Gold given by this side.
+        /// </summary>
         public int point;
         /// <summary>
         /// Null when the side proposes no treaty.

@@ -1237,21 +1237,62 @@ namespace DalreLor.Shared.Hex {
 		}
 
 		/// <summary>
-		/// Opens the diplomacy panel on a proposition made to the user.
+		/// Opens the diplomacy panel on a proposition made to the user, recorded as the proposer's
+		/// last communication with the user.
 		/// </summary>
 		public void ShowDiplomacy(PlayersDiplomacyProposition proposition)
 		{
-			throw new NotImplementedException("#10");
+			PlayerDiplomacy pd = proposition.player1.player.GetPlayerDiplomacy(proposition.player2.player);
+			pd.lastCommunication = Global.turnNumber;
+			pd.lastProposition = proposition;
+			diplomacyObject.SetActive(true);
 		}
 
+		/// <summary>
+		/// Carries out an accepted proposition: the gold of each side goes to the other, and the
+		/// treaty, when there is one, becomes the diplomacy of both players.
+		/// </summary>
 		public void AcceptDiplomacyProposition(PlayersDiplomacyProposition proposition, DiplomacyPropositionResult result)
 		{
-			throw new NotImplementedException("#10");
+			Player player1 = proposition.player1.player;
+			Player player2 = proposition.player2.player;
+			player1.gold += proposition.player2.point - proposition.player1.point;
+			player2.gold += proposition.player1.point - proposition.player2.point;
+			if (result.diplomacyResult != null)
+			{
+				player1.SetDiplomacy(player2, result.diplomacyResult.Value);
+				player2.SetDiplomacy(player1, result.diplomacyResult.Value);
+			}
 		}
 
+		/// <summary>
+		/// Trade between friends and allies: each earns a gold a turn for each land resource of its
+		/// territory that the other has not.
+		/// </summary>
 		public void CheckCommercialExchanges()
 		{
-			throw new NotImplementedException("#10");
+			foreach (Player seller in Global.players)
+			{
+				foreach (Player buyer in Global.players)
+				{
+					DiplomacyTypeEnum diplomacy = seller.GetDiplomacy(buyer);
+					if (seller != buyer && (diplomacy == DiplomacyTypeEnum.Friend || diplomacy == DiplomacyTypeEnum.Ally))
+					{
+						List<ResourceTypeEnum> bought = LandResources(buyer);
+						seller.gold += LandResources(seller).FindAll(r => !bought.Contains(r)).Count;
+					}
+				}
+			}
+		}
+
+		private static List<ResourceTypeEnum> LandResources(Player player)
+		{
+			List<ResourceTypeEnum> resources = new List<ResourceTypeEnum>();
+			foreach (City city in player.cities)
+				foreach (HexData hex in city.ownedTerrains)
+					if (hex.resourceType != ResourceTypeEnum.None && !resources.Contains(hex.resourceType))
+						resources.Add(hex.resourceType);
+			return resources;
 		}
 
 		/// <summary>

@@ -1,0 +1,266 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using DalreLor.MyCiv;
+using DalreLor.Shared.Game;
+using DalreLor.Shared.Hex;
+using DalreLor.Shared.Hex.Generator;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The computer players' decisions on a small hand-built world.
+    /// </summary>
+    public class ComputerPlayerTests : IDisposable
+    {
+        readonly HexWorld _world;
+        readonly Player _ai;
+        readonly Player _other;
+
+        public ComputerPlayerTests()
+        {
+            EngineLoop.Reset();
+            Global.ClearVariables();
+            new GameObject("GameData", typeof(GameData));
+            GameObject go = new GameObject("World");
+            go.SetActive(false);
+            _world = go.AddComponent<HexWorld>();
+            _world.hexSize = 1f;
+            go.SetActive(true);
+            _ai = NewPlayer("AI");
+            _ai.civilization = new Civilization() { cities = new List<string>() { "Rome", "Antium" } };
+            _other = NewPlayer("Other");
+            // As the game's start, each knows the other (Unknown).
+            _ai.GetPlayerDiplomacy(_other);
+            _other.GetPlayerDiplomacy(_ai);
+        }
+
+        public void Dispose()
+        {
+            Global.ClearVariables();
+            EngineLoop.Reset();
+        }
+
+        static Player NewPlayer(string name)
+        {
+            Player player = new Player(name, new Race(), Color.red, PlayerControlEnum.IA);
+            Global.players.Add(player);
+            return player;
+        }
+
+        /// <summary>
+        /// The world's grid from rows of '.' (grassland), '^' (hill) and '~' (ocean), odd rows
+        /// shifted right, with the neighbours of each hex.
+        /// </summary>
+        void Grid(params string[] rows)
+        {
+            HexData[,] hexes = new HexData[rows[0].Length, rows.Length];
+            for (int y = 0; y < rows.Length; y++)
+                for (int x = 0; x < rows[y].Length; x++)
+                    hexes[x, y] = new HexData(x, y, null, HexTypeEnum.SixVertices,
+                        rows[y][x] == '~' ? BiomeEnum.Ocean : rows[y][x] == '^' ? BiomeEnum.Hill : BiomeEnum.Grassland);
+            foreach (HexData hex in hexes)
+                foreach (HexData other in hexes)
+                    if (hex.worldPosition.DistanceTo(other.worldPosition) == 1)
+                        hex.neighbors[hex.neighbors.IndexOf(null)] = other;
+            foreach (string field in new[] { "_hexes", "_worldHexWidth", "_worldHexHeight" })
+                typeof(HexWorld).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance)
+                    .SetValue(_world, field == "_hexes" ? hexes : (object)(field == "_worldHexWidth" ? hexes.GetLength(0) : hexes.GetLength(1)));
+        }
+
+        Unit Place(UnitTypeEnum type, int x, int y, Player owner)
+        {
+            return _world.PlaceUnit(type, new HexPoint(x, y), owner);
+        }
+
+        static void Move(Unit unit, HexData hex)
+        {
+            unit.unitHexData.units.Remove(unit);
+            hex.units.Add(unit);
+            unit.unitHexData = hex;
+            unit.position = hex.worldPosition;
+        }
+
+        City City(int x, int y, Player owner)
+        {
+            return _world.PlaceCity(Vector3.zero, new HexPoint(x, y), CivilizationAgeEnum.Ancien, 1, owner.name, owner);
+        }
+
+        [Fact]
+        public void SettlerGoesToTheBestPlaceAwayFromWaterAndCitiesAndFoundsACityThere()
+        {
+            Grid("~~~~~~~~~~",
+                 "~~......^~",
+                 "~~.......~",
+                 "~~.......~",
+                 "~~~~~~~~~~");
+            City(8, 2, _other);
+            Unit settler = Place(UnitTypeEnum.Settler, 2, 1, _ai);
+
+            HexData place = _ai.FindBestPlaceForSettler(settler.position, 3, true);
+            Assert.Equal(new HexPoint(3, 2), place.worldPosition);
+            Assert.Null(_ai.FindBestPlaceForSettler(settler.unitHexData, new List<HexData>() { place }, true, place, true));
+
+            _ai.UnitChooseNextAction(settler);
+            Assert.Equal(UnitActionEnum.Move, settler.currentAction);
+            Assert.Equal(place.worldPosition, settler.targetPosition);
+
+            // Where it stands a city cannot be founded: the settler has no order there.
+            settler.unitHexData.biome = BiomeEnum.Mountain;
+            _ai.DoUnitAction(settler);
+            Assert.Equal(UnitActionEnum.None, settler.currentAction);
+            Assert.Empty(_ai.cities);
+
+            Move(settler, place);
+            _ai.DoUnitAction(settler);
+            Assert.Equal("Rome", place.city.name);
+            Assert.Same(_ai, place.city.owner);
+            Assert.Equal(0, settler.currentHitPoints);
+
+            // No place left: the settler does nothing and counts it.
+            Unit late = Place(UnitTypeEnum.Settler, 6, 1, _ai);
+            _ai.UnitChooseNextAction(late);
+            Assert.Equal(UnitActionEnum.Nothing, late.currentAction);
+            Assert.Equal(1, late.nbTimesFindingNoPlace);
+        }
+
+        [Fact]
+        public void WorkersAndFightingUnitsGetFittingOrders()
+        {
+            Grid("~~~~~~~~~~",
+                 "~....^...~",
+                 "~........~",
+                 "~........~",
+                 "~~~~~~~~~~");
+            City city = City(5, 2, _ai);
+            // A worker improves the hex of its city's territory nearest to it: its own first.
+            Unit worker = Place(UnitTypeEnum.Worker, 5, 1, _ai);
+            _ai.UnitChooseNextAction(worker);
+            Assert.Equal(UnitActionEnum.Move, worker.currentAction);
+            Assert.Equal(worker.position, worker.targetPosition);
+            _ai.DoUnitAction(worker);
+            Assert.Equal(UnitActionEnum.Improve, worker.currentAction);
+            Assert.Equal(TerrainImprovementTypeEnum.Mine, worker.improvement);
+            // A second worker leaves the hex the first one works to another.
+            Unit worker2 = Place(UnitTypeEnum.Worker, 5, 1, _ai);
+            _ai.UnitChooseNextAction(worker2);
+            Assert.Equal(1, worker2.targetPosition.Value.DistanceTo(worker.position));
+            Assert.Same(city, _world.GetHexData(worker2.targetPosition.Value).territory);
+
+            // A city without defender calls a fighting unit; once in, the unit stays.
+            Unit warrior = Place(UnitTypeEnum.Warrior, 2, 2, _ai);
+            _ai.UnitChooseNextAction(warrior);
+            Assert.Equal(UnitActionEnum.Defend, warrior.currentAction);
+            Assert.Equal(city.position, warrior.targetPosition);
+            Move(warrior, city.cityHexData);
+            _ai.DoUnitAction(warrior);
+            Assert.Equal(UnitActionEnum.Nothing, warrior.currentAction);
+            // A second one explores the land nearby.
+            Unit scout = Place(UnitTypeEnum.Scout, 2, 2, _ai);
+            _ai.UnitChooseNextAction(scout);
+            Assert.Equal(UnitActionEnum.Move, scout.currentAction);
+            Assert.NotEqual(BiomeEnum.Ocean, _world.GetHexData(scout.targetPosition.Value).biome);
+
+            // An enemy within two hexes is attacked, and barbarians are everybody's enemy.
+            Player barbarians = NewPlayer("Barbarians");
+            barbarians.control = PlayerControlEnum.Barbarian;
+            Unit barbarian = Place(UnitTypeEnum.Barbarian, 3, 2, barbarians);
+            _ai.UnitChooseNextAction(scout);
+            Assert.Equal(UnitActionEnum.Attack, scout.currentAction);
+            Assert.Same(barbarian, scout.targetUnit);
+            Unit archer = Place(UnitTypeEnum.Archer, 2, 3, _ai);
+            _ai.UnitChooseNextAction(archer);
+            Assert.Equal(UnitActionEnum.Bombarde, archer.currentAction);
+            barbarians.UnitChooseNextAction(barbarian);
+            Assert.Equal(UnitActionEnum.Attack, barbarian.currentAction);
+        }
+
+        [Fact]
+        public void DiplomacyPropositionsAreAnsweredRecordedAndCarriedOut()
+        {
+            Grid("....");
+            Global.turnNumber = 10;
+            _ai.SetDiplomacy(_other, DiplomacyTypeEnum.None);
+            _other.SetDiplomacy(_ai, DiplomacyTypeEnum.None);
+            Place(UnitTypeEnum.Warrior, 0, 0, _ai);
+            Place(UnitTypeEnum.Warrior, 3, 0, _other);
+
+            // Equals at peace: friendship, accepted.
+            PlayersDiplomacyProposition friendship = _ai.DiplomacyAnalyse(_other);
+            Assert.Equal(DiplomacyTypeEnum.Friend, friendship.player1.treaty);
+            DiplomacyPropositionResult result = _other.ReceiveDiplomacyProposition(friendship);
+            Assert.True(result.result);
+            PlayerDiplomacy record = _other.GetPlayerDiplomacy(_ai);
+            Assert.Same(friendship, record.lastProposition);
+            Assert.Equal(10, record.lastCommunication);
+            Assert.True(record.lastPropositionResult.result);
+            _world.AcceptDiplomacyProposition(friendship, result);
+            Assert.Equal(DiplomacyTypeEnum.Friend, _ai.GetDiplomacy(_other));
+            Assert.Equal(DiplomacyTypeEnum.Friend, _other.GetDiplomacy(_ai));
+            // The receiver keeps quiet for five turns after.
+            Assert.Null(_other.DiplomacyAnalyse(_ai));
+
+            // Three times as strong and at peace: a tribute is asked, paid when there is gold.
+            _ai.SetDiplomacy(_other, DiplomacyTypeEnum.None);
+            Place(UnitTypeEnum.Archer, 0, 0, _ai);
+            Place(UnitTypeEnum.Warrior, 1, 0, _ai);
+            PlayersDiplomacyProposition tribute = _ai.DiplomacyAnalyse(_other);
+            Assert.Null(tribute.player1.treaty);
+            Assert.Equal(2, tribute.player2.point);
+            Assert.False(_other.ReceiveDiplomacyProposition(tribute).result);
+            _other.gold = 40;
+            tribute = _ai.DiplomacyAnalyse(_other);
+            Assert.Equal(10, tribute.player2.point);
+            result = _other.ReceiveDiplomacyProposition(tribute);
+            Assert.True(result.result);
+            _world.AcceptDiplomacyProposition(tribute, result);
+            Assert.Equal(30, _other.gold);
+            Assert.Equal(10, _ai.gold);
+
+            // At war, the weaker asks for peace, which the stronger refuses.
+            _ai.SetDiplomacy(_other, DiplomacyTypeEnum.War);
+            _other.SetDiplomacy(_ai, DiplomacyTypeEnum.War);
+            Assert.Null(_ai.DiplomacyAnalyse(_other));
+            Global.turnNumber = 20;
+            PlayersDiplomacyProposition peace = _other.DiplomacyAnalyse(_ai);
+            Assert.Equal(DiplomacyTypeEnum.None, peace.player1.treaty);
+            Assert.False(_ai.ReceiveDiplomacyProposition(peace).result);
+        }
+
+        [Fact]
+        public void AtWarWithAWeakerNeighbourAnAttackIsPreparedAndDroppedAtPeace()
+        {
+            Grid("..........",
+                 "..........");
+            City(1, 0, _ai);
+            Unit defender = Place(UnitTypeEnum.Warrior, 1, 0, _ai);
+            Unit warrior = Place(UnitTypeEnum.Warrior, 2, 1, _ai);
+            Place(UnitTypeEnum.Settler, 2, 1, _ai);
+            City near = City(6, 0, _other);
+            City(9, 1, _other);
+            Assert.True(_ai.GetArmyPower() > _other.GetArmyPower());
+
+            _ai.PrepareAttack(_other, 20);
+            Assert.Equal(DiplomacyTypeEnum.War, _ai.GetDiplomacy(_other));
+            Assert.Equal(DiplomacyTypeEnum.War, _other.GetDiplomacy(_ai));
+            Tactical tactical = Assert.Single(_ai.tacticals);
+            Assert.Same(near, tactical.targetCity);
+            Assert.Equal(new List<Unit>() { warrior }, tactical.units);
+            Assert.Equal(2, tactical.currentPower);
+            Assert.Same(tactical, warrior.tactical);
+            Assert.Null(defender.tactical);
+            Assert.Equal(UnitActionEnum.Move, warrior.currentAction);
+            Assert.Same(near, warrior.targetCity);
+
+            _ai.CheckTacticals();
+            Assert.Single(_ai.tacticals);
+            _ai.SetDiplomacy(_other, DiplomacyTypeEnum.None);
+            _ai.CheckTacticals();
+            Assert.Empty(_ai.tacticals);
+            Assert.Null(warrior.tactical);
+            Assert.Equal(UnitActionEnum.None, warrior.currentAction);
+        }
+    }
+}
