@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using DalreLor.MyCiv;
 using DalreLor.Shared.Hex;
+using DalreLor.Shared.Hex.Pathfinding;
 using DalreLor.Shared.Net;
 using DalreLor.Shared.UI;
 using UnityEngine;
@@ -39,9 +40,9 @@ namespace DalreLor.Shared.Game
 
         // Research
         /// <summary>
-        /// The technology searched, or null.
+        /// The technology searched; one of type None while nothing is searched.
         /// </summary>
-        public TechnologyType currentSearch;
+        public TechnologyType currentSearch = new TechnologyType();
         public int searchPoint;
         public int searchPointPerTurn;
         public List<TechnologyType> technologies = new List<TechnologyType>();
@@ -126,7 +127,7 @@ namespace DalreLor.Shared.Game
 
         public List<TechnologyType> GetAvailableSearches()
         {
-            throw new NotImplementedException("#9");
+            return GameData.instance.technologyTypes.FindAll(t => t.type != TechnologyTypeEnum.None && !technologies.Exists(k => k.type == t.type));
         }
 
         /// <summary>
@@ -134,7 +135,19 @@ namespace DalreLor.Shared.Game
         /// </summary>
         public List<HexData> GetUnitPath(Unit unit)
         {
-            throw new NotImplementedException("#9");
+            HexData target = HexWorld.instance.GetHexData(unit.targetPosition.Value);
+            HexPath<HexData> path;
+            if (unit.type.dimension == UnitDimensionEnum.Land)
+                path = HexPathFinder.FindLandPath(unit.unitHexData, target, unit);
+            else if (unit.type.dimension == UnitDimensionEnum.Naval)
+                path = HexPathFinder.FindWaterPathToNearestCoast(unit.unitHexData, target, unit);
+            else
+                path = HexPathFinder.FindPath(unit.unitHexData, target);
+            if (path == null)
+                return null;
+            List<HexData> hexes = path.GetPath();
+            hexes.RemoveAt(0);
+            return hexes;
         }
 
         #endregion
