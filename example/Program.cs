@@ -36,7 +36,7 @@ static class Program
 
     static int Usage()
     {
-        Console.Error.WriteLine("usage: Example.exe resource | ui | territory FILE | menu | server [SECONDS] | world 0 | crash yes|no");
+        Console.Error.WriteLine("usage: Example.exe resource | ui | territory FILE | menu | server [SECONDS] | world TURNS [SEED] | crash yes|no");
         Console.Error.WriteLine("       Example.exe island SEED ISLANDSEED SIZE SHAPE | island SEED ISLANDSEED TILEFILE | world-load FILE [TURNS]");
         return 2;
     }

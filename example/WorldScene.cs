@@ -21,6 +21,8 @@ static class WorldScene
     public static int Run(string[] args)
     {
         Global.ClearVariables();
+        if (args.Length > 2)
+            UnityEngine.Random.InitState(int.Parse(args[2]));
         // As the menu does: the saved games listed (their folders made), the one chosen to load.
         Global.LoadSavedGamesInfo();
         Global.savedGameToLoad = savedGame;
@@ -112,7 +114,7 @@ static class WorldScene
         Texture2D foam = (Texture2D)water.GetComponent<MeshRenderer>().sharedMaterial.GetTexture("_ShoreGray");
         Console.WriteLine("foam mask: " + foam.GetPixels().Count(c => c.a > 0) + " lit pixels of " + foam.width + "x" + foam.height);
         Console.WriteLine("camera bounds: maxX " + CameraHelper.instance.maxX + ", maxZ " + CameraHelper.instance.maxZ);
-        return 0;
+        return WorldTurnsScene.Run(args);
     }
 
     static GameObject Child(GameObject parent, string name, params Type[] components)

@@ -192,9 +192,10 @@ namespace DalreLor.Shared.Game
         /// Gives the unit its next order (Nothing when none fits). A unit of a tactical goes for
         /// its target. A settler goes to the best place of its island within five hexes, a worker
         /// to the nearest hex of its player's territory to improve. A fighting unit attacks an enemy
-        /// within two hexes; on land it else stays as the defender of the city it stands on, or goes
-        /// to defend a city without defender, or explores a free land hex of its island nearby
-        /// (barbarians only explore).
+        /// of its island next to it (within range when ranged); on land it else stays as the
+        /// defender of the city it stands on, or goes to defend a city without defender (a
+        /// barbarian goes for the nearest city of another player on its island), or explores a
+        /// free land hex of its island 3 to 5 hexes away (scouts only explore).
         /// </summary>
         public void UnitChooseNextAction(Unit unit)
         {
@@ -231,7 +232,7 @@ namespace DalreLor.Shared.Game
             }
             if (!IsFighting(unit))
                 return;
-            foreach (HexData hex in world.GetHexDataInRadius(unit.position, 2))
+            foreach (HexData hex in around.FindAll(h => h.worldPosition.DistanceTo(unit.position) <= Math.Max(1, unit.rangedAttackDistance)))
             {
                 if (hex.units.Count > 0 && hex.units[0].owner != this && GetDiplomacy(hex.units[0].owner) == DiplomacyTypeEnum.War)
                     unit.targetUnit = hex.units[0];
@@ -245,15 +246,23 @@ namespace DalreLor.Shared.Game
             if (unit.type.dimension != UnitDimensionEnum.Land || IsDefender(unit))
                 return;
             City city = null;
-            if (control != PlayerControlEnum.Barbarian)
-                city = cities.Find(c => c.cityHexData.map == unit.unitHexData.map && !c.cityHexData.units.Exists(IsFighting)
+            if (control == PlayerControlEnum.Barbarian)
+            {
+                foreach (Player player in Global.players)
+                    foreach (City c in player.cities)
+                        if (player != this && c.cityHexData.map == unit.unitHexData.map && (city == null || c.position.DistanceTo(unit.position) < city.position.DistanceTo(unit.position)))
+                            city = c;
+                unit.targetCity = city;
+            }
+            else if (CanDefend(unit))
+                city = cities.Find(c => c.cityHexData.map == unit.unitHexData.map && !c.cityHexData.units.Exists(CanDefend)
                     && !units.Exists(u => u.currentAction == UnitActionEnum.Defend && u.targetPosition == c.position));
             if (city != null)
             {
-                Order(unit, UnitActionEnum.Defend, city.position);
+                Order(unit, control == PlayerControlEnum.Barbarian ? UnitActionEnum.Move : UnitActionEnum.Defend, city.position);
                 return;
             }
-            around = around.FindAll(h => CanSettle(h) && h.units.Count == 0 && h.city == null);
+            around = around.FindAll(h => CanSettle(h) && h.units.Count == 0 && h.city == null && h.worldPosition.DistanceTo(unit.position) >= 3);
             if (around.Count > 0)
                 Order(unit, UnitActionEnum.Move, around[UnityEngine.Random.Range(0, around.Count)].worldPosition);
         }
@@ -270,12 +279,20 @@ namespace DalreLor.Shared.Game
         }
 
         /// <summary>
-        /// True for the first fighting unit standing on a city of its owner, barbarians aside.
+        /// Fighting units defend cities, but scouts explore.
+        /// </summary>
+        private static bool CanDefend(Unit unit)
+        {
+            return IsFighting(unit) && unit.type.type != UnitTypeEnum.Scout;
+        }
+
+        /// <summary>
+        /// True for the first unit that can defend standing on a city of its owner, barbarians aside.
         /// </summary>
         private bool IsDefender(Unit unit)
         {
             HexData hex = unit.unitHexData;
-            return control != PlayerControlEnum.Barbarian && hex.city != null && hex.city.owner == this && hex.units.Find(IsFighting) == unit;
+            return control != PlayerControlEnum.Barbarian && hex.city != null && hex.city.owner == this && hex.units.Find(CanDefend) == unit;
         }
 
         /// <summary>
@@ -401,10 +418,10 @@ namespace DalreLor.Shared.Game
         }
 
         /// <summary>
-        /// Gives each city without construction one: a fighting unit while no fighting unit stands
-        /// in it, else a settler while the player has fewer than five cities and no settler (built
-        /// or in construction), else a worker while it has fewer workers than cities, else a
-        /// fighting unit.
+        /// Gives each city without construction one: a settler while the player has fewer than five
+        /// cities and no settler (built or in construction), else a fighting unit while no unit
+        /// that can defend stands in the city, else a worker while the player has fewer workers
+        /// than cities, else a fighting unit.
         /// </summary>
         public void ChooseCitiesConstruction()
         {
@@ -413,9 +430,9 @@ namespace DalreLor.Shared.Game
                 if (city.constructType != ConstructTypeEnum.Nothing)
                     continue;
                 UnitTypeEnum civil = UnitTypeEnum.None;
-                if (city.cityHexData.units.Exists(IsFighting) && cities.Count < 5 && CountUnits(UnitTypeEnum.Settler) == 0)
+                if (cities.Count < 5 && CountUnits(UnitTypeEnum.Settler) == 0)
                     civil = UnitTypeEnum.Settler;
-                else if (city.cityHexData.units.Exists(IsFighting) && CountUnits(UnitTypeEnum.Worker) < cities.Count)
+                else if (city.cityHexData.units.Exists(CanDefend) && CountUnits(UnitTypeEnum.Worker) < cities.Count)
                     civil = UnitTypeEnum.Worker;
                 UnitType type = city.GetAvailableUnits().Find(u => u.type == civil);
                 if (type == null)

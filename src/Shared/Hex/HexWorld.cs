@@ -1009,7 +1009,7 @@ namespace DalreLor.Shared.Hex {
 				position = hd.worldPosition, unitHexData = hd,
 				attack = unitType.attack, rangedAttack = unitType.rangedAttack, rangedAttackDistance = unitType.rangedAttackDistance,
 				hitPoints = 10, currentHitPoints = 10, movePoints = unitType.mp, currentMovePoints = unitType.mp,
-				distanceVisibility = unitType.distanceVisibility
+				distanceVisibility = unitType.distanceVisibility, currentAction = UnitActionEnum.None
 			};
 			unit.unityMainObject = new GameObject(unitType.name);
 			unit.unityMainObject.transform.position = HexToPixel3(hd.worldPosition.x, hd.worldPosition.y);

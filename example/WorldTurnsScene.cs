@@ -1,0 +1,66 @@
+// The world scene's turns: End Turn is pressed TURNS times with no order given to the human's
+// units; the computer players and the barbarians play. The panels the end of turn reaches are set
+// as the Inspector would hold them; a diplomacy proposition to the user is closed unanswered.
+// Prints per turn each player's gold, technologies, cities, units, diplomacy and tacticals.
+using System;
+using System.Linq;
+using DalreLor.MyCiv;
+using DalreLor.Shared.Game;
+using DalreLor.Shared.Hex;
+using DalreLor.Shared.UI;
+using UnityEngine;
+using UnityEngine.UI;
+
+static class WorldTurnsScene
+{
+    public static int Run(string[] args)
+    {
+        int turns = args.Length > 1 ? int.Parse(args[1]) : 0;
+        HexWorld world = HexWorld.instance;
+        for (int i = 0; i < 5; i++)
+            world.unitActionParts[i] = new GameObject("UnitAction" + i);
+        world.uiCities = new GameObject("Cities");
+        world.uiPlayers = new GameObject("Players");
+        world.uiTroops = new GameObject("Troops");
+        world.uiCommBoard = new GameObject("CommBoard");
+        world.diplomacyObject = new GameObject("Diplomacy");
+        world.diplomacyObject.SetActive(false);
+        world.miniMapHelper.panelBigMap = new GameObject("BigMap", typeof(RectTransform)).GetComponent<RectTransform>();
+        world.notificationHelper = new GameObject("Notifications").AddComponent<UINotificationHelper>();
+        world.notificationHelper.gridNotification = new GameObject("Grid");
+        world.technologyUIHelper = new GameObject("Technology").AddComponent<UITechnologyHelper>();
+        world.technologyUIHelper.txtTechArmy = world.technologyUIHelper.gameObject.AddComponent<Text>();
+        world.technologyUIHelper.txtTechGold = world.technologyUIHelper.txtTechArmy;
+        world.technologyUIHelper.txtTechHealth = world.technologyUIHelper.txtTechArmy;
+        new GameObject("Waiting").AddComponent<UIWaitingHelper>().txtMessage = new GameObject("Text").AddComponent<Text>();
+
+        for (int t = 0; t < turns; t++)
+        {
+            world.DoEndOfTurn();
+            EngineLoop.RunUntil(() =>
+            {
+                if (world.diplomacyObject.activeSelf)
+                {
+                    Console.WriteLine("  a proposition to the user: the panel is closed");
+                    world.diplomacyObject.SetActive(false);
+                }
+                return !world.isEndOfTurn || Global.players.Count == 0;
+            }, 100000);
+            if (Global.players.Count == 0)
+            {
+                Console.WriteLine("the user's player is eliminated: game over");
+                return 0;
+            }
+            Console.WriteLine("turn " + Global.turnNumber);
+            foreach (Player p in Global.players)
+            {
+                Console.WriteLine("  " + p.name + ": gold " + p.gold + "; technologies " + string.Join(" ", p.technologies.Select(k => k.type))
+                    + "; diplomacy " + string.Join(", ", p.diplomacy.Where(d => d.player != p && d.diplomacy != DiplomacyTypeEnum.Unknown).Select(d => d.player.name + " " + d.diplomacy))
+                    + "; tacticals " + p.tacticals.Count);
+                Console.WriteLine("    cities " + string.Join(", ", p.cities.Select(c => c.name + " " + c.position + " size " + c.size + (c.unitInConstruction != null ? " building " + c.unitInConstruction.name : "")))
+                    + "; units " + string.Join(", ", p.units.Select(u => u.type.name + " " + u.position + " " + u.currentAction)));
+            }
+        }
+        return 0;
+    }
+}
