@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using DalreLor.MyCiv;
+using DalreLor.Shared.Camera;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.Hex;
 using DalreLor.Shared.Hex.Generator;
+using DalreLor.Shared.UI;
+using DalreLor.Shared.Utils;
 using UnityEngine;
 using Xunit;
 
@@ -178,6 +181,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EveryCityGetsAConstructionAndTheArmyStaysBalanced()
+        {
+            Grid("..........");
+            City first = City(0, 0, _ai);
+            City second = City(4, 0, _ai);
+            City third = City(8, 0, _ai);
+            Place(UnitTypeEnum.Archer, 8, 0, _ai);
+
+            _ai.ChooseCitiesConstruction();
+            Assert.All(_ai.cities, c => Assert.Equal(ConstructTypeEnum.Unit, c.constructType));
+            // A settler first; then a city without defender gets the fighting unit the army lacks
+            // most (a warrior, an archer being there), a defended one a worker.
+            Assert.Equal(UnitTypeEnum.Settler, first.unitInConstruction.type);
+            Assert.Equal(UnitTypeEnum.Warrior, second.unitInConstruction.type);
+            Assert.Equal(UnitTypeEnum.Worker, third.unitInConstruction.type);
+        }
+
+        [Fact]
         public void DiplomacyPropositionsAreAnsweredRecordedAndCarriedOut()
         {
             Grid("....");
@@ -229,34 +250,61 @@ namespace Game.Tests
             Assert.False(_ai.ReceiveDiplomacyProposition(peace).result);
         }
 
+        /// <summary>
+        /// End Turn pressed with the user (one idle warrior) and the two computer players at war.
+        /// </summary>
         [Fact]
-        public void AtWarWithAWeakerNeighbourAnAttackIsPreparedAndDroppedAtPeace()
+        public void AtWarWithAWeakerNeighbourTheEndOfTurnPreparesAnAttackAndDropsItAtPeace()
         {
             Grid("..........",
                  "..........");
-            City(1, 0, _ai);
+            Global.userPlayer = new Player("User", new Race(), Color.blue, PlayerControlEnum.Human);
+            Global.players.Insert(0, Global.userPlayer);
+            Place(UnitTypeEnum.Warrior, 0, 1, Global.userPlayer).currentAction = UnitActionEnum.Nothing;
+            Global.gameState = Global.GameStateEnum.World;
+            _world.enabled = false;
+            _world.miniMapHelper = new GameObject("MiniMap").AddComponent<UIMiniMapHelper>();
+            _world.miniMapHelper.gameObject.SetActive(false);
+            for (int i = 0; i < 5; i++)
+                _world.unitActionParts[i] = new GameObject("UnitAction" + i);
+            _world.uiCities = _world.uiPlayers = _world.uiTroops = _world.uiCommBoard = new GameObject("Panels");
+            _world.notificationHelper = new GameObject("Notifications").AddComponent<UINotificationHelper>();
+            _world.notificationHelper.gridNotification = new GameObject("Grid");
+            _world.translationManager = _world.gameObject.AddComponent<TranslationManager>();
+            _world.txtGold = _world.txtTurnNumber = new GameObject("Text").AddComponent<UnityEngine.UI.Text>();
+            new GameObject("Waiting").AddComponent<UIWaitingHelper>().txtMessage = new GameObject("Text").AddComponent<UnityEngine.UI.Text>();
+            typeof(HexWorld).GetField("_camHelper", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_world, new GameObject("Camera").AddComponent<CameraHelper>());
+
+            City mine = City(1, 0, _ai);
             Unit defender = Place(UnitTypeEnum.Warrior, 1, 0, _ai);
             Unit warrior = Place(UnitTypeEnum.Warrior, 2, 1, _ai);
-            Place(UnitTypeEnum.Settler, 2, 1, _ai);
             City near = City(6, 0, _other);
             City(9, 1, _other);
-            Assert.True(_ai.GetArmyPower() > _other.GetArmyPower());
+            _ai.SetDiplomacy(_other, DiplomacyTypeEnum.War);
+            _other.SetDiplomacy(_ai, DiplomacyTypeEnum.War);
+            Global.turnNumber = 10;
 
-            _ai.PrepareAttack(_other, 20);
-            Assert.Equal(DiplomacyTypeEnum.War, _ai.GetDiplomacy(_other));
-            Assert.Equal(DiplomacyTypeEnum.War, _other.GetDiplomacy(_ai));
+            _world.DoEndOfTurn();
+            Assert.True(EngineLoop.RunUntil(() => !_world.isEndOfTurn, 100000));
             Tactical tactical = Assert.Single(_ai.tacticals);
             Assert.Same(near, tactical.targetCity);
             Assert.Equal(new List<Unit>() { warrior }, tactical.units);
             Assert.Equal(2, tactical.currentPower);
             Assert.Same(tactical, warrior.tactical);
             Assert.Null(defender.tactical);
-            Assert.Equal(UnitActionEnum.Move, warrior.currentAction);
+            Assert.Equal(2, warrior.position.DistanceTo(near.position));
             Assert.Same(near, warrior.targetCity);
-
-            _ai.CheckTacticals();
-            Assert.Single(_ai.tacticals);
-            _ai.SetDiplomacy(_other, DiplomacyTypeEnum.None);
+            Assert.Equal(UnitTypeEnum.Settler, mine.unitInConstruction.type);
+            Assert.Equal(UnitTypeEnum.Settler, near.unitInConstruction.type);
+            // Research: one of the cheapest technologies, with this turn's points.
+            Assert.Equal(20, _ai.currentSearch.cost);
+            Assert.True(_ai.searchPoint > 0);
+            // Then the weaker asked for peace, which the stronger (not twice as powerful) accepted:
+            // both recorded it, and the tactical is dropped.
+            Assert.Equal(DiplomacyTypeEnum.None, _ai.GetPlayerDiplomacy(_other).lastProposition.player1.treaty);
+            Assert.True(_other.GetPlayerDiplomacy(_ai).lastPropositionResult.result);
+            Assert.Equal(DiplomacyTypeEnum.None, _ai.GetDiplomacy(_other));
+            Assert.Equal(DiplomacyTypeEnum.None, _other.GetDiplomacy(_ai));
             _ai.CheckTacticals();
             Assert.Empty(_ai.tacticals);
             Assert.Null(warrior.tactical);
