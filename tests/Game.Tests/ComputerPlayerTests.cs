@@ -178,6 +178,12 @@ namespace Game.Tests
             Assert.Equal(UnitActionEnum.Bombarde, archer.currentAction);
             barbarians.UnitChooseNextAction(barbarian);
             Assert.Equal(UnitActionEnum.Attack, barbarian.currentAction);
+            // A village raises a barbarian every tenth turn, up to two per village.
+            City(8, 3, barbarians);
+            Global.turnNumber = 10;
+            barbarians.DoEndOfTurn();
+            barbarians.DoEndOfTurn();
+            Assert.Equal(2, barbarians.units.Count);
         }
 
         [Fact]
@@ -202,6 +208,9 @@ namespace Game.Tests
         public void DiplomacyPropositionsAreAnsweredRecordedAndCarriedOut()
         {
             Grid("....");
+            City(0, 0, _ai).cityHexData.resourceType = ResourceTypeEnum.Iron;
+            _world.diplomacyObject = new GameObject("Diplomacy");
+            _world.diplomacyObject.SetActive(false);
             Global.turnNumber = 10;
             _ai.SetDiplomacy(_other, DiplomacyTypeEnum.None);
             _other.SetDiplomacy(_ai, DiplomacyTypeEnum.None);
@@ -222,6 +231,10 @@ namespace Game.Tests
             Assert.Equal(DiplomacyTypeEnum.Friend, _other.GetDiplomacy(_ai));
             // The receiver keeps quiet for five turns after.
             Assert.Null(_other.DiplomacyAnalyse(_ai));
+            // Friends trade: a gold a turn for the iron the other lacks.
+            _world.CheckCommercialExchanges();
+            Assert.Equal(1, _ai.gold);
+            Assert.Equal(0, _other.gold);
 
             // Three times as strong and at peace: a tribute is asked, paid when there is gold.
             _ai.SetDiplomacy(_other, DiplomacyTypeEnum.None);
@@ -238,7 +251,7 @@ namespace Game.Tests
             Assert.True(result.result);
             _world.AcceptDiplomacyProposition(tribute, result);
             Assert.Equal(30, _other.gold);
-            Assert.Equal(10, _ai.gold);
+            Assert.Equal(11, _ai.gold);
 
             // At war, the weaker asks for peace, which the stronger refuses.
             _ai.SetDiplomacy(_other, DiplomacyTypeEnum.War);
@@ -248,6 +261,11 @@ namespace Game.Tests
             PlayersDiplomacyProposition peace = _other.DiplomacyAnalyse(_ai);
             Assert.Equal(DiplomacyTypeEnum.None, peace.player1.treaty);
             Assert.False(_ai.ReceiveDiplomacyProposition(peace).result);
+            // A proposition to the user opens the diplomacy panel and is recorded.
+            _world.ShowDiplomacy(peace);
+            Assert.True(_world.diplomacyObject.activeSelf);
+            Assert.Same(peace, _other.GetPlayerDiplomacy(_ai).lastProposition);
+            Assert.Null(_other.DiplomacyAnalyse(_ai));
         }
 
         /// <summary>
