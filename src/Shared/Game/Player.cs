@@ -171,7 +171,7 @@ namespace DalreLor.Shared.Game
             }
             HexWorld.instance.DoCitiesActions(this);
             gold += goldPerTurn;
-            if (currentSearch == null || currentSearch.type == TechnologyTypeEnum.None)
+            if (currentSearch.type == TechnologyTypeEnum.None)
             {
                 List<TechnologyType> searches = GetAvailableSearches();
                 if (searches.Count == 0)
@@ -199,7 +199,6 @@ namespace DalreLor.Shared.Game
         /// </summary>
         public void UnitChooseNextAction(Unit unit)
         {
-            HexWorld world = HexWorld.instance;
             unit.currentAction = UnitActionEnum.Nothing;
             unit.targetCity = null;
             unit.targetUnit = null;
@@ -212,7 +211,7 @@ namespace DalreLor.Shared.Game
                 unit.currentAction = unit.position.DistanceTo(unit.targetPosition.Value) <= Math.Max(1, unit.rangedAttackDistance) ? unit.tactical.action : UnitActionEnum.Move;
                 return;
             }
-            List<HexData> around = world.GetHexDataInRadius(unit.position, 5).FindAll(h => h.map == unit.unitHexData.map);
+            List<HexData> around = HexWorld.instance.GetHexDataInRadius(unit.position, 5).FindAll(h => h.map == unit.unitHexData.map);
             if (unit.type.type == UnitTypeEnum.Settler)
             {
                 HexData place = FindBestPlaceForSettler(unit.unitHexData, around, true, null, true);
