@@ -1,8 +1,10 @@
-// The world scene's turns: End Turn is pressed TURNS times with no order given to the human's
-// units; the computer players and the barbarians play. The panels the end of turn reaches are set
-// as the Inspector would hold them; a diplomacy proposition to the user is closed unanswered.
-// Prints per turn each player's gold, technologies, cities, units, diplomacy and tacticals.
+// The world scene's turns: End Turn is pressed TURNS times; the human's warrior gets a Move order
+// and the other units none; the computer players and the barbarians play. The panels the end of
+// turn reaches are set as the Inspector would hold them; a diplomacy proposition to the user is
+// closed unanswered. Prints per turn each player's gold, research, technologies, cities, units,
+// diplomacy and tacticals.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using DalreLor.MyCiv;
 using DalreLor.Shared.Game;
@@ -34,6 +36,18 @@ static class WorldTurnsScene
         world.technologyUIHelper.txtTechHealth = world.technologyUIHelper.txtTechArmy;
         new GameObject("Waiting").AddComponent<UIWaitingHelper>().txtMessage = new GameObject("Text").AddComponent<Text>();
 
+        // The user sends the warrior three hexes away, as the unit panel's Move order does.
+        Unit warrior = Global.userPlayer.units.Find(u => u.type.type == UnitTypeEnum.Warrior);
+        foreach (HexData hex in world.GetHexDataInRadius(warrior.position, 3))
+        {
+            warrior.targetPosition = hex.worldPosition;
+            List<HexData> path = Global.userPlayer.GetUnitPath(warrior);
+            if (path != null && path.Count == 3)
+                break;
+        }
+        warrior.currentAction = UnitActionEnum.Move;
+        Console.WriteLine("the user's warrior is sent from " + warrior.position + " to " + warrior.targetPosition);
+
         for (int t = 0; t < turns; t++)
         {
             world.DoEndOfTurn();
@@ -54,7 +68,7 @@ static class WorldTurnsScene
             Console.WriteLine("turn " + Global.turnNumber);
             foreach (Player p in Global.players)
             {
-                Console.WriteLine("  " + p.name + ": gold " + p.gold + "; technologies " + string.Join(" ", p.technologies.Select(k => k.type))
+                Console.WriteLine("  " + p.name + ": gold " + p.gold + "; research " + p.currentSearch.type + " " + p.searchPoint + "/" + p.currentSearch.cost + "; technologies " + string.Join(" ", p.technologies.Select(k => k.type))
                     + "; diplomacy " + string.Join(", ", p.diplomacy.Where(d => d.player != p && d.diplomacy != DiplomacyTypeEnum.Unknown).Select(d => d.player.name + " " + d.diplomacy))
                     + "; tacticals " + p.tacticals.Count);
                 Console.WriteLine("    cities " + string.Join(", ", p.cities.Select(c => c.name + " " + c.position + " size " + c.size + (c.unitInConstruction != null ? " building " + c.unitInConstruction.name : "")))
