@@ -138,6 +138,7 @@ namespace Game.Tests
             for (int i = 0; i < hexes; i++)
                 p.cities[0].ownedTerrains.Add(null);
             p.technologies.Add(new TechnologyType() { cost = science });
+            p.units.Add(new Unit() { attack = science / 10 });
             p.scoreHelper = new GameObject(name).AddComponent<UIPlayerScoreHelper>();
             p.scoreHelper.txtScore = p.scoreHelper.gameObject.AddComponent<Text>();
             p.scoreHelper.transform.SetParent(_world.uiScoreHelper.transform);
@@ -172,29 +173,9 @@ namespace Game.Tests
             _world.ShowMostIntelligentScore();
             Assert.Equal("Les plus savants", _world.uiScoreHelper.txtTitle.text);
             Assert.Equal("C=120 B=80 A=50 Barbarian=", ranking());
-        }
-
-        [Fact]
-        public void DeletedPlayerLeavesThePlayersTheDiplomaciesAndThePanels()
-        {
-            _world.uiScoreHelper = new GameObject("Scores").AddComponent<UIScoreHelper>();
-            Player a = AddPlayer("A", PlayerControlEnum.Human, new[] { 1 }, 0, 0);
-            Player b = AddPlayer("B", PlayerControlEnum.IA, new[] { 1 }, 0, 0);
-            Player c = AddPlayer("C", PlayerControlEnum.IA, new[] { 1 }, 0, 0);
-            foreach (Player p1 in Global.players)
-                foreach (Player p2 in Global.players)
-                    p1.diplomacy.Add(new PlayerDiplomacy() { player = p2 });
-            GameObject line = b.scoreHelper.gameObject, info = b.playerInfoHelper.gameObject;
-
-            _world.DeletePlayer(b);
-            EngineLoop.Step();
-
-            Assert.Equal(new[] { a, c }, Global.players);
-            Assert.Equal(new[] { a, c }, a.diplomacy.Select(d => d.player));
-            Assert.Equal(new[] { a, c }, c.diplomacy.Select(d => d.player));
-            Assert.True(line == null);
-            Assert.True(info == null);
-            Assert.Equal(2, _world.uiScoreHelper.transform.childCount);
+            Global.players[0].units[0].rangedAttack = 20;
+            _world.ShowPowerScore();
+            Assert.Equal("A=20 C=12 B=8 Barbarian=", ranking());
         }
 
         [Fact]
@@ -263,6 +244,63 @@ namespace Game.Tests
             mgr.citySelected.alreadyBought = true;
             item.UpdateConstructInfo();
             Assert.False(mgr.btnBuy.interactable);
+        }
+
+        [Fact]
+        public void EndOfTurn110RemovesAnEliminatedPlayerEverywhereShowsTheBiggestBoardThenTheElimination()
+        {
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "eot-" + Guid.NewGuid().ToString("N")) + "/";
+            string folder = Global.savedGameFolder;
+            Global.savedGameFolder = dir;
+            System.IO.Directory.CreateDirectory(dir);
+            try
+            {
+                _world.miniMapHelper = new GameObject("MiniMap").AddComponent<UIMiniMapHelper>();
+                _world.miniMapHelper.gameObject.SetActive(false);
+                for (int i = 0; i < 5; i++)
+                    _world.unitActionParts[i] = new GameObject("UnitAction" + i);
+                _world.uiCities = _world.uiPlayers = _world.uiTroops = _world.uiCommBoard = new GameObject("Panels");
+                _world.notificationHelper = new GameObject("Notifications").AddComponent<UINotificationHelper>();
+                _world.notificationHelper.gridNotification = new GameObject("Grid");
+                _world.txtGold = _world.txtTurnNumber = new GameObject("Gold").AddComponent<Text>();
+                new GameObject("Waiting").AddComponent<UIWaitingHelper>().txtMessage = new GameObject("Text").AddComponent<Text>();
+                _world.messageBoxObject = new GameObject("MessageBox");
+                Text txt = new GameObject("Text").AddComponent<Text>();
+                txt.transform.SetParent(_world.messageBoxObject.transform);
+                _world.messageBoxObject.SetActive(false);
+                _world.uiScoreHelper = new GameObject("Scores").AddComponent<UIScoreHelper>();
+                _world.uiScoreHelper.txtTitle = new GameObject("Title").AddComponent<Text>();
+                _world.uiScoreHelper.gameObject.SetActive(false);
+                // A game the computer players play alone, so the user's empty player stays in it.
+                Global.worldParam.onlyAI = true;
+                Global.userPlayer = AddPlayer("A", PlayerControlEnum.Human, new int[0], 0, 0);
+                Player ia = AddPlayer("IA 1", PlayerControlEnum.IA, new int[0], 0, 0);
+                GameObject line = ia.scoreHelper.gameObject, info = ia.playerInfoHelper.gameObject;
+                foreach (Player p1 in Global.players)
+                {
+                    p1.units.Clear();
+                    foreach (Player p2 in Global.players)
+                        p1.diplomacy.Add(new PlayerDiplomacy() { player = p2, diplomacy = DiplomacyTypeEnum.Unknown });
+                }
+                Global.gameState = Global.GameStateEnum.World;
+                Global.turnNumber = 109;
+
+                _world.DoEndOfTurn();
+                EngineLoop.RunUntil(() => _world.uiScoreHelper.gameObject.activeSelf, 100000);
+                Assert.Equal(110, Global.turnNumber);
+                Assert.Equal(new[] { Global.userPlayer }, Global.players);
+                Assert.Equal(new[] { Global.userPlayer }, Global.userPlayer.diplomacy.Select(d => d.player));
+                Assert.True(line == null && info == null);
+                Assert.Equal("Biggest", _world.uiScoreHelper.txtTitle.text);
+                Assert.Equal("0", Global.userPlayer.scoreHelper.txtScore.text);
+                Assert.Equal("IA 1 has been eliminated!", txt.text);
+                Assert.True(_world.messageBoxObject.activeSelf);
+            }
+            finally
+            {
+                Global.savedGameFolder = folder;
+                System.IO.Directory.Delete(dir, true);
+            }
         }
 
         [Fact]

@@ -2713,6 +2713,7 @@ namespace DalreLor.Shared.Hex
                         notif.type = NotificationTypeEnum.PlayerEliminated;
 
                         notif.name = string.Format(translationManager.GetTranslation("PlayerEliminated"), player.name);
+                        Global.userPlayer.notifications.Add(notif);
 
                         DeletePlayer(player);
                         p--;
