@@ -69,8 +69,10 @@ static class WorldScene
         GameObject line = Child(prefabs, "PlayerScore", typeof(UIPlayerScoreHelper), typeof(Image));
         line.GetComponent<UIPlayerScoreHelper>().txtLeaderName = NewText(line);
         line.GetComponent<UIPlayerScoreHelper>().imgBackground = line.GetComponent<Image>();
+        line.GetComponent<UIPlayerScoreHelper>().txtScore = NewText(line);
         world.uiScoreHelper = new GameObject("Score").AddComponent<UIScoreHelper>();
         world.uiScoreHelper.playerScorePrefab = line;
+        world.uiScoreHelper.txtTitle = NewText(world.uiScoreHelper.gameObject);
         world.strUnknown = "Unknown";
         world.colorUnknown = Color.black;
         world.miniMapObject = new GameObject("MiniMap");

@@ -2,7 +2,8 @@
 // and the other units none; the computer players and the barbarians play. The panels the end of
 // turn reaches are set as the Inspector would hold them; a diplomacy proposition to the user is
 // closed unanswered. Prints per turn each player's gold, research, technologies, cities, units,
-// diplomacy and tacticals.
+// diplomacy and tacticals, the messages shown (a player eliminated) and after turn 1 the advisor's
+// FirstSettler tips.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -35,6 +36,23 @@ static class WorldTurnsScene
         world.technologyUIHelper.txtTechGold = world.technologyUIHelper.txtTechArmy;
         world.technologyUIHelper.txtTechHealth = world.technologyUIHelper.txtTechArmy;
         new GameObject("Waiting").AddComponent<UIWaitingHelper>().txtMessage = new GameObject("Text").AddComponent<Text>();
+        world.uiTooltip2D = new GameObject("Tooltip2D").AddComponent<UITooltip2DHelper>();
+        world.uiTooltip2D.txtMessage = world.uiTooltip2D.gameObject.AddComponent<Text>();
+        world.uiTooltip2D.gameObject.SetActive(false);
+        world.uiTooltip3D = new GameObject("Tooltip3D").AddComponent<UITooltip3DHelper>();
+        world.uiTooltip3D.gameObject.SetActive(false);
+        world.messageBoxObject = new GameObject("MessageBox", typeof(Text));
+        world.messageBoxObject.SetActive(false);
+        // Prints the advisor's tip and the message box when either comes up with a new text.
+        string shown = null;
+        Action printShown = () =>
+        {
+            GameObject box = world.uiTooltip2D.gameObject.activeSelf ? world.uiTooltip2D.gameObject : world.messageBoxObject.activeSelf ? world.messageBoxObject : null;
+            string text = box != null ? box.GetComponent<Text>().text : null;
+            if (text != null && text != shown)
+                Console.WriteLine("  " + box.name + ": " + text);
+            shown = text;
+        };
 
         // The user sends the warrior three hexes away, as the unit panel's Move order does.
         Unit warrior = Global.userPlayer.units.Find(u => u.type.type == UnitTypeEnum.Warrior);
@@ -58,7 +76,9 @@ static class WorldTurnsScene
                     Console.WriteLine("  a proposition to the user: the panel is closed");
                     world.diplomacyObject.SetActive(false);
                 }
-                return !world.isEndOfTurn || Global.players.Count == 0;
+                printShown();
+                // End Turn is taken again once the messages of the turn have been shown.
+                return (!world.isEndOfTurn && Global.userPlayer.notifications.Count == 0) || Global.players.Count == 0;
             }, 100000);
             if (Global.players.Count == 0)
             {
@@ -73,6 +93,11 @@ static class WorldTurnsScene
                     + "; tacticals " + p.tacticals.Count);
                 Console.WriteLine("    cities " + string.Join(", ", p.cities.Select(c => c.name + " " + c.position + " size " + c.size + (c.unitInConstruction != null ? " building " + c.unitInConstruction.name : "")))
                     + "; units " + string.Join(", ", p.units.Select(u => u.type.name + " " + u.position + " " + u.currentAction)));
+            }
+            if (t == 0)
+            {
+                world.Test();
+                EngineLoop.RunUntil(() => { printShown(); return world.advisorEvents.Count == 0; });
             }
         }
         return 0;
