@@ -64,13 +64,21 @@ static class IslandScene
         HexWorld world = worldObject.AddComponent<HexWorld>();
         world.worldParam = new HexWorldParam() { nbTrees = 4, nbBillBoards = 1 };
         world.hexSize = 1f;
-        world.coast = Prefab(worldObject, "Coast");
-        world.mountainObject = Prefab(worldObject, "Mountain");
+        Art(world, worldObject);
+        return world;
+    }
+
+    // The art the islands are made from, as the Inspector would hold it: placeholder prefabs under
+    // holder and blank textures for the coast, the mountains and hills, the forests and jungles.
+    public static void Art(HexWorld world, GameObject holder)
+    {
+        world.coast = Prefab(holder, "Coast");
+        world.mountainObject = Prefab(holder, "Mountain");
         world.mountainHeight = new Texture2D(1, 1);
         world.hillHeight = world.mountainHeight;
         world.tessellationLevel = 2;
         world.numVerticesPerMountain = 61;
-        world.forestObject = Prefab(worldObject, "Forest");
+        world.forestObject = Prefab(holder, "Forest");
         world.forestObject.AddComponent<TreeCreator>().material = new Material(Shader.Find("Standard"));
         world.forests = new[] { new Texture2D(1, 1) };
         world.forestRects = new[] { new Rect(0f, 0f, 1f, 1f) };
@@ -79,7 +87,6 @@ static class IslandScene
         world.jungles = world.forests;
         world.jungleRects = world.forestRects;
         world.jungleTexture = world.forestTexture;
-        return world;
     }
 
     // The smallest art that lets the code run: one triangle.

@@ -7,7 +7,6 @@ using DalreLor.MyCiv;
 using DalreLor.Shared.Camera;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.Hex;
-using DalreLor.Shared.Hex.Generator;
 using DalreLor.Shared.UI;
 using DalreLor.Shared.Utils;
 using UnityEngine;
@@ -48,21 +47,7 @@ static class WorldScene
         HexWorld world = worldObject.AddComponent<HexWorld>();
         world.hexSize = 1f;
         world.islandPrefab = Child(prefabs, "Island", typeof(HexIsland));
-        world.coast = Prefab(prefabs, "Coast");
-        world.mountainObject = Prefab(prefabs, "Mountain");
-        world.mountainHeight = new Texture2D(1, 1);
-        world.hillHeight = world.mountainHeight;
-        world.tessellationLevel = 2;
-        world.numVerticesPerMountain = 61;
-        world.forestObject = Prefab(prefabs, "Forest");
-        world.forestObject.AddComponent<TreeCreator>().material = new Material(Shader.Find("Standard"));
-        world.forests = new[] { new Texture2D(1, 1) };
-        world.forestRects = new[] { new Rect(0f, 0f, 1f, 1f) };
-        world.forestTexture = new Texture2D(1, 1);
-        world.jungleObject = world.forestObject;
-        world.jungles = world.forests;
-        world.jungleRects = world.forestRects;
-        world.jungleTexture = world.forestTexture;
+        IslandScene.Art(world, prefabs);
         world.fogMaterial = new Material(Shader.Find("Standard"));
         world.progressLoading = Child(prefabs, "ProgressLoading", typeof(ProgressLoading));
 
@@ -129,17 +114,5 @@ static class WorldScene
     static Text NewText(GameObject parent)
     {
         return Child(parent, "Text", typeof(Text)).GetComponent<Text>();
-    }
-
-    // The smallest art that lets the code run: one triangle.
-    static GameObject Prefab(GameObject holder, string name)
-    {
-        GameObject prefab = Child(holder, name, typeof(MeshFilter), typeof(MeshRenderer));
-        Mesh mesh = new Mesh();
-        mesh.vertices = new[] { Vector3.zero, Vector3.right, Vector3.forward };
-        mesh.triangles = new[] { 0, 2, 1 };
-        prefab.GetComponent<MeshFilter>().sharedMesh = mesh;
-        prefab.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
-        return prefab;
     }
 }

@@ -107,13 +107,32 @@ namespace Game.Tests
             Assert.False(_world.uiTooltip3D.gameObject.activeSelf);
         }
 
-        [Fact]
-        public void NotificationsShowOneAfterTheOtherFourSecondsEachThenClear()
+        /// <summary>
+        /// The world's message box, hidden; its text.
+        /// </summary>
+        Text MessageBox()
         {
             _world.messageBoxObject = new GameObject("MessageBox");
             Text txt = new GameObject("Text").AddComponent<Text>();
             txt.transform.SetParent(_world.messageBoxObject.transform);
             _world.messageBoxObject.SetActive(false);
+            return txt;
+        }
+
+        /// <summary>
+        /// The world's score board, hidden, with its title.
+        /// </summary>
+        void ScoreBoard()
+        {
+            _world.uiScoreHelper = new GameObject("Scores").AddComponent<UIScoreHelper>();
+            _world.uiScoreHelper.txtTitle = new GameObject("Title").AddComponent<Text>();
+            _world.uiScoreHelper.gameObject.SetActive(false);
+        }
+
+        [Fact]
+        public void NotificationsShowOneAfterTheOtherFourSecondsEachThenClear()
+        {
+            Text txt = MessageBox();
             Global.userPlayer = new Player("Me", new Race(), Color.green, PlayerControlEnum.Human);
             Global.userPlayer.notifications.Add(new NotificationType() { name = "first" });
             Global.userPlayer.notifications.Add(new NotificationType() { name = "second" });
@@ -150,9 +169,7 @@ namespace Game.Tests
         [Fact]
         public void EachScoreRanksThePlayersByItsMeasureWithoutTheBarbarians()
         {
-            _world.uiScoreHelper = new GameObject("Scores").AddComponent<UIScoreHelper>();
-            _world.uiScoreHelper.txtTitle = new GameObject("Title").AddComponent<Text>();
-            _world.uiScoreHelper.gameObject.SetActive(false);
+            ScoreBoard();
             AddPlayer("A", PlayerControlEnum.Human, new[] { 1, 2 }, 10, 50);
             AddPlayer("B", PlayerControlEnum.IA, new[] { 5 }, 4, 80);
             AddPlayer("C", PlayerControlEnum.IA, new[] { 1 }, 7, 120);
@@ -255,22 +272,10 @@ namespace Game.Tests
             System.IO.Directory.CreateDirectory(dir);
             try
             {
-                _world.miniMapHelper = new GameObject("MiniMap").AddComponent<UIMiniMapHelper>();
-                _world.miniMapHelper.gameObject.SetActive(false);
-                for (int i = 0; i < 5; i++)
-                    _world.unitActionParts[i] = new GameObject("UnitAction" + i);
-                _world.uiCities = _world.uiPlayers = _world.uiTroops = _world.uiCommBoard = new GameObject("Panels");
-                _world.notificationHelper = new GameObject("Notifications").AddComponent<UINotificationHelper>();
-                _world.notificationHelper.gridNotification = new GameObject("Grid");
+                TestWorld.EndOfTurnPanels(_world);
                 _world.txtGold = _world.txtTurnNumber = new GameObject("Gold").AddComponent<Text>();
-                new GameObject("Waiting").AddComponent<UIWaitingHelper>().txtMessage = new GameObject("Text").AddComponent<Text>();
-                _world.messageBoxObject = new GameObject("MessageBox");
-                Text txt = new GameObject("Text").AddComponent<Text>();
-                txt.transform.SetParent(_world.messageBoxObject.transform);
-                _world.messageBoxObject.SetActive(false);
-                _world.uiScoreHelper = new GameObject("Scores").AddComponent<UIScoreHelper>();
-                _world.uiScoreHelper.txtTitle = new GameObject("Title").AddComponent<Text>();
-                _world.uiScoreHelper.gameObject.SetActive(false);
+                Text txt = MessageBox();
+                ScoreBoard();
                 // A game the computer players play alone, so the user's empty player stays in it.
                 Global.worldParam.onlyAI = true;
                 Global.userPlayer = AddPlayer("A", PlayerControlEnum.Human, new int[0], 0, 0);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using DalreLor.MyCiv;
 using DalreLor.Shared.Camera;
 using DalreLor.Shared.Game;
@@ -59,18 +58,12 @@ namespace Game.Tests
         /// </summary>
         void Grid(params string[] rows)
         {
-            HexData[,] hexes = new HexData[rows[0].Length, rows.Length];
-            for (int y = 0; y < rows.Length; y++)
-                for (int x = 0; x < rows[y].Length; x++)
-                    hexes[x, y] = new HexData(x, y, null, HexTypeEnum.SixVertices,
-                        rows[y][x] == '~' ? BiomeEnum.Ocean : rows[y][x] == '^' ? BiomeEnum.Hill : BiomeEnum.Grassland);
+            HexData[,] hexes = TestWorld.Hexes(rows);
             foreach (HexData hex in hexes)
                 foreach (HexData other in hexes)
                     if (hex.worldPosition.DistanceTo(other.worldPosition) == 1)
                         hex.neighbors[hex.neighbors.IndexOf(null)] = other;
-            foreach (string field in new[] { "_hexes", "_worldHexWidth", "_worldHexHeight" })
-                typeof(HexWorld).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance)
-                    .SetValue(_world, field == "_hexes" ? hexes : (object)(field == "_worldHexWidth" ? hexes.GetLength(0) : hexes.GetLength(1)));
+            TestWorld.SetGrid(_world, hexes);
         }
 
         Unit Place(UnitTypeEnum type, int x, int y, Player owner)
@@ -281,17 +274,10 @@ namespace Game.Tests
             Place(UnitTypeEnum.Warrior, 0, 1, Global.userPlayer).currentAction = UnitActionEnum.Nothing;
             Global.gameState = Global.GameStateEnum.World;
             _world.enabled = false;
-            _world.miniMapHelper = new GameObject("MiniMap").AddComponent<UIMiniMapHelper>();
-            _world.miniMapHelper.gameObject.SetActive(false);
-            for (int i = 0; i < 5; i++)
-                _world.unitActionParts[i] = new GameObject("UnitAction" + i);
-            _world.uiCities = _world.uiPlayers = _world.uiTroops = _world.uiCommBoard = new GameObject("Panels");
-            _world.notificationHelper = new GameObject("Notifications").AddComponent<UINotificationHelper>();
-            _world.notificationHelper.gridNotification = new GameObject("Grid");
+            TestWorld.EndOfTurnPanels(_world);
             _world.translationManager = _world.gameObject.AddComponent<TranslationManager>();
             _world.txtGold = _world.txtTurnNumber = new GameObject("Text").AddComponent<UnityEngine.UI.Text>();
-            new GameObject("Waiting").AddComponent<UIWaitingHelper>().txtMessage = new GameObject("Text").AddComponent<UnityEngine.UI.Text>();
-            typeof(HexWorld).GetField("_camHelper", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_world, new GameObject("Camera").AddComponent<CameraHelper>());
+            TestWorld.SetField(_world, "_camHelper", new GameObject("Camera").AddComponent<CameraHelper>());
 
             City mine = City(1, 0, _ai);
             Unit defender = Place(UnitTypeEnum.Warrior, 1, 0, _ai);

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using System.Reflection;
 using DalreLor.MyCiv;
 using DalreLor.Shared.Camera;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.Hex;
-using DalreLor.Shared.Hex.Generator;
 using DalreLor.Shared.Hex.Pathfinding;
 using DalreLor.Shared.UI;
 using UnityEngine;
@@ -34,11 +32,7 @@ namespace Game.Tests
         /// </summary>
         static HexData[,] Grid(params string[] rows)
         {
-            HexData[,] hexes = new HexData[rows[0].Length, rows.Length];
-            for (int y = 0; y < rows.Length; y++)
-                for (int x = 0; x < rows[y].Length; x++)
-                    hexes[x, y] = new HexData(x, y, null, HexTypeEnum.SixVertices,
-                        rows[y][x] == '~' ? BiomeEnum.Ocean : rows[y][x] == '^' ? BiomeEnum.Hill : BiomeEnum.Grassland);
+            HexData[,] hexes = TestWorld.Hexes(rows);
             foreach (HexData hex in hexes)
             {
                 int x = hex.worldPosition.x, y = hex.worldPosition.y, s = y % 2;
@@ -79,22 +73,12 @@ namespace Game.Tests
             world.worldParam = new HexWorldParam();
             world.gameObject.AddComponent<GameData>();
             GameData.instance = world.GetComponent<GameData>();
-            world.miniMapHelper = new GameObject("MiniMap").AddComponent<UIMiniMapHelper>();
-            world.miniMapHelper.gameObject.SetActive(false);
-            for (int i = 0; i < 5; i++)
-                world.unitActionParts[i] = new GameObject("UnitAction" + i);
-            world.uiCities = new GameObject("Cities");
-            world.uiPlayers = new GameObject("Players");
-            world.uiTroops = new GameObject("Troops");
-            world.uiCommBoard = new GameObject("CommBoard");
-            world.notificationHelper = new GameObject("Notifications").AddComponent<UINotificationHelper>();
-            world.notificationHelper.gridNotification = new GameObject("Grid");
+            TestWorld.EndOfTurnPanels(world);
             world.technologyUIHelper = new GameObject("Technology").AddComponent<UITechnologyHelper>();
             world.technologyUIHelper.txtTechArmy = world.technologyUIHelper.gameObject.AddComponent<UnityEngine.UI.Text>();
             world.technologyUIHelper.txtTechGold = world.technologyUIHelper.txtTechArmy;
             world.technologyUIHelper.txtTechHealth = world.technologyUIHelper.txtTechArmy;
             world.technologyUIHelper.gameObject.SetActive(false);
-            new GameObject("Waiting").AddComponent<UIWaitingHelper>().txtMessage = new GameObject("Text").AddComponent<UnityEngine.UI.Text>();
             Global.userPlayer = NewPlayer();
             Global.players.Add(Global.userPlayer);
             Global.gameState = Global.GameStateEnum.World;
@@ -258,20 +242,13 @@ namespace Game.Tests
             Assert.Equal(0, city.foodStock);
         }
 
-        static void SetField(HexWorld world, string name, object value)
-        {
-            typeof(HexWorld).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(world, value);
-        }
-
         /// <summary>
         /// Puts the grid in the world as its start would, with a camera.
         /// </summary>
         static HexData[,] SetGrid(HexWorld world, HexData[,] g)
         {
-            SetField(world, "_hexes", g);
-            SetField(world, "_worldHexWidth", g.GetLength(0));
-            SetField(world, "_worldHexHeight", g.GetLength(1));
-            SetField(world, "_camHelper", new GameObject("Camera").AddComponent<CameraHelper>());
+            TestWorld.SetGrid(world, g);
+            TestWorld.SetField(world, "_camHelper", new GameObject("Camera").AddComponent<CameraHelper>());
             return g;
         }
 
@@ -328,7 +305,7 @@ namespace Game.Tests
             user.searchPointPerTurn = 3;
             world.txtGold = new GameObject("Gold").AddComponent<UnityEngine.UI.Text>();
 
-            typeof(HexWorld).GetMethod("EndOfTurnResourcesUpdate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(world, null);
+            TestWorld.Call(world, "EndOfTurnResourcesUpdate");
 
             Assert.Equal(TechnologyTypeEnum.Pottery, Assert.Single(user.technologies).type);
             Assert.Equal(2, user.searchPoint);

@@ -33,14 +33,7 @@ namespace Game.Tests
             go.SetActive(false);
             _world = go.AddComponent<HexWorld>();
             _world.translationManager = go.AddComponent<TranslationManager>();
-            _box = _world.inputBoxHelper = new GameObject("InputBox").AddComponent<UIInputBoxHelper>();
-            _box.gameObject.SetActive(false);
-            _box.txtMessage = new GameObject("Message").AddComponent<Text>();
-            _box.txtInput = new GameObject("Input").AddComponent<Text>();
-            _box.txtPlaceholder = new GameObject("Placeholder").AddComponent<Text>();
-            _box.btnOk = new GameObject("Ok").AddComponent<Button>();
-            _box.btnYes = new GameObject("Yes").AddComponent<Button>();
-            _box.btnNo = new GameObject("No").AddComponent<Button>();
+            _box = TestWorld.InputBox(_world);
             go.SetActive(true);
             Console.SetOut(_out);
         }

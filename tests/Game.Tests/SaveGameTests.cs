@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DalreLor.MyCiv;
-using DalreLor.Shared.Camera;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.Hex;
-using DalreLor.Shared.Hex.Generator;
 using DalreLor.Shared.UI;
-using DalreLor.Shared.Utils;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -28,9 +24,7 @@ namespace Game.Tests
             Global.savedGameFolder = _dir + "SavedGames/";
             Global.savedGameError = _dir + "SavedGamesError/";
             Global.LoadSavedGamesInfo();
-            Global.civilizations = new List<Civilization>();
-            foreach (CivilizationEnum race in new[] { CivilizationEnum.American, CivilizationEnum.English, CivilizationEnum.French })
-                Global.civilizations.Add(new Civilization() { race = race, name = race.ToString(), leaderName = "Leader " + race });
+            Global.civilizations = TestWorld.Civilizations();
         }
 
         public void Dispose()
@@ -45,71 +39,14 @@ namespace Game.Tests
             EngineLoop.Reset();
         }
 
-        static GameObject Child(GameObject parent, string name, params Type[] components)
-        {
-            GameObject go = new GameObject(name, components);
-            go.transform.parent = parent.transform;
-            return go;
-        }
-
-        static GameObject Art(GameObject prefabs)
-        {
-            GameObject art = Child(prefabs, "Art", typeof(MeshFilter), typeof(MeshRenderer));
-            Mesh mesh = new Mesh();
-            mesh.vertices = new[] { Vector3.zero, Vector3.right, Vector3.forward };
-            mesh.triangles = new[] { 0, 2, 1 };
-            art.GetComponent<MeshFilter>().sharedMesh = mesh;
-            return art;
-        }
-
         /// <summary>
         /// A world scene as the game holds it (placeholder art), started until the game is on.
         /// </summary>
         static HexWorld StartWorld()
         {
             Global.civSelected = Global.civilizations[0];
-            new GameObject("GameData", typeof(GameData));
-            new GameObject("Camera", typeof(CameraHelper));
-            new GameObject("Water", typeof(MeshFilter), typeof(MeshRenderer)).GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
-            GameObject prefabs = new GameObject("Prefabs");
-            prefabs.SetActive(false);
-            GameObject go = new GameObject("HexWorld");
-            go.SetActive(false);
-            HexWorld world = go.AddComponent<HexWorld>();
-            world.hexSize = 1f;
-            world.islandPrefab = Child(prefabs, "Island", typeof(HexIsland));
-            world.coast = world.mountainObject = Art(prefabs);
-            world.mountainHeight = world.hillHeight = new Texture2D(1, 1);
-            world.tessellationLevel = 2;
-            world.numVerticesPerMountain = 61;
-            world.forestObject = world.jungleObject = Art(prefabs);
-            world.forestObject.AddComponent<TreeCreator>().material = new Material(Shader.Find("Standard"));
-            world.forests = world.jungles = new[] { new Texture2D(1, 1) };
-            world.forestRects = world.jungleRects = new[] { new Rect(0f, 0f, 1f, 1f) };
-            world.forestTexture = world.jungleTexture = new Texture2D(1, 1);
-            world.fogMaterial = new Material(Shader.Find("Standard"));
-            world.progressLoading = Child(prefabs, "ProgressLoading", typeof(ProgressLoading));
-            GameObject line = Child(prefabs, "PlayerScore", typeof(UIPlayerScoreHelper), typeof(Image));
-            line.GetComponent<UIPlayerScoreHelper>().txtLeaderName = Child(line, "Text", typeof(Text)).GetComponent<Text>();
-            line.GetComponent<UIPlayerScoreHelper>().imgBackground = line.GetComponent<Image>();
-            world.uiScoreHelper = new GameObject("Score").AddComponent<UIScoreHelper>();
-            world.uiScoreHelper.playerScorePrefab = line;
-            world.strUnknown = "???";
-            world.miniMapObject = new GameObject("MiniMap");
-            world.miniMapButtonObject = new GameObject("MiniMapButton");
-            world.uiResourcePanel = new GameObject("ResourcePanel");
-            world.txtGold = Child(world.uiResourcePanel, "Gold", typeof(Text)).GetComponent<Text>();
-            world.txtTurnNumber = Child(world.uiResourcePanel, "Turn", typeof(Text)).GetComponent<Text>();
-            world.translationManager = go.AddComponent<TranslationManager>();
-            world.inputBoxHelper = new GameObject("InputBox").AddComponent<UIInputBoxHelper>();
-            world.inputBoxHelper.gameObject.SetActive(false);
-            world.inputBoxHelper.txtMessage = Child(world.inputBoxHelper.gameObject, "Message", typeof(Text)).GetComponent<Text>();
-            world.inputBoxHelper.txtInput = Child(world.inputBoxHelper.gameObject, "Input", typeof(Text)).GetComponent<Text>();
-            world.inputBoxHelper.txtPlaceholder = Child(world.inputBoxHelper.gameObject, "Placeholder", typeof(Text)).GetComponent<Text>();
-            world.inputBoxHelper.btnOk = Child(world.inputBoxHelper.gameObject, "Ok", typeof(Button)).GetComponent<Button>();
-            world.inputBoxHelper.btnYes = Child(world.inputBoxHelper.gameObject, "Yes", typeof(Button)).GetComponent<Button>();
-            world.inputBoxHelper.btnNo = Child(world.inputBoxHelper.gameObject, "No", typeof(Button)).GetComponent<Button>();
-            go.SetActive(true);
+            HexWorld world = TestWorld.NewWorld(true);
+            world.gameObject.SetActive(true);
             Assert.True(EngineLoop.RunUntil(() => Global.gameState == Global.GameStateEnum.World, 100));
             return world;
         }

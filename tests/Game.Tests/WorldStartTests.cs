@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using DalreLor.MyCiv;
 using DalreLor.Shared.Camera;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.Hex;
 using DalreLor.Shared.Hex.Generator;
 using DalreLor.Shared.UI;
-using DalreLor.Shared.Utils;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -28,9 +25,7 @@ namespace Game.Tests
         {
             EngineLoop.Reset();
             Global.ClearVariables();
-            Global.civilizations = new List<Civilization>();
-            foreach (CivilizationEnum race in new[] { CivilizationEnum.American, CivilizationEnum.English, CivilizationEnum.French })
-                Global.civilizations.Add(new Civilization() { race = race, name = race.ToString(), leaderName = "Leader " + race });
+            Global.civilizations = TestWorld.Civilizations();
             Global.civSelected = Global.civilizations[0];
         }
 
@@ -42,113 +37,12 @@ namespace Game.Tests
             EngineLoop.Reset();
         }
 
-        static object Field(object o, string name)
-        {
-            return typeof(HexWorld).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
-
-        static void SetField(object o, string name, object value)
-        {
-            typeof(HexWorld).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
-        }
-
-        static void Call(HexWorld world, string name)
-        {
-            typeof(HexWorld).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(world, null);
-        }
-
-        static Text NewText(Transform parent)
-        {
-            GameObject go = new GameObject("Text", typeof(Text));
-            go.transform.parent = parent;
-            return go.GetComponent<Text>();
-        }
-
-        // The smallest art that lets an island generate: one triangle.
-        static GameObject Prefab(GameObject holder, string name)
-        {
-            GameObject prefab = new GameObject(name, typeof(MeshFilter), typeof(MeshRenderer));
-            prefab.transform.parent = holder.transform;
-            Mesh mesh = new Mesh();
-            mesh.vertices = new[] { Vector3.zero, Vector3.right, Vector3.forward };
-            mesh.triangles = new[] { 0, 2, 1 };
-            prefab.GetComponent<MeshFilter>().sharedMesh = mesh;
-            prefab.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-            return prefab;
-        }
-
-        /// <summary>
-        /// A HexWorld with the scene's UI and the art its islands are made from, started by the
-        /// engine loop.
-        /// </summary>
-        static HexWorld NewWorldWithIslands()
-        {
-            GameObject water = new GameObject("Water", typeof(MeshRenderer));
-            water.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-            GameObject prefabs = new GameObject("Prefabs");
-            prefabs.SetActive(false);
-            HexWorld world = NewWorld(false);
-            world.islandPrefab = new GameObject("Island", typeof(HexIsland));
-            world.islandPrefab.transform.parent = prefabs.transform;
-            world.progressLoading = new GameObject("Progress", typeof(ProgressLoading));
-            world.progressLoading.transform.parent = prefabs.transform;
-            world.coast = Prefab(prefabs, "Coast");
-            world.mountainObject = Prefab(prefabs, "Mountain");
-            world.mountainHeight = new Texture2D(1, 1);
-            world.hillHeight = world.mountainHeight;
-            world.tessellationLevel = 2;
-            world.numVerticesPerMountain = 61;
-            world.forestObject = Prefab(prefabs, "Forest");
-            world.forestObject.AddComponent<TreeCreator>().material = new Material((Shader)null);
-            world.forests = new[] { new Texture2D(1, 1) };
-            world.forestRects = new[] { new Rect(0f, 0f, 1f, 1f) };
-            world.forestTexture = new Texture2D(1, 1);
-            world.jungleObject = world.forestObject;
-            world.jungles = world.forests;
-            world.jungleRects = world.forestRects;
-            world.jungleTexture = world.forestTexture;
-            world.gameObject.SetActive(true);
-            return world;
-        }
-
         /// <summary>
         /// A HexWorld with the scene's UI and a Size x Size grid, not started.
         /// </summary>
-        static HexWorld NewWorld(bool handBuilt = true)
+        static HexWorld NewWorld()
         {
-            new GameObject("GameData", typeof(GameData));
-            new GameObject("Camera", typeof(CameraHelper));
-            GameObject prefabs = new GameObject("Prefabs");
-            prefabs.SetActive(false);
-            GameObject line = new GameObject("PlayerScore", typeof(UIPlayerScoreHelper), typeof(Image));
-            line.transform.parent = prefabs.transform;
-            line.GetComponent<UIPlayerScoreHelper>().txtLeaderName = NewText(line.transform);
-            line.GetComponent<UIPlayerScoreHelper>().imgBackground = line.GetComponent<Image>();
-
-            // Awake runs on activation, with the fields the Inspector sets.
-            GameObject go = new GameObject("World");
-            go.SetActive(false);
-            HexWorld world = go.AddComponent<HexWorld>();
-            world.hexSize = 1f;
-            world.strUnknown = "???";
-            world.uiScoreHelper = new GameObject("Score").AddComponent<UIScoreHelper>();
-            world.uiScoreHelper.playerScorePrefab = line;
-            world.miniMapObject = new GameObject("MiniMap");
-            world.miniMapButtonObject = new GameObject("MiniMapButton");
-            world.uiResourcePanel = new GameObject("Resources");
-            world.txtGold = NewText(world.uiResourcePanel.transform);
-            world.txtTurnNumber = NewText(world.uiResourcePanel.transform);
-            world.translationManager = world.gameObject.AddComponent<TranslationManager>();
-            world.inputBoxHelper = new GameObject("InputBox").AddComponent<UIInputBoxHelper>();
-            world.inputBoxHelper.txtMessage = NewText(world.inputBoxHelper.transform);
-            world.inputBoxHelper.txtInput = NewText(world.inputBoxHelper.transform);
-            world.inputBoxHelper.txtPlaceholder = NewText(world.inputBoxHelper.transform);
-            world.inputBoxHelper.btnOk = new GameObject("Ok", typeof(Button)).GetComponent<Button>();
-            world.inputBoxHelper.btnYes = new GameObject("Yes", typeof(Button)).GetComponent<Button>();
-            world.inputBoxHelper.btnNo = new GameObject("No", typeof(Button)).GetComponent<Button>();
-
-            if (!handBuilt)
-                return world;
+            HexWorld world = TestWorld.NewWorld(false);
             HexData[,] hexes = new HexData[Size, Size];
             for (int y = 0; y < Size; y++)
                 for (int x = 0; x < Size; x++)
@@ -156,11 +50,10 @@ namespace Game.Tests
                         x < 2 || y < 2 || x >= Size - 2 || y >= Size - 2 ? BiomeEnum.Ocean : BiomeEnum.Grassland);
             hexes[5, 5].biome = BiomeEnum.Mountain;
             hexes[6, 5].biome = BiomeEnum.Lake;
-            go.SetActive(true);
-            SetField(world, "_hexes", hexes);
-            SetField(world, "_worldHexWidth", Size);
-            SetField(world, "_worldHexHeight", Size);
-            SetField(world, "_camHelper", CameraHelper.instance);
+            // Awake runs on activation, with the fields the Inspector sets.
+            world.gameObject.SetActive(true);
+            TestWorld.SetGrid(world, hexes);
+            TestWorld.SetField(world, "_camHelper", CameraHelper.instance);
             return world;
         }
 
@@ -171,7 +64,7 @@ namespace Game.Tests
             Global.worldParam.withBarbarians = true;
             Global.worldParam.barbarianQuantity = 2;
             HexWorld world = NewWorld();
-            Call(world, "StartGame");
+            TestWorld.Call(world, "StartGame");
             return world;
         }
 
@@ -214,7 +107,8 @@ namespace Game.Tests
             UnityEngine.Random.InitState(3);
             Global.worldParam.nbAI = 2;
             Global.worldParam.useFogOfWar = true;
-            HexWorld world = NewWorldWithIslands();
+            HexWorld world = TestWorld.NewWorld(true);
+            world.gameObject.SetActive(true);
             Assert.True(EngineLoop.RunUntil(() => Global.gameState == Global.GameStateEnum.World, 100));
 
             // One island slot per player on a square: 2 x 2 islands make the grid, each hex at its place.
@@ -286,9 +180,9 @@ namespace Game.Tests
         {
             Global.worldParam.useFogOfWar = true;
             HexWorld world = NewWorld();
-            Call(world, "CreateFogOfWar");
+            TestWorld.Call(world, "CreateFogOfWar");
 
-            Mesh mesh = ((MeshFilter)Field(world, "_fogFilter")).sharedMesh;
+            Mesh mesh = ((MeshFilter)TestWorld.Field(world, "_fogFilter")).sharedMesh;
             Vector3[] verts = mesh.vertices;
             // Four triangles a hex, corners shared between neighbours.
             Assert.Equal(Size * Size * 12, mesh.triangles.Length);
@@ -302,20 +196,20 @@ namespace Game.Tests
 
             // Seeing a hex clears the fog at its six corners.
             world.SetMapVisibility(10, 10, HexVisibility.Visible, 0);
-            Assert.Equal(6, ((MeshFilter)Field(world, "_fogFilter")).sharedMesh.colors.Count(c => c.a == 0));
+            Assert.Equal(6, ((MeshFilter)TestWorld.Field(world, "_fogFilter")).sharedMesh.colors.Count(c => c.a == 0));
         }
 
         [Fact]
         public void FoamMaskHasLitPixelsAlongIslandBorders()
         {
             HexWorld world = NewWorld();
-            HexData[,] hexes = (HexData[,])Field(world, "_hexes");
+            HexData[,] hexes = (HexData[,])TestWorld.Field(world, "_hexes");
             List<HexData> border = new List<HexData>() { hexes[4, 4], hexes[12, 4], hexes[12, 12], hexes[4, 12] };
             world.maps.Add(new HexMap() { lstBorders = new List<List<HexData>>() { border } });
             GameObject water = new GameObject("Water", typeof(MeshRenderer));
             water.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-            SetField(world, "_waterObj", water);
-            Call(world, "GenerateMapFoam");
+            TestWorld.SetField(world, "_waterObj", water);
+            TestWorld.Call(world, "GenerateMapFoam");
 
             Texture2D foam = (Texture2D)water.GetComponent<MeshRenderer>().sharedMaterial.GetTexture("_ShoreGray");
             // 1024 / 24 = 42 pixels a hex, +4: the loop runs through the pixels of its four hexes.
