@@ -682,82 +682,47 @@ namespace DalreLor.Shared.Hex {
         /// full, half and third sets. Forest and jungle stand on grass, ice on tundra; water and
         /// the rest weigh as plain.
         /// </summary>
-        private Color GetColorFromBiome(BiomeEnum biome)
+        private static T ByBiome<T>(BiomeEnum biome, T grass, T desert, T tundra, T marsh, T hill, T mountain, T plain)
         {
             switch (biome) {
-                case BiomeEnum.Grassland: case BiomeEnum.Forest: case BiomeEnum.Jungle: return grassColor;
-                case BiomeEnum.Desert: return desertColor;
-                case BiomeEnum.Tundra: case BiomeEnum.Ice: return tundraColor;
-                case BiomeEnum.Marsh: return marshColor;
-                case BiomeEnum.Hill: return hillColor;
-                case BiomeEnum.Mountain: return mountainColor;
-                default: return plainColor;
+                case BiomeEnum.Grassland: case BiomeEnum.Forest: case BiomeEnum.Jungle: return grass;
+                case BiomeEnum.Desert: return desert;
+                case BiomeEnum.Tundra: case BiomeEnum.Ice: return tundra;
+                case BiomeEnum.Marsh: return marsh;
+                case BiomeEnum.Hill: return hill;
+                case BiomeEnum.Mountain: return mountain;
+                default: return plain;
             }
+        }
+
+        private Color GetColorFromBiome(BiomeEnum biome)
+        {
+            return ByBiome(biome, grassColor, desertColor, tundraColor, marshColor, hillColor, mountainColor, plainColor);
         }
 
         private Vector2 GetUVFromBiome(BiomeEnum biome)
         {
-            switch (biome) {
-                case BiomeEnum.Grassland: case BiomeEnum.Forest: case BiomeEnum.Jungle: return grassUV;
-                case BiomeEnum.Desert: return desertUV;
-                case BiomeEnum.Tundra: case BiomeEnum.Ice: return tundraUV;
-                case BiomeEnum.Marsh: return marshUV;
-                case BiomeEnum.Hill: return hillUV;
-                case BiomeEnum.Mountain: return mountainUV;
-                default: return plainUV;
-            }
+            return ByBiome(biome, grassUV, desertUV, tundraUV, marshUV, hillUV, mountainUV, plainUV);
         }
 
         private Color GetHalfColorFromBiome(BiomeEnum biome)
         {
-            switch (biome) {
-                case BiomeEnum.Grassland: case BiomeEnum.Forest: case BiomeEnum.Jungle: return grassHalfColor;
-                case BiomeEnum.Desert: return desertHalfColor;
-                case BiomeEnum.Tundra: case BiomeEnum.Ice: return tundraHalfColor;
-                case BiomeEnum.Marsh: return marshHalfColor;
-                case BiomeEnum.Hill: return hillHalfColor;
-                case BiomeEnum.Mountain: return mountainHalfColor;
-                default: return plainHalfColor;
-            }
+            return ByBiome(biome, grassHalfColor, desertHalfColor, tundraHalfColor, marshHalfColor, hillHalfColor, mountainHalfColor, plainHalfColor);
         }
 
         private Vector2 GetHalfUVFromBiome(BiomeEnum biome)
         {
-            switch (biome) {
-                case BiomeEnum.Grassland: case BiomeEnum.Forest: case BiomeEnum.Jungle: return grassHalfUV;
-                case BiomeEnum.Desert: return desertHalfUV;
-                case BiomeEnum.Tundra: case BiomeEnum.Ice: return tundraHalfUV;
-                case BiomeEnum.Marsh: return marshHalfUV;
-                case BiomeEnum.Hill: return hillHalfUV;
-                case BiomeEnum.Mountain: return mountainHalfUV;
-                default: return plainHalfUV;
-            }
+            return ByBiome(biome, grassHalfUV, desertHalfUV, tundraHalfUV, marshHalfUV, hillHalfUV, mountainHalfUV, plainHalfUV);
         }
 
         private Color GetThirdColorFromBiome(BiomeEnum biome)
         {
-            switch (biome) {
-                case BiomeEnum.Grassland: case BiomeEnum.Forest: case BiomeEnum.Jungle: return grassThirdColor;
-                case BiomeEnum.Desert: return desertThirdColor;
-                case BiomeEnum.Tundra: case BiomeEnum.Ice: return tundraThirdColor;
-                case BiomeEnum.Marsh: return marshThirdColor;
-                case BiomeEnum.Hill: return hillThirdColor;
-                case BiomeEnum.Mountain: return mountainThirdColor;
-                default: return plainThirdColor;
-            }
+            return ByBiome(biome, grassThirdColor, desertThirdColor, tundraThirdColor, marshThirdColor, hillThirdColor, mountainThirdColor, plainThirdColor);
         }
 
         private Vector2 GetThirdUVFromBiome(BiomeEnum biome)
         {
-            switch (biome) {
-                case BiomeEnum.Grassland: case BiomeEnum.Forest: case BiomeEnum.Jungle: return grassThirdUV;
-                case BiomeEnum.Desert: return desertThirdUV;
-                case BiomeEnum.Tundra: case BiomeEnum.Ice: return tundraThirdUV;
-                case BiomeEnum.Marsh: return marshThirdUV;
-                case BiomeEnum.Hill: return hillThirdUV;
-                case BiomeEnum.Mountain: return mountainThirdUV;
-                default: return plainThirdUV;
-            }
+            return ByBiome(biome, grassThirdUV, desertThirdUV, tundraThirdUV, marshThirdUV, hillThirdUV, mountainThirdUV, plainThirdUV);
         }
     }
 }
