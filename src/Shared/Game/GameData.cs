@@ -22,6 +22,8 @@ namespace DalreLor.Shared.Game
             technologyTypes = Utils.Utils.Deserialize<List<TechnologyType>>(Resources.Load("TechnologyTypes").ToString());
             advisors = Utils.Utils.Deserialize<List<Advisor>>(Resources.Load("Advisors").ToString());
             advisorEventTypes = Utils.Utils.Deserialize<List<AdvisorEventType>>(Resources.Load("AdvisorEvents").ToString());
+            notificationTypes = Utils.Utils.Deserialize<List<NotificationType>>(Resources.Load("Notifications").ToString());
+            terrainImprovementTypes = Utils.Utils.Deserialize<List<TerrainImprovementType>>(Resources.Load("TerrainImprovements").ToString());
         }
 
         /// <summary>
@@ -50,8 +52,6 @@ namespace DalreLor.Shared.Game
 
         public NotificationType GetNotification(NotificationTypeEnum type)
         {
-            if (notificationTypes == null)
-                notificationTypes = Utils.Utils.Deserialize<List<NotificationType>>(Resources.Load("Notifications").ToString());
             return notificationTypes.Find(n => n.type == type);
         }
 
@@ -74,8 +74,6 @@ namespace DalreLor.Shared.Game
         /// </summary>
         public TerrainImprovementType GetTerrainImprovement(TerrainImprovementTypeEnum type, ResourceTypeEnum resource)
         {
-            if (terrainImprovementTypes == null)
-                terrainImprovementTypes = Utils.Utils.Deserialize<List<TerrainImprovementType>>(Resources.Load("TerrainImprovements").ToString());
             return terrainImprovementTypes.Find(t => t.type == type && t.resource == resource)
                 ?? terrainImprovementTypes.Find(t => t.type == type && t.resource == ResourceTypeEnum.None);
         }
