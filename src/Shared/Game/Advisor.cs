@@ -1,4 +1,4 @@
-using DalreLor.MyCiv;
+using DalreLor.Shared.Hex;
 
 namespace DalreLor.Shared.Game
 {
@@ -19,7 +19,7 @@ namespace DalreLor.Shared.Game
         /// </summary>
         public string GetTranslation(string key)
         {
-            return Global.translations.Find(k => k.name == key && k.language == Global.worldParam.language).value;
+            return HexWorld.instance.translationManager.GetTranslation(key);
         }
     }
 }
