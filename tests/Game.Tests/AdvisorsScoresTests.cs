@@ -198,11 +198,7 @@ namespace Game.Tests
         [Fact]
         public void ConstructionPanelShowsTheItemAndAllowsBuyingOnlyWhenAffordableOnceAndAllowed()
         {
-            InCityUIHelper mgr = _world._inCityUIHelper = new GameObject("InCity").AddComponent<InCityUIHelper>();
-            foreach (FieldInfo f in typeof(InCityUIHelper).GetFields().Where(f => f.FieldType == typeof(Text)))
-                f.SetValue(mgr, new GameObject(f.Name).AddComponent<Text>());
-            mgr.btnBuy = new GameObject("Buy").AddComponent<Button>();
-            mgr.btnConstructObject = new GameObject("Construct");
+            InCityUIHelper mgr = TestWorld.InCityPanel(_world);
             mgr.strBuyTranslated = "Buy: ";
             Player owner = new Player("Me", new Race(), Color.green, PlayerControlEnum.Human) { gold = 160 };
             mgr.citySelected = new City() { owner = owner };

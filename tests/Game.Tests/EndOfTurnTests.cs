@@ -296,6 +296,45 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SettlersCityConstructsThenBuysAWarriorThroughItsPanel()
+        {
+            HexWorld world = NewWorld();
+            HexData[,] g = SetGrid(world, Grid("^..", "..."));
+            Player user = Global.userPlayer;
+            Unit settler = world.PlaceUnit(UnitTypeEnum.Settler, g[1, 0].worldPosition, user);
+            settler.currentAction = UnitActionEnum.City;
+            world.DoEndOfTurn();
+            EngineLoop.RunUntil(() => user.cities.Count == 1, 600);
+            City city = user.cities[0];
+            Assert.Same(g[1, 0], city.cityHexData);
+            Assert.Empty(user.units);
+
+            InCityUIHelper mgr = TestWorld.InCityPanel(world);
+            mgr.citySelected = city;
+            mgr.strBuyTranslated = "Buy ";
+            InCityConstructHelper item = new GameObject("Warrior").AddComponent<InCityConstructHelper>();
+            item.constructType = ConstructTypeEnum.Unit;
+            item.unitType = GameData.instance.unitTypes.Find(u => u.type == UnitTypeEnum.Warrior);
+            item.UpdateConstructInfo();
+            mgr.btnConstructObject.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.Equal(ConstructTypeEnum.Unit, city.constructType);
+            Assert.Same(item.unitType, city.unitInConstruction);
+            user.gold = 100;
+            item.UpdateConstructInfo();
+            Assert.Equal("Buy 80 $", mgr.txtBuy.text);
+            mgr.btnBuy.onClick.Invoke();
+            Assert.Equal(20, user.gold);
+            Assert.True(city.alreadyBought);
+
+            city.DoEndOfTurn();
+            Unit warrior = Assert.Single(user.units);
+            Assert.Same(item.unitType, warrior.type);
+            Assert.Same(city, warrior.origin);
+            Assert.Equal(ConstructTypeEnum.Nothing, city.constructType);
+            Assert.Equal(20, user.gold);
+        }
+
+        [Fact]
         public void ResearchCompletesATechnology()
         {
             HexWorld world = NewWorld();

@@ -184,5 +184,22 @@ namespace Game.Tests
             world.notificationHelper.gridNotification = new GameObject("Grid");
             new GameObject("Waiting").AddComponent<UIWaitingHelper>().txtMessage = new GameObject("Text").AddComponent<Text>();
         }
+
+        /// <summary>
+        /// The city screen's construction panel: its texts, and the Buy and Construct buttons
+        /// hooked to its actions.
+        /// </summary>
+        public static InCityUIHelper InCityPanel(HexWorld world)
+        {
+            InCityUIHelper mgr = world._inCityUIHelper = new GameObject("InCity").AddComponent<InCityUIHelper>();
+            foreach (FieldInfo f in typeof(InCityUIHelper).GetFields())
+                if (f.FieldType == typeof(Text))
+                    f.SetValue(mgr, NewText(mgr.gameObject));
+            mgr.btnBuy = Child(mgr.gameObject, "Buy", typeof(Button)).GetComponent<Button>();
+            mgr.btnBuy.onClick.AddListener(mgr.Buy);
+            mgr.btnConstructObject = Child(mgr.gameObject, "Construct", typeof(Button));
+            mgr.btnConstructObject.GetComponent<Button>().onClick.AddListener(mgr.Construct);
+            return mgr;
+        }
     }
 }

@@ -490,6 +490,18 @@ namespace DalreLor.Shared.Hex
                             unit.nbTurnDoingNothing = 0;
                         }
                         break;
+                    case UnitActionEnum.City:
+                        {
+                            // The settler founds the city as the computer players' settlers do
+                            // and is used up.
+                            unit.owner.DoUnitAction(unit);
+                            if (unit.currentHitPoints <= 0)
+                            {
+                                DeleteUnit(unit);
+                                u--;
+                            }
+                        }
+                        break;
                     case UnitActionEnum.Nothing:
                         {
                             if (unit.nbTurnDoingNothing > 0)

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 using DalreLor.Shared.Game;
@@ -37,5 +38,28 @@ namespace DalreLor.Shared.UI
         public Text txtBuy;
         public Button btnBuy;
         public GameObject btnConstructObject;
+
+        /// <summary>
+        /// The construct button: the selected city builds the item selected in the build list.
+        /// </summary>
+        public void Construct()
+        {
+            citySelected.constructType = constructionTypeSelected;
+            citySelected.unitInConstruction = constructionTypeSelected == ConstructTypeEnum.Unit ? unitConstructSelected : null;
+            citySelected.buildingInConstruction = constructionTypeSelected == ConstructTypeEnum.Building ? buildingConstructSelected : null;
+        }
+
+        /// <summary>
+        /// The buy button: the item is constructed, the owner pays the price shown for it and the
+        /// production stock is made up so that the next end of turn finishes it.
+        /// </summary>
+        public void Buy()
+        {
+            Construct();
+            bool unit = constructionTypeSelected == ConstructTypeEnum.Unit;
+            citySelected.owner.gold -= unit ? citySelected.GetPriceToBuyUnit(unitConstructSelected) : citySelected.GetPriceToBuyBuilding(buildingConstructSelected);
+            citySelected.productionStock = Math.Max(citySelected.productionStock, unit ? unitConstructSelected.cost : buildingConstructSelected.constructionCost);
+            citySelected.alreadyBought = true;
+        }
     }
 }
