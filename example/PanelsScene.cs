@@ -1,5 +1,6 @@
 // The world's panels on a hand-built game: the FirstSettler advisor tips, the player's notifications,
-// a score board and a city's construction panel for a building and a unit.
+// a score board and a city's construction panel for a building and a unit, whose Construct and Buy
+// buttons are then pressed.
 using System;
 using DalreLor.MyCiv;
 using DalreLor.Shared.Game;
@@ -16,6 +17,23 @@ static class PanelsScene
         Text txt = new GameObject(name).AddComponent<Text>();
         txt.transform.SetParent(parent);
         return txt;
+    }
+
+    /// <summary>
+    /// The city screen's construction panel as the Inspector holds it: its texts, and the Buy and
+    /// Construct buttons hooked to its actions.
+    /// </summary>
+    public static InCityUIHelper InCityPanel(HexWorld world)
+    {
+        InCityUIHelper mgr = world._inCityUIHelper = new GameObject("InCity").AddComponent<InCityUIHelper>();
+        foreach (System.Reflection.FieldInfo f in typeof(InCityUIHelper).GetFields())
+            if (f.FieldType == typeof(Text))
+                f.SetValue(mgr, AddText(f.Name, mgr.transform));
+        mgr.btnBuy = new GameObject("Buy").AddComponent<Button>();
+        mgr.btnBuy.onClick.AddListener(mgr.Buy);
+        mgr.btnConstructObject = new GameObject("Construct");
+        mgr.btnConstructObject.AddComponent<Button>().onClick.AddListener(mgr.Construct);
+        return mgr;
     }
 
     public static int Run(string[] args)
@@ -78,12 +96,8 @@ static class PanelsScene
         }
         Console.WriteLine();
 
-        InCityUIHelper mgr = world._inCityUIHelper = new GameObject("InCity").AddComponent<InCityUIHelper>();
+        InCityUIHelper mgr = InCityPanel(world);
         System.Reflection.FieldInfo[] texts = Array.FindAll(typeof(InCityUIHelper).GetFields(), f => f.FieldType == typeof(Text));
-        foreach (System.Reflection.FieldInfo f in texts)
-            f.SetValue(mgr, AddText(f.Name, mgr.transform));
-        mgr.btnBuy = new GameObject("Buy").AddComponent<Button>();
-        mgr.btnConstructObject = new GameObject("Construct");
         mgr.strBuyTranslated = "Buy ";
         mgr.citySelected = Global.userPlayer.cities[0];
         Global.userPlayer.gold = 100;
@@ -103,6 +117,13 @@ static class PanelsScene
                     Console.Write(" " + f.Name.Substring(f.Name == "txtBuy" ? 3 : prefix.Length) + "=" + ((Text)f.GetValue(mgr)).text);
             Console.WriteLine(" | gold " + Global.userPlayer.gold + ", Buy " + (mgr.btnBuy.interactable ? "on" : "off") + ", Construct " + (mgr.btnConstructObject.activeSelf ? "shown" : "hidden"));
         }
+        // The Warrior is selected last: Construct, then Buy.
+        City city = mgr.citySelected;
+        mgr.btnConstructObject.GetComponent<Button>().onClick.Invoke();
+        Console.WriteLine("Construct: the city builds " + city.constructType + " " + city.unitInConstruction.name + ", production stock " + city.productionStock);
+        int goldBefore = Global.userPlayer.gold;
+        mgr.btnBuy.onClick.Invoke();
+        Console.WriteLine("Buy: gold " + goldBefore + " -> " + Global.userPlayer.gold + ", builds " + city.constructType + " " + city.unitInConstruction.name + ", production stock " + city.productionStock + ", alreadyBought " + city.alreadyBought);
         return 0;
     }
 }

@@ -1,9 +1,11 @@
-// The world scene's turns: End Turn is pressed TURNS times; the human's warrior gets a Move order
-// and the other units none; the computer players and the barbarians play. The panels the end of
-// turn reaches are set as the Inspector would hold them; a diplomacy proposition to the user is
-// closed unanswered. Prints per turn each player's gold, research, technologies, cities, units,
-// diplomacy and tacticals, the messages shown (a player eliminated) and after turn 1 the advisor's
-// FirstSettler tips.
+// The world scene's turns: End Turn is pressed TURNS times; the human's warrior gets a Move order,
+// the settler the City order and the other units none; once the city is there, its construction
+// panel builds a Warrior (Construct) and, when the gold covers it, buys one (Buy) once; the
+// computer players and the barbarians play. The panels the end of turn reaches are set as the
+// Inspector would hold them; a diplomacy proposition to the user is closed unanswered. Prints per
+// turn each player's gold, research, technologies, cities, units, diplomacy and tacticals, the
+// user's construction, purchase and units placed, the messages shown (a player eliminated) and
+// after turn 1 the advisor's FirstSettler tips.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -65,6 +67,17 @@ static class WorldTurnsScene
         }
         warrior.currentAction = UnitActionEnum.Move;
         Console.WriteLine("the user's warrior is sent from " + warrior.position + " to " + warrior.targetPosition);
+        // The user gives the settler the City order; the city's construction panel (with the Warrior
+        // of the build list) is the one the user will open on the city.
+        Unit settler = Global.userPlayer.units.Find(u => u.type.type == UnitTypeEnum.Settler);
+        settler.currentAction = UnitActionEnum.City;
+        Console.WriteLine("the user's settler at " + settler.position + " is given the City order");
+        InCityUIHelper mgr = PanelsScene.InCityPanel(world);
+        InCityConstructHelper warriorItem = new GameObject("Warrior").AddComponent<InCityConstructHelper>();
+        warriorItem.constructType = ConstructTypeEnum.Unit;
+        warriorItem.unitType = GameData.instance.unitTypes.Find(u => u.type == UnitTypeEnum.Warrior);
+        bool bought = false;
+        List<Unit> placed = new List<Unit>();
 
         for (int t = 0; t < turns; t++)
         {
@@ -93,6 +106,32 @@ static class WorldTurnsScene
                     + "; tacticals " + p.tacticals.Count);
                 Console.WriteLine("    cities " + string.Join(", ", p.cities.Select(c => c.name + " " + c.position + " size " + c.size + (c.unitInConstruction != null ? " building " + c.unitInConstruction.name : "")))
                     + "; units " + string.Join(", ", p.units.Select(u => u.type.name + " " + u.position + " " + u.currentAction)));
+            }
+            foreach (Unit u in Global.userPlayer.units.FindAll(u => u.origin != null && !placed.Contains(u)))
+            {
+                placed.Add(u);
+                Console.WriteLine("  the user's " + u.type.name + " is placed by " + u.origin.name + " at " + u.position);
+            }
+            City city = Global.userPlayer.cities.FirstOrDefault();
+            if (city != null && mgr.citySelected != city)
+            {
+                // The user opens the city's construction panel, selects the Warrior and presses Construct.
+                mgr.citySelected = city;
+                mgr.strBuyTranslated = "Buy ";
+                warriorItem.UpdateConstructInfo();
+                mgr.btnConstructObject.GetComponent<Button>().onClick.Invoke();
+                Console.WriteLine("  the user's city " + city.name + " at " + city.position + ": Warrior selected (" + mgr.txtBuy.text + "), Construct pressed: building " + city.unitInConstruction.name);
+            }
+            if (city != null && !bought)
+            {
+                warriorItem.UpdateConstructInfo();
+                if (mgr.btnBuy.interactable)
+                {
+                    int gold = Global.userPlayer.gold;
+                    mgr.btnBuy.onClick.Invoke();
+                    bought = true;
+                    Console.WriteLine("  the user buys the " + city.unitInConstruction.name + " in " + city.name + ": gold " + gold + " -> " + Global.userPlayer.gold + " (" + (gold - Global.userPlayer.gold) + " paid)");
+                }
             }
             if (t == 0)
             {
