@@ -67,11 +67,15 @@ static class WorldTurnsScene
         }
         warrior.currentAction = UnitActionEnum.Move;
         Console.WriteLine("the user's warrior is sent from " + warrior.position + " to " + warrior.targetPosition);
-        // The user gives the settler the City order; the city's construction panel (with the Warrior
-        // of the build list) is the one the user will open on the city.
+        // The user gives the settler (none in a game loaded later on) the City order; the city's
+        // construction panel (with the Warrior of the build list) is the one the user will open on
+        // the city.
         Unit settler = Global.userPlayer.units.Find(u => u.type.type == UnitTypeEnum.Settler);
-        settler.currentAction = UnitActionEnum.City;
-        Console.WriteLine("the user's settler at " + settler.position + " is given the City order");
+        if (settler != null)
+        {
+            settler.currentAction = UnitActionEnum.City;
+            Console.WriteLine("the user's settler at " + settler.position + " is given the City order");
+        }
         InCityUIHelper mgr = PanelsScene.InCityPanel(world);
         InCityConstructHelper warriorItem = new GameObject("Warrior").AddComponent<InCityConstructHelper>();
         warriorItem.constructType = ConstructTypeEnum.Unit;
