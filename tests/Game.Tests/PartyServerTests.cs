@@ -141,8 +141,14 @@ namespace Game.Tests
             Assert.Equal("<S05/>", second.Read());
             Assert.Equal("<C11 Status=\"OK\"/>", creator.Ask("<C11><Seed>42</Seed></C11>"));
             Assert.Equal("<S11><Seed>42</Seed></S11>", second.Read());
-            // Nothing sets a party to Playing, so the game's relays (C10, C12–C19) answer this.
-            Assert.Contains("Party is not running", creator.Ask("<C10><ID>1</ID><X>2</X><Y>3</Y></C10>"));
+            // Only the creator sets the party Playing; then the game's messages reach the others.
+            Assert.Contains("Not allowed", second.Ask("<C09><Status>Playing</Status></C09>"));
+            Assert.Contains("Syntax error", creator.Ask("<C09><Status>Running</Status></C09>"));
+            Assert.Equal("<C09 Status=\"OK\"/>", creator.Ask("<C09><Status>Playing</Status></C09>"));
+            Assert.Equal("<C10 Status=\"OK\"/>", creator.Ask("<C10><ID>1</ID><X>2</X><Y>3</Y></C10>"));
+            Assert.Equal("<S10><ID>1</ID><X>2</X><Y>3</Y></S10>", second.Read());
+            Assert.Equal("<C12 Status=\"OK\"/>", second.Ask("<C12><Unit>7</Unit></C12>"));
+            Assert.Equal("<S12><Unit>7</Unit></S12>", creator.Read());
 
             creator.Close();
             Assert.Equal("<S02/>", second.Read());

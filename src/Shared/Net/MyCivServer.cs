@@ -186,6 +186,9 @@ namespace DalreLor.Shared.Net
                     case fc_RejectPlayer:
                         FC_RejectPlayer(docXML, cData);
                         break;
+                    case fc_SetPartyStatus:
+                        FC_SetPartyStatus(docXML, cData);
+                        break;
                     case fc_MoveUnit:
                         FC_MoveUnit(docXML, cData);
                         break;
@@ -1026,6 +1029,41 @@ namespace DalreLor.Shared.Net
                     SendMessageToParty(message, cData.player);
                 }
                 server.SendData(answer, cData);
+            }
+        }
+
+        private void FC_SetPartyStatus(XmlDocument docXML, ClientData cData)
+        {
+            Debug.Log("Server: FC_SetPartyStatus");
+            if (CheckUserInitialized(docXML, fc_SetPartyStatus, cData)
+                && IsUserInParty(docXML, fc_SetPartyStatus, cData))
+            {
+                Party party = cData.player.party;
+                if (party.players[0] != cData.player)
+                {
+                    SendNotAllowed(docXML, fc_SetPartyStatus, cData);
+                    return;
+                }
+                PartyStatusEnum status;
+                ConcurrentDictionary<string, Party> statusParties = null;
+                try
+                {
+                    status = (PartyStatusEnum)Enum.Parse(typeof(PartyStatusEnum), docXML.DocumentElement["Status"].InnerText);
+                    statusParties = partiesStatus[status];
+                }
+                catch (Exception e)
+                {
+                    SendSyntaxError(docXML, fc_SetPartyStatus, cData);
+                    return;
+                }
+                Party res = null;
+                foreach (ConcurrentDictionary<string, Party> oldParties in partiesStatus.Values)
+                {
+                    oldParties.TryRemove(party.id, out res);
+                }
+                statusParties.TryAdd(party.id, party);
+                party.status = status;
+                server.SendData("<" + fc_SetPartyStatus + " Status=\"OK\"/>", cData);
             }
         }
 
