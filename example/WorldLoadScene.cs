@@ -21,6 +21,8 @@ static class WorldLoadScene
         if (result != 0)
             return result;
         HexWorld world = HexWorld.instance;
+        if (world == null) // the game ended (the user eliminated): QuitGame has cleared the world
+            return 0;
         if (!load)
             world.SaveGame(file, string.Format(Global.autoSavePattern, DateTime.Now.ToString("yyyy-MM-dd"), Global.turnNumber), FilePlaceEnum.Local);
         Console.WriteLine((load ? "loaded " : "saved ") + file + ": " + File.ReadLines(file).First());

@@ -91,11 +91,11 @@ static class WorldScene
         Console.WriteLine(world.maps.Count + " islands of " + world.maps[0].width + "x" + world.maps[0].height + " hexes; world " + world.worldHexWidth + "x" + world.worldHexHeight + " hexes");
         foreach (Player p in Global.players)
         {
-            string units = string.Join(", ", p.units.Select(u => u.type.name + " at " + u.position + " (" + u.unitHexData.biome + ")"));
+            string units = p.units.Count == 0 ? "no units" : "units " + string.Join(", ", p.units.Select(u => u.type.name + " at " + u.position + " (" + u.unitHexData.biome + ")"));
             if (p.control == PlayerControlEnum.Barbarian)
-                Console.WriteLine(p.name + ": " + p.cities.Count + " villages; units " + units);
+                Console.WriteLine(p.name + ": " + p.cities.Count + " villages; " + units);
             else
-                Console.WriteLine(p.name + " (" + p.control + "): " + p.civilization.name + ", led by " + p.civilization.leaderName + "; start " + p.units[0].position + "; units " + units);
+                Console.WriteLine(p.name + " (" + p.control + "): " + p.civilization.name + ", led by " + p.civilization.leaderName + (p.units.Count > 0 ? "; start " + p.units[0].position : "") + "; " + units);
         }
         Console.WriteLine("fog mesh: " + GameObject.Find("FogOfWar").GetComponent<MeshFilter>().sharedMesh.vertexCount + " vertices");
         Texture2D foam = (Texture2D)water.GetComponent<MeshRenderer>().sharedMaterial.GetTexture("_ShoreGray");

@@ -56,15 +56,20 @@ static class WorldTurnsScene
 
         // The user sends the warrior three hexes away, as the unit panel's Move order does.
         Unit warrior = Global.userPlayer.units.Find(u => u.type.type == UnitTypeEnum.Warrior);
-        foreach (HexData hex in world.GetHexDataInRadius(warrior.position, 3))
+        if (warrior == null)
+            Console.WriteLine("the user has no warrior");
+        else
         {
-            warrior.targetPosition = hex.worldPosition;
-            List<HexData> path = Global.userPlayer.GetUnitPath(warrior);
-            if (path != null && path.Count == 3)
-                break;
+            foreach (HexData hex in world.GetHexDataInRadius(warrior.position, 3))
+            {
+                warrior.targetPosition = hex.worldPosition;
+                List<HexData> path = Global.userPlayer.GetUnitPath(warrior);
+                if (path != null && path.Count == 3)
+                    break;
+            }
+            warrior.currentAction = UnitActionEnum.Move;
+            Console.WriteLine("the user's warrior is sent from " + warrior.position + " to " + warrior.targetPosition);
         }
-        warrior.currentAction = UnitActionEnum.Move;
-        Console.WriteLine("the user's warrior is sent from " + warrior.position + " to " + warrior.targetPosition);
 
         for (int t = 0; t < turns; t++)
         {
