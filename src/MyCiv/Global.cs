@@ -457,6 +457,8 @@ namespace DalreLor.MyCiv
             UnityEngine.Object key = Resources.Load("Leaders");
             string strLeaderXML = key.ToString();
             List<Leader> leaders = Utils.Deserialize<List<Leader>>(strLeaderXML);
+            // Each main-menu start lists the civilizations anew.
+            civilizations.Clear();
 
             // City names are one per line; all three line-ending styles are accepted so files
             // edited on any platform split correctly.

@@ -74,6 +74,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASecondMainMenuStartListsEachCivilisationOnce()
+        {
+            for (int i = 0; i < 2; i++)
+            {
+                new GameObject("MainMenu").AddComponent<UIMainMenu>();
+                EngineLoop.Run(1);
+                SceneManager.sceneLoaded -= Global.SceneManager_sceneLoaded;
+            }
+
+            Assert.Equal(Enum.GetValues(typeof(CivilizationEnum)).Length, Global.civilizations.Count);
+        }
+
+        [Fact]
         public void SettingsRoundTripThroughConfigDat()
         {
             HexWorldParam p = Global.worldParam;
