@@ -123,6 +123,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SettlerAndBarbarianLeaveWhatTheyCannotReachForWhatTheyCan()
+        {
+            // A strip of land, cut by water from a wider land.
+            Grid(".~.....", ".~.....", ".~.....", ".~.....", ".~.....", ".~.....", ".~.....", ".~.....");
+            // The best place lies over the water: the settler takes the best on its strip.
+            Unit settler = Place(UnitTypeEnum.Settler, 0, 0, _ai);
+            Assert.Equal(2, _ai.FindBestPlaceForSettler(settler.position, 5, true).worldPosition.x);
+            _ai.UnitChooseNextAction(settler);
+            Assert.Equal(UnitActionEnum.Move, settler.currentAction);
+            Assert.Equal(new HexPoint(0, 1), settler.targetPosition);
+
+            // The nearest city lies over the water: the barbarian goes for the other.
+            Player barbarians = NewPlayer("Barbarians");
+            barbarians.control = PlayerControlEnum.Barbarian;
+            City(2, 0, _other);
+            City reachable = City(0, 7, _other);
+            Unit barbarian = Place(UnitTypeEnum.Barbarian, 0, 2, barbarians);
+            barbarians.UnitChooseNextAction(barbarian);
+            Assert.Equal(UnitActionEnum.Move, barbarian.currentAction);
+            Assert.Same(reachable, barbarian.targetCity);
+        }
+
+        [Fact]
         public void WorkersAndFightingUnitsGetFittingOrders()
         {
             Grid("~~~~~~~~~~",

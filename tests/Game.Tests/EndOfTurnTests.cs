@@ -296,6 +296,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CityOfSizeTwoWorksItsTwoBestTerrains()
+        {
+            HexWorld world = NewWorld();
+            HexData[,] g = SetGrid(world, Grid("~~~", "~..", "..^"));
+            // Its territory lists two ocean hexes first; the hill and a grassland yield more.
+            City city = world.PlaceCity(Vector3.zero, g[1, 1].worldPosition, CivilizationAgeEnum.Ancien, 2, "City", Global.userPlayer);
+
+            city.DoEndOfTurn();
+
+            Assert.Equal(3, city.production);
+            Assert.Equal(5, city.food);
+            Assert.Equal(0, city.gold);
+        }
+
+        [Fact]
         public void ResearchCompletesATechnology()
         {
             HexWorld world = NewWorld();

@@ -118,8 +118,8 @@ namespace DalreLor.Shared.Game
         }
 
         /// <summary>
-        /// Recomputes the city's yields from its hex and as many more of its terrains as it has
-        /// citizens, its buildings (flat, then percent) and, for Science and Wealth, its
+        /// Recomputes the city's yields from its hex and its best terrains (by Worth), as many as
+        /// it has citizens, its buildings (flat, then percent) and, for Science and Wealth, its
         /// production turned into search or gold; then the owner's totals per turn.
         /// </summary>
         public void UpdateNumbers()
@@ -129,27 +129,11 @@ namespace DalreLor.Shared.Game
             gold = 0;
             search = 1 + size;
             List<HexData> worked = ownedTerrains.FindAll(h => h != cityHexData);
+            worked.Sort((a, b) => Worth(b).CompareTo(Worth(a)));
             worked = worked.GetRange(0, Math.Min(size, worked.Count));
             worked.Add(cityHexData);
             foreach (HexData hex in worked)
-            {
-                switch (hex.biome)
-                {
-                    case BiomeEnum.Grassland: food += 2; break;
-                    case BiomeEnum.Plain: case BiomeEnum.Forest: food++; production++; break;
-                    case BiomeEnum.Hill: production += 2; break;
-                    case BiomeEnum.Jungle: case BiomeEnum.Tundra: case BiomeEnum.Marsh: food++; break;
-                    case BiomeEnum.Mountain: production++; break;
-                    case BiomeEnum.Desert: case BiomeEnum.Ice: break;
-                    default: food++; gold++; break;
-                }
-                if (hex.terrainImprovement != null)
-                {
-                    food += hex.terrainImprovement.food;
-                    production += hex.terrainImprovement.production;
-                    gold += hex.terrainImprovement.gold;
-                }
-            }
+                AddYields(hex, ref food, ref production, ref gold);
             foreach (BuildingType b in buildings)
             {
                 food += b.foodIsPercent ? 0 : b.food;
@@ -179,6 +163,36 @@ namespace DalreLor.Shared.Game
                 owner.goldPerTurn += city.gold;
                 owner.searchPointPerTurn += city.search;
                 owner.population += city.size;
+            }
+
+            // What the hex yields to the city: by its biome, and its improvement's.
+            void AddYields(HexData hex, ref int food, ref int production, ref int gold)
+            {
+                switch (hex.biome)
+                {
+                    case BiomeEnum.Grassland: food += 2; break;
+                    case BiomeEnum.Plain: case BiomeEnum.Forest: food++; production++; break;
+                    case BiomeEnum.Hill: production += 2; break;
+                    case BiomeEnum.Jungle: case BiomeEnum.Tundra: case BiomeEnum.Marsh: food++; break;
+                    case BiomeEnum.Mountain: production++; break;
+                    case BiomeEnum.Desert: case BiomeEnum.Ice: break;
+                    default: food++; gold++; break;
+                }
+                if (hex.terrainImprovement != null)
+                {
+                    food += hex.terrainImprovement.food;
+                    production += hex.terrainImprovement.production;
+                    gold += hex.terrainImprovement.gold;
+                }
+            }
+
+            // How good a hex is to work: the most yield in all, then the most production, then the
+            // most food.
+            (int, int, int) Worth(HexData hex)
+            {
+                int f = 0, p = 0, g = 0;
+                AddYields(hex, ref f, ref p, ref g);
+                return (f + p + g, p, f);
             }
         }
 

@@ -190,11 +190,11 @@ namespace DalreLor.Shared.Game
 
         /// <summary>
         /// Gives the unit its next order (Nothing when none fits). A unit of a tactical goes for
-        /// its target. A settler goes to the best place of its island within five hexes, a worker
+        /// its target. A settler goes to the best place it can reach within five hexes, a worker
         /// to the nearest hex of its player's territory to improve. A fighting unit attacks an enemy
         /// of its island next to it (within range when ranged); on land it else stays as the
         /// defender of the city it stands on, or goes to defend a city without defender (a
-        /// barbarian goes for the nearest city of another player on its island), or explores a
+        /// barbarian goes for the nearest city of another player it can reach), or explores a
         /// free land hex of its island 3 to 5 hexes away (scouts only explore).
         /// </summary>
         public void UnitChooseNextAction(Unit unit)
@@ -214,7 +214,7 @@ namespace DalreLor.Shared.Game
             List<HexData> around = HexWorld.instance.GetHexDataInRadius(unit.position, 5).FindAll(h => h.map == unit.unitHexData.map);
             if (unit.type.type == UnitTypeEnum.Settler)
             {
-                HexData place = FindBestPlaceForSettler(unit.unitHexData, around, true, null, true);
+                HexData place = FindBestPlaceForSettler(unit.unitHexData, around.FindAll(h => CanReach(unit, h)), true, null, true);
                 if (place == null)
                     unit.nbTimesFindingNoPlace++;
                 else
@@ -249,7 +249,8 @@ namespace DalreLor.Shared.Game
             {
                 foreach (Player player in Global.players)
                     foreach (City c in player.cities)
-                        if (player != this && c.cityHexData.map == unit.unitHexData.map && (city == null || c.position.DistanceTo(unit.position) < city.position.DistanceTo(unit.position)))
+                        if (player != this && c.cityHexData.map == unit.unitHexData.map && (city == null || c.position.DistanceTo(unit.position) < city.position.DistanceTo(unit.position))
+                            && CanReach(unit, c.cityHexData))
                             city = c;
                 unit.targetCity = city;
             }
@@ -264,6 +265,14 @@ namespace DalreLor.Shared.Game
             around = around.FindAll(h => CanSettle(h) && h.units.Count == 0 && h.city == null && h.worldPosition.DistanceTo(unit.position) >= 3);
             if (around.Count > 0)
                 Order(unit, UnitActionEnum.Move, around[UnityEngine.Random.Range(0, around.Count)].worldPosition);
+        }
+
+        /// <summary>
+        /// True when the land unit finds a way to hex.
+        /// </summary>
+        private static bool CanReach(Unit unit, HexData hex)
+        {
+            return HexPathFinder.FindLandPath(unit.unitHexData, hex, unit) != null;
         }
 
         private static void Order(Unit unit, UnitActionEnum action, HexPoint target)
