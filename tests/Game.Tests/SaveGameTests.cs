@@ -52,15 +52,15 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// All that a save must give back: each island's biomes, the turn, each player with its
-        /// research, diplomacy, cities and units.
+        /// All that a save must give back: each island's biomes and explored hexes, the turn, each
+        /// player with its research, diplomacy, cities (and their yields) and units.
         /// </summary>
         static string Describe(HexWorld world)
         {
             string s = "turn " + Global.turnNumber + "\n";
             foreach (HexMap map in world.maps)
                 s += map.hexOffset + ": " + string.Join(",", map.lstHexes.Select(h => (int)h.biome + (h.terrainImprovement != null ? "/" + h.terrainImprovement.type : "")
-                    + (h.urbanImprovement != null ? "/" + h.urbanImprovement.type : ""))) + "\n";
+                    + (h.urbanImprovement != null ? "/" + h.urbanImprovement.type : "") + (h.visibility != HexVisibility.Hidden ? "*" : ""))) + "\n";
             foreach (Player p in Global.players)
             {
                 s += string.Join(" ", p.name, p.control, p.civilization != null ? p.civilization.name : "-", p.color, p.gold, p.goldPerTurn, p.difficultyLevel, p.searchPoint,
@@ -69,7 +69,7 @@ namespace Game.Tests
                     + " | " + string.Join(",", p.diplomacy.Select(d => Global.players.IndexOf(d.player) + ":" + d.diplomacy)) + "\n";
                 foreach (City c in p.cities)
                     s += "city " + c.name + " " + c.position + " " + c.size + " " + c.hp + " " + c.ownedTerrains.Count + " " + c.foodStock + " " + c.productionStock + " "
-                        + c.constructType + " " + (c.unitInConstruction != null ? c.unitInConstruction.name : "-") + " " + c.food + "\n";
+                        + c.constructType + " " + (c.unitInConstruction != null ? c.unitInConstruction.name : "-") + " " + c.food + " " + c.production + " " + c.gold + " " + c.search + "\n";
                 foreach (Unit u in p.units)
                     s += "unit " + u.type.type + " " + u.position + " " + p.cities.IndexOf(u.origin) + " " + u.currentHitPoints + " " + u.currentMovePoints + " "
                         + u.currentAction + " " + u.targetPosition + " " + u.turnsForEndingAction + " " + u.unitHexData.units.Contains(u) + " "
@@ -113,8 +113,11 @@ namespace Game.Tests
             warrior.targetPosition = new HexPoint(2, 3);
             warrior.turnsForEndingAction = 2;
             Global.turnNumber = 5;
-            // The yields of every city, as an end of turn leaves them.
-            Global.players.ForEach(p => p.cities.ForEach(c => c.UpdateNumbers()));
+            // The yields of every city, as an end of turn leaves them (none for barbarian villages);
+            // a hex the user explored far from his units.
+            Global.players.FindAll(p => p.control != PlayerControlEnum.Barbarian).ForEach(p => p.cities.ForEach(c => c.UpdateNumbers()));
+            HexData far = world.maps[3].lstHexes[0];
+            world.SetMapVisibility(far.worldPosition.x, far.worldPosition.y, HexVisibility.Visible, 0);
             string saved = Describe(world);
             string file = Global.savedGameFolder + "game.myciv";
             world.SaveGame(file, "My game", FilePlaceEnum.Local);
@@ -125,6 +128,11 @@ namespace Game.Tests
             world = StartWorld();
 
             Assert.Equal(saved, Describe(world));
+            Assert.Equal(HexVisibility.Visible, world.GetHexData(far.worldPosition).visibility);
+            City village = world.barbarianPlayer.cities[0];
+            Assert.Equal(new[] { 0, 0, 0, 0 }, new[] { village.food, village.production, village.gold, village.search });
+            world.SaveGame(Global.savedGameFolder + "again.myciv", "Again", FilePlaceEnum.Local);
+            Assert.Equal(File.ReadLines(file).Skip(1), File.ReadLines(Global.savedGameFolder + "again.myciv").Skip(1));
             Assert.Equal("5", world.txtTurnNumber.text);
             Assert.False(world.inputBoxHelper.gameObject.activeSelf);
             Assert.Equal(HexVisibility.Visible, Global.userPlayer.units[0].unitHexData.visibility);

@@ -1138,6 +1138,8 @@ namespace DalreLor.Shared.Hex {
 				if (hd.terrainImprovement != null || hd.urbanImprovement != null)
 					sw.WriteLine(string.Format(ic, "<Improvement X=\"{0}\" Y=\"{1}\" Terrain=\"{2}\" Urban=\"{3}\"/>", hd.worldPosition.x, hd.worldPosition.y,
 						hd.terrainImprovement != null ? hd.terrainImprovement.type : TerrainImprovementTypeEnum.None, hd.urbanImprovement != null ? hd.urbanImprovement.type : UrbanImprovementTypeEnum.None));
+				if (hd.visibility != HexVisibility.Hidden)
+					sw.WriteLine("<Explored X=\"" + hd.worldPosition.x + "\" Y=\"" + hd.worldPosition.y + "\"/>");
 			}
 			sw.WriteLine("</SavedGame>");
 			sw.Close();
@@ -1199,8 +1201,9 @@ namespace DalreLor.Shared.Hex {
 
 		/// <summary>
 		/// The rest of the saved game, once the world grid is built: the players with their
-		/// cities and units, then their diplomacy (it names players by their place), and the turn
-		/// number. StartGame then goes on without InitPlayers.
+		/// cities and units, then their diplomacy (it names players by their place), the
+		/// improvements, the hexes the user explored and the turn number. StartGame then goes on
+		/// without InitPlayers.
 		/// </summary>
 		void LoadPlayers () {
 			InitMiniMap();
@@ -1236,8 +1239,6 @@ namespace DalreLor.Shared.Hex {
 						city.constructType = ConstructTypeEnum.Unit;
 						city.unitInConstruction = GameData.instance.unitTypes.Find(t => t.type == Attr<UnitTypeEnum>(c, "Construct"));
 					}
-					if (player == Global.userPlayer)
-						SetMapVisibility(point.x, point.y, HexVisibility.Visible, 1);
 				}
 				XmlNodeList units = e.SelectNodes("Unit");
 				foreach (XmlElement u in units) {
@@ -1252,8 +1253,6 @@ namespace DalreLor.Shared.Hex {
 					unit.improvement = Attr<TerrainImprovementTypeEnum>(u, "Improvement");
 					unit.urbanImprovement = Attr<UrbanImprovementTypeEnum>(u, "UrbanImprovement");
 					unit.turnsForEndingAction = Attr<int>(u, "Turns");
-					if (player == Global.userPlayer)
-						SetMapVisibility(unit.position.x, unit.position.y, HexVisibility.Visible, 1);
 				}
 				for (int i = 0; i < units.Count; i++) {
 					int transport = Attr<int>((XmlElement)units[i], "Transport");
@@ -1281,10 +1280,14 @@ namespace DalreLor.Shared.Hex {
 				if (Attr<UrbanImprovementTypeEnum>(i, "Urban") != UrbanImprovementTypeEnum.None)
 					PlaceUrbanImprovement(point, Attr<UrbanImprovementTypeEnum>(i, "Urban"));
 			}
-			// The yields per turn, from the cities as they were.
+			// The hexes the user had explored.
+			foreach (XmlElement x in _savedGame.DocumentElement.SelectNodes("Explored"))
+				SetMapVisibility(Attr<int>(x, "X"), Attr<int>(x, "Y"), HexVisibility.Visible, 0);
+			// The yields per turn, from the cities as they were: the turn never counts a barbarian village's.
 			foreach (Player player in Global.players)
-				foreach (City city in player.cities)
-					city.UpdateNumbers();
+				if (player.control != PlayerControlEnum.Barbarian)
+					foreach (City city in player.cities)
+						city.UpdateNumbers();
 			// Before UpdateTurnNumber counts it on, as in InitPlayers.
 			Global.turnNumber = Attr<int>(_savedGame.DocumentElement, "TurnNumber") - 1;
 			UpdateResources();
