@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using DalreLor.Shared.Game;
 using DalreLor.Shared.Hex;
 using DalreLor.Shared.Hex.Generator;
 using UnityEngine;
@@ -37,6 +38,8 @@ static class IslandScene
 
         HexMap map = island.hexMap;
         Console.WriteLine(map.lstHexes.Count + " hexes: " + string.Join(", ", map.lstHexes.GroupBy(h => h.biome).OrderBy(g => g.Key).Select(g => g.Key + " " + g.Count())));
+        Console.WriteLine("resources: " + string.Join(", ", map.lstHexes.Where(h => h.resourceType != ResourceTypeEnum.None).GroupBy(h => h.resourceType).OrderBy(g => g.Key)
+            .Select(g => g.Key + " " + g.Count() + " on " + string.Join("/", g.Select(h => h.biome).Distinct().OrderBy(b => b)))));
         if (island.mapTiles == null)
         {
             // The island has dropped its graph; Generate makes it again from the same seeds.

@@ -93,6 +93,10 @@ static class WorldTurnsScene
                     + "; tacticals " + p.tacticals.Count);
                 Console.WriteLine("    cities " + string.Join(", ", p.cities.Select(c => c.name + " " + c.position + " size " + c.size + (c.unitInConstruction != null ? " building " + c.unitInConstruction.name : "")))
                     + "; units " + string.Join(", ", p.units.Select(u => u.type.name + " " + u.position + " " + u.currentAction)));
+                // The resources of its territory, with the improvement on each.
+                List<HexData> resources = p.cities.SelectMany(c => c.ownedTerrains).Where(h => h.resourceType != ResourceTypeEnum.None).ToList();
+                if (resources.Count > 0)
+                    Console.WriteLine("    resources " + string.Join(", ", resources.Select(h => h.resourceType + " " + h.worldPosition + (h.terrainImprovement != null ? " " + h.terrainImprovement.type : ""))));
             }
             if (t == 0)
             {

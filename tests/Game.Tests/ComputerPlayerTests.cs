@@ -262,7 +262,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// End Turn pressed with the user (one idle warrior) and the two computer players at war.
+        /// End Turn pressed with the user (one idle warrior) and the two computer players at war;
+        /// a worker of the first ends its farm on a hex with wheat.
         /// </summary>
         [Fact]
         public void AtWarWithAWeakerNeighbourTheEndOfTurnPreparesAnAttackAndDropsItAtPeace()
@@ -282,6 +283,11 @@ namespace Game.Tests
             City mine = City(1, 0, _ai);
             Unit defender = Place(UnitTypeEnum.Warrior, 1, 0, _ai);
             Unit warrior = Place(UnitTypeEnum.Warrior, 2, 1, _ai);
+            Unit worker = Place(UnitTypeEnum.Worker, 0, 0, _ai);
+            worker.currentAction = UnitActionEnum.Improve;
+            worker.improvement = TerrainImprovementTypeEnum.Farm;
+            worker.turnsForEndingAction = 1;
+            worker.unitHexData.resourceType = ResourceTypeEnum.Wheat;
             City near = City(6, 0, _other);
             City(9, 1, _other);
             _ai.SetDiplomacy(_other, DiplomacyTypeEnum.War);
@@ -298,6 +304,8 @@ namespace Game.Tests
             Assert.Null(defender.tactical);
             Assert.Equal(2, warrior.position.DistanceTo(near.position));
             Assert.Same(near, warrior.targetCity);
+            Assert.Equal(TerrainImprovementTypeEnum.Farm, _world.GetHexData(0, 0).terrainImprovement.type);
+            Assert.Equal(ResourceTypeEnum.Wheat, _world.GetHexData(0, 0).terrainImprovement.resource);
             Assert.Equal(UnitTypeEnum.Settler, mine.unitInConstruction.type);
             Assert.Equal(UnitTypeEnum.Settler, near.unitInConstruction.type);
             // Research: one of the cheapest technologies, with this turn's points.

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using DalreLor.MyCiv;
+using DalreLor.Shared.Game;
 using DalreLor.Shared.Hex;
 using DalreLor.Shared.Hex.Generator;
 using UnityEngine;
@@ -91,6 +92,11 @@ namespace Game.Tests
             Assert.Equal(first.GetComponent<MeshFilter>().sharedMesh.vertices, again.GetComponent<MeshFilter>().sharedMesh.vertices);
             Assert.Equal(first.GetComponent<MeshFilter>().sharedMesh.triangles, again.GetComponent<MeshFilter>().sharedMesh.triangles);
             Assert.NotEqual(first.hexMap.lstHexes.Select(h => h.biome), other.hexMap.lstHexes.Select(h => h.biome));
+            // The same resources too, a farm's on grassland and plain, a mine's on hills and mountains.
+            Assert.Contains(first.hexMap.lstHexes, h => h.resourceType != ResourceTypeEnum.None);
+            Assert.Equal(first.hexMap.lstHexes.Select(h => h.resourceType), again.hexMap.lstHexes.Select(h => h.resourceType));
+            Assert.All(first.hexMap.lstHexes.Where(h => h.resourceType != ResourceTypeEnum.None), h => Assert.Contains(h.biome,
+                h.resourceType == ResourceTypeEnum.Wheat || h.resourceType == ResourceTypeEnum.Corn ? new[] { BiomeEnum.Grassland, BiomeEnum.Plain } : new[] { BiomeEnum.Hill, BiomeEnum.Mountain }));
             // The ground's terrain weights come from the biomes (grass, forest and jungle weigh red).
             Assert.Contains(first.GetComponent<MeshFilter>().sharedMesh.colors, c => c.r > 0f);
             // Land tiles are ground, seven vertices each; the sea is left open.

@@ -52,15 +52,15 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// All that a save must give back: each island's biomes and explored hexes, the turn, each
-        /// player with its research, diplomacy, cities (and their yields) and units.
+        /// All that a save must give back: each island's biomes, resources and explored hexes, the
+        /// turn, each player with its research, diplomacy, cities (and their yields) and units.
         /// </summary>
         static string Describe(HexWorld world)
         {
             string s = "turn " + Global.turnNumber + "\n";
             foreach (HexMap map in world.maps)
                 s += map.hexOffset + ": " + string.Join(",", map.lstHexes.Select(h => (int)h.biome + (h.terrainImprovement != null ? "/" + h.terrainImprovement.type : "")
-                    + (h.urbanImprovement != null ? "/" + h.urbanImprovement.type : "") + (h.visibility != HexVisibility.Hidden ? "*" : ""))) + "\n";
+                    + (h.urbanImprovement != null ? "/" + h.urbanImprovement.type : "") + (h.visibility != HexVisibility.Hidden ? "*" : "") + "$" + h.resourceType)) + "\n";
             foreach (Player p in Global.players)
             {
                 s += string.Join(" ", p.name, p.control, p.civilization != null ? p.civilization.name : "-", p.color, p.gold, p.goldPerTurn, p.difficultyLevel, p.searchPoint,

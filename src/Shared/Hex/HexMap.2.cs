@@ -560,6 +560,7 @@ namespace DalreLor.Shared.Hex {
                     WeldMountains(mountainFilter.mesh);
                 }
             }
+            PlaceResources();
             return mesh;
         }
     }

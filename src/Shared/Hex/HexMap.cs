@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using DalreLor.Shared.Game;
 using DalreLor.Shared.Utils;
 using UnityEngine;
 using DalreLor.Shared.Hex.Generator;
@@ -556,6 +557,31 @@ namespace DalreLor.Shared.Hex {
             centersCoord = null;
             corners = null;
             edges = null;
+        }
+
+        /// <summary>
+        /// The resources that turn a farm or a mine into its resource improvement
+        /// (TerrainImprovements.xml): a farm's lie on grassland and plain, a mine's on hills and
+        /// mountains.
+        /// </summary>
+        private static readonly ResourceTypeEnum[] farmResources = { ResourceTypeEnum.Wheat, ResourceTypeEnum.Corn };
+        private static readonly ResourceTypeEnum[] mineResources = { ResourceTypeEnum.Iron, ResourceTypeEnum.Coal, ResourceTypeEnum.Gold, ResourceTypeEnum.Gems };
+
+        /// <summary>
+        /// Places the resources once the hexes are built, from the island's random after all else
+        /// it drew: one hex in four of the land that fits them holds one of them.
+        /// </summary>
+        private void PlaceResources()
+        {
+            foreach (HexData hd in lstHexes) {
+                ResourceTypeEnum[] fitting = hd.biome == BiomeEnum.Grassland || hd.biome == BiomeEnum.Plain ? farmResources
+                    : hd.biome == BiomeEnum.Hill || hd.biome == BiomeEnum.Mountain ? mineResources : null;
+                if (fitting != null) {
+                    int r = _random.NextIntRange(0, 4 * fitting.Length - 1);
+                    if (r < fitting.Length)
+                        hd.resourceType = fitting[r];
+                }
+            }
         }
 
         /// <summary>
