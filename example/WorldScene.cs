@@ -99,7 +99,11 @@ static class WorldScene
         }
         Console.WriteLine("fog mesh: " + GameObject.Find("FogOfWar").GetComponent<MeshFilter>().sharedMesh.vertexCount + " vertices");
         Texture2D foam = (Texture2D)water.GetComponent<MeshRenderer>().sharedMaterial.GetTexture("_ShoreGray");
-        Console.WriteLine("foam mask: " + foam.GetPixels().Count(c => c.a > 0) + " lit pixels of " + foam.width + "x" + foam.height);
+        // Per island: the lit pixels in the island's part of the mask.
+        Func<HexMap, int> foamOf = m => Enumerable.Range(m.hexOffset.y * foam.height / world.worldHexHeight, m.height * foam.height / world.worldHexHeight)
+            .Sum(y => Enumerable.Range(m.hexOffset.x * foam.width / world.worldHexWidth, m.width * foam.width / world.worldHexWidth).Count(x => foam.GetPixel(x, y).a > 0));
+        Console.WriteLine("foam mask: " + foam.GetPixels().Count(c => c.a > 0) + " lit pixels of " + foam.width + "x" + foam.height
+            + "; per island " + string.Join(", ", world.maps.Select(foamOf)));
         Console.WriteLine("camera bounds: maxX " + CameraHelper.instance.maxX + ", maxZ " + CameraHelper.instance.maxZ);
         return WorldTurnsScene.Run(args);
     }

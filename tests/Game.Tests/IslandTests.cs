@@ -93,8 +93,8 @@ namespace Game.Tests
             Assert.NotEqual(first.hexMap.lstHexes.Select(h => h.biome), other.hexMap.lstHexes.Select(h => h.biome));
             // The ground's terrain weights come from the biomes (grass, forest and jungle weigh red).
             Assert.Contains(first.GetComponent<MeshFilter>().sharedMesh.colors, c => c.r > 0f);
-            // Land tiles are ground, seven vertices each; the sea is left open.
-            Assert.Equal(7 * first.hexMap.lstHexes.Count(h => h.biome != BiomeEnum.Lake && h.biome != BiomeEnum.Mountain),
+            // Land tiles are ground, seven vertices each; the sea (Ocean hexes) and lakes are left open.
+            Assert.Equal(7 * first.hexMap.lstHexes.Count(h => h.biome != BiomeEnum.Ocean && h.biome != BiomeEnum.Lake && h.biome != BiomeEnum.Mountain),
                          first.GetComponent<MeshFilter>().sharedMesh.vertexCount);
         }
 

@@ -6,6 +6,7 @@ using DalreLor.Shared.Camera;
 using DalreLor.Shared.Game;
 using DalreLor.Shared.Hex;
 using DalreLor.Shared.Hex.Generator;
+using DalreLor.Shared.Hex.Pathfinding;
 using DalreLor.Shared.UI;
 using UnityEngine;
 using Xunit;
@@ -122,7 +123,26 @@ namespace Game.Tests
 
             Assert.NotNull(GameObject.Find("FogOfWar"));
             Texture2D foam = (Texture2D)GameObject.Find("Water").GetComponent<MeshRenderer>().sharedMaterial.GetTexture("_ShoreGray");
-            Assert.Contains(foam.GetPixels(), c => c.a > 0);
+            // Foam along every island's coast: each hex of its coast loops is the world's hex (with
+            // its coast), lit at its world place (32 pixels a hex, +4).
+            foreach (HexMap map in world.maps)
+                Assert.All(map.lstBorders.SelectMany(b => b), hd => {
+                    Assert.Same(world.GetHexData(hd.worldPosition), hd);
+                    Assert.True(hd.hasCoast);
+                    Assert.Equal(1f, foam.GetPixel(hd.worldPosition.x * 32 + 4, hd.worldPosition.y * 32 + 4).a);
+                });
+            // The sea is Ocean: a path from a sea hex to a settler keeps its water part.
+            List<HexData> path = HexPathFinder.FindWaterPathToNearestCoast(world.GetHexData(0, 0), Global.players[0].units[0].unitHexData, null).GetPath();
+            world.UpdateWaterPathToNearestCoast(path);
+            Assert.NotEmpty(path);
+            Assert.All(path, hd => Assert.Equal(BiomeEnum.Ocean, hd.biome));
+            // Each hex is linked to the hexes around it, across islands: six, fewer at the edge.
+            for (int y = 0; y < world.worldHexHeight; y++)
+                for (int x = 0; x < world.worldHexWidth; x++)
+                    Assert.True(new HashSet<HexData>(world.GetHexDataInRadius(new HexPoint(x, y), 1).Skip(1)).SetEquals(world.GetHexData(x, y).neighbors.Where(n => n != null)));
+            Assert.Equal(6, world.GetHexData(15, 10).neighbors.Count(n => n != null));
+            Assert.Same(world.maps[1], world.GetHexData(15, 10).neighbors[1].map);
+            Assert.Equal(2, world.GetHexData(0, 0).neighbors.Count(n => n != null));
             Assert.Equal(world.worldHexWidth * Mathf.Sqrt(3), CameraHelper.instance.maxX, 3);
             Assert.Equal(1.5f * (world.worldHexHeight - 1) + 2, CameraHelper.instance.maxZ, 3);
             Assert.Equal(3, Global.players.Count);
@@ -166,6 +186,8 @@ namespace Game.Tests
             HexWorld world = NewWorld();
 
             Assert.Equal(7, world.GetHexDataInRadius(new HexPoint(10, 10), 1).Count);
+            // The centre comes first.
+            Assert.Equal(new HexPoint(11, 11), world.GetHexDataInRadius(new HexPoint(11, 11), 2)[0].worldPosition);
             Assert.Equal(19, world.GetHexDataInRadius(new HexPoint(11, 11), 2).Count);
             // Cut by the world's edge.
             Assert.Equal(3, world.GetHexDataInRadius(new HexPoint(0, 0), 1).Count);

@@ -91,6 +91,9 @@ namespace DalreLor.Shared.Hex {
                         DalreLor.Shared.Hex.Generator.BiomeEnum biomeEnum = center.biome;
                         hexData = new HexData(j, i, this, HexTypeEnum.SevenVertices, biomeEnum);
                         hexData.island = island;
+                        // The sea is drawn as lake tiles (see Generate) but stays Ocean in the world.
+                        if (center.ocean)
+                            hexData.biome = DalreLor.Shared.Hex.Generator.BiomeEnum.Ocean;
                         lstHexes.Add(hexData);
                         ptHexes[j, i] = hexData;
                         // Odd rows shift right by half a tile width so the hexes interlock; rows

@@ -209,10 +209,20 @@ namespace DalreLor.Shared.Hex {
 				}
 				_hexes = new HexData[_worldHexWidth, _worldHexHeight];
 				foreach (HexMap map in maps) {
+					// The coast loops take the island's own hexes in place of their copies, so they move with them.
+					foreach (List<HexData> border in map.lstBorders)
+						for (int k = 0; k < border.Count; k++)
+							(border[k] = map.ptHexes[border[k].worldPosition.x, border[k].worldPosition.y]).hasCoast = true;
 					foreach (HexData hd in map.lstHexes) {
 						hd.worldPosition = new HexPoint(hd.worldPosition.x + map.hexOffset.x, hd.worldPosition.y + map.hexOffset.y);
 						_hexes[hd.worldPosition.x, hd.worldPosition.y] = hd;
 					}
+				}
+				// Each hex is linked to its six neighbours, across islands.
+				foreach (HexData hd in _hexes) {
+					List<HexPoint> around = new Generator.Center() { x = hd.worldPosition.x, y = hd.worldPosition.y, isOdd = hd.worldPosition.y % 2 == 1 }.GetNeighborsHex();
+					for (int k = 0; k < 6; k++)
+						hd.neighbors[k] = GetHexData(around[k]);
 				}
 				if (worldParam.useFogOfWar)
 					CreateFogOfWar();
@@ -953,7 +963,7 @@ namespace DalreLor.Shared.Hex {
 		}
 
 		/// <summary>
-		/// The hexes of the world within radius of center.
+		/// The hexes of the world within radius of center, center first.
 		/// </summary>
 		public List<HexData> GetHexDataInRadius(HexPoint center, int radius)
 		{
@@ -963,7 +973,7 @@ namespace DalreLor.Shared.Hex {
 				for (int x = c.x - radius; x <= c.x + radius; x++) {
 					HexData hd = GetHexData(x, y);
 					if (hd != null && hd.worldPosition.DistanceTo(c) <= radius)
-						hexes.Add(hd);
+						hexes.Insert(hd.worldPosition == c ? 0 : hexes.Count, hd);
 				}
 			}
 			return hexes;

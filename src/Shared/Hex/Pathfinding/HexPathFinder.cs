@@ -69,7 +69,7 @@ namespace DalreLor.Shared.Hex.Pathfinding
                         steps.Insert(0, step.Value.Item1);
                     return new HexPath<HexData>(steps);
                 }
-                foreach (HexData next in Neighbours(current.hex))
+                foreach (HexData next in current.hex.neighbors)
                 {
                     if (next == null || (next != destination && unit != null && IsHeldByOther(next, unit.owner)))
                         continue;
@@ -87,19 +87,6 @@ namespace DalreLor.Shared.Hex.Pathfinding
                 }
             }
             return null;
-        }
-
-        /// <summary>
-        /// The hex's linked neighbours or, for a world hex whose island left them unlinked, the
-        /// world's hexes around it.
-        /// </summary>
-        private static List<HexData> Neighbours(HexData hex)
-        {
-            if (hex.neighbors.Exists(n => n != null))
-                return hex.neighbors;
-            List<HexData> around = HexWorld.instance.GetHexDataInRadius(hex.worldPosition, 1);
-            around.Remove(hex);
-            return around;
         }
 
         private static bool IsHeldByOther(HexData hex, Player owner)
