@@ -84,6 +84,29 @@ namespace Game.Tests
             return _world.PlaceCity(Vector3.zero, new HexPoint(x, y), CivilizationAgeEnum.Ancien, 1, owner.name, owner);
         }
 
+        /// <summary>
+        /// What End Turn reaches: the user first among the players, with one idle warrior at (x, y),
+        /// the panels, texts and camera of the scene.
+        /// </summary>
+        void UserAndPanels(int x, int y)
+        {
+            Global.userPlayer = new Player("User", new Race(), Color.blue, PlayerControlEnum.Human);
+            Global.players.Insert(0, Global.userPlayer);
+            Place(UnitTypeEnum.Warrior, x, y, Global.userPlayer).currentAction = UnitActionEnum.Nothing;
+            Global.gameState = Global.GameStateEnum.World;
+            _world.enabled = false;
+            TestWorld.EndOfTurnPanels(_world);
+            _world.translationManager = _world.gameObject.AddComponent<TranslationManager>();
+            _world.txtGold = _world.txtTurnNumber = new GameObject("Text").AddComponent<UnityEngine.UI.Text>();
+            TestWorld.SetField(_world, "_camHelper", new GameObject("Camera").AddComponent<CameraHelper>());
+        }
+
+        void EndTurn()
+        {
+            _world.DoEndOfTurn();
+            Assert.True(EngineLoop.RunUntil(() => !_world.isEndOfTurn, 100000));
+        }
+
         [Fact]
         public void SettlerGoesToTheBestPlaceAwayFromWaterAndCitiesAndFoundsACityThere()
         {
@@ -269,15 +292,7 @@ namespace Game.Tests
         {
             Grid("..........",
                  "..........");
-            Global.userPlayer = new Player("User", new Race(), Color.blue, PlayerControlEnum.Human);
-            Global.players.Insert(0, Global.userPlayer);
-            Place(UnitTypeEnum.Warrior, 0, 1, Global.userPlayer).currentAction = UnitActionEnum.Nothing;
-            Global.gameState = Global.GameStateEnum.World;
-            _world.enabled = false;
-            TestWorld.EndOfTurnPanels(_world);
-            _world.translationManager = _world.gameObject.AddComponent<TranslationManager>();
-            _world.txtGold = _world.txtTurnNumber = new GameObject("Text").AddComponent<UnityEngine.UI.Text>();
-            TestWorld.SetField(_world, "_camHelper", new GameObject("Camera").AddComponent<CameraHelper>());
+            UserAndPanels(0, 1);
 
             City mine = City(1, 0, _ai);
             Unit defender = Place(UnitTypeEnum.Warrior, 1, 0, _ai);
@@ -288,8 +303,7 @@ namespace Game.Tests
             _other.SetDiplomacy(_ai, DiplomacyTypeEnum.War);
             Global.turnNumber = 10;
 
-            _world.DoEndOfTurn();
-            Assert.True(EngineLoop.RunUntil(() => !_world.isEndOfTurn, 100000));
+            EndTurn();
             Tactical tactical = Assert.Single(_ai.tacticals);
             Assert.Same(near, tactical.targetCity);
             Assert.Equal(new List<Unit>() { warrior }, tactical.units);
@@ -313,6 +327,61 @@ namespace Game.Tests
             Assert.Empty(_ai.tacticals);
             Assert.Null(warrior.tactical);
             Assert.Equal(UnitActionEnum.None, warrior.currentAction);
+        }
+
+        /// <summary>
+        /// A settler with no place left on its island: while its coastal city is under attack it
+        /// waits; then the city builds a cargo ship, which carries it over the sea to the other
+        /// island, where it founds a city.
+        /// </summary>
+        [Fact]
+        public void SettlerWithNoPlaceLeftIsCarriedByACargoShipToAnotherIsland()
+        {
+            Grid("~~~~~~~~~~~~",
+                 "~..~~~.....~",
+                 "~..~~~.....~",
+                 "~..~~~.....~",
+                 "~~~~~~~~~~~~");
+            UserAndPanels(10, 1);
+            City home = City(2, 2, _ai);
+            Assert.Equal(1, home.distanceToOcean);
+            Assert.Contains(home.GetAvailableUnits(), u => u.type == UnitTypeEnum.WorkBoat);
+            Assert.Contains(home.GetAvailableUnits(), u => u.type == UnitTypeEnum.CargoShip);
+            Unit settler = Place(UnitTypeEnum.Settler, 1, 1, _ai);
+            settler.currentAction = UnitActionEnum.Nothing;
+            settler.nbTimesFindingNoPlace = 4;
+            // The other player, at war and playing first, attacks the city with a warrior.
+            Global.players.Remove(_ai);
+            Global.players.Add(_ai);
+            _ai.SetDiplomacy(_other, DiplomacyTypeEnum.War);
+            _other.SetDiplomacy(_ai, DiplomacyTypeEnum.War);
+            Place(UnitTypeEnum.Warrior, 2, 3, _other);
+            Place(UnitTypeEnum.Worker, 10, 3, _other);
+
+            EndTurn();
+            Assert.True(home.hp < DalreLor.Shared.Game.City.MaxHitPoints);
+            Assert.Equal(UnitActionEnum.Nothing, settler.currentAction);
+            Assert.NotEqual(UnitTypeEnum.CargoShip, home.unitInConstruction.type);
+            Assert.False(home.isAttacked);
+
+            // No more attack: the city is told to build a ship; the settler goes to wait in it.
+            EndTurn();
+            Assert.Equal(UnitTypeEnum.CargoShip, home.unitInConstruction.type);
+            Assert.Equal(UnitActionEnum.WaitOnUnit, settler.currentAction);
+            Assert.Equal(home.position, settler.position);
+
+            home.productionStock = 60;
+            EndTurn();
+            Unit ship = _ai.units.Find(u => u.type.type == UnitTypeEnum.CargoShip);
+            Assert.Equal(2, ship.transportCapacity);
+            Assert.Same(ship, settler.transportedInUnit);
+            Assert.Equal(BiomeEnum.Ocean, ship.unitHexData.biome);
+
+            for (int t = 0; t < 5 && _ai.cities.Count == 1; t++)
+                EndTurn();
+            City founded = Assert.Single(_ai.cities, c => c != home);
+            Assert.True(founded.position.x >= 5);
+            Assert.DoesNotContain(settler, _ai.units);
         }
     }
 }

@@ -192,8 +192,10 @@ namespace Game.Tests
             // Cut by the world's edge.
             Assert.Equal(3, world.GetHexDataInRadius(new HexPoint(0, 0), 1).Count);
             List<HexData> nearest = world.GetHexDataInRadius(new HexPoint(10, 10), 3, 7);
+            // At most 7, nearest first, through the whole radius.
             Assert.Equal(7, nearest.Count);
-            Assert.All(nearest, hd => Assert.True(hd.worldPosition.DistanceTo(new HexPoint(10, 10)) <= 1));
+            Assert.Equal(new HexPoint(10, 10), nearest[0].worldPosition);
+            Assert.Equal(3, nearest[6].worldPosition.DistanceTo(new HexPoint(10, 10)));
             Assert.Null(world.GetHexData(Size, 0));
         }
 

@@ -51,7 +51,7 @@ namespace DalreLor.Shared.Game
         public List<Unit> units = new List<Unit>();
         public List<Tactical> tacticals = new List<Tactical>();
         public List<PlayerDiplomacy> diplomacy = new List<PlayerDiplomacy>();
-        public bool isAtWar;
+        public bool isAtWar { get { return diplomacy.Exists(d => d.diplomacy == DiplomacyTypeEnum.War && d.player.control != PlayerControlEnum.Barbarian); } }
         /// <summary>
         /// Messages waiting to be shown to the player.
         /// </summary>
@@ -465,7 +465,7 @@ namespace DalreLor.Shared.Game
             List<SortedUnitForConstruction> sorted = new List<SortedUnitForConstruction>();
             foreach (UnitType ut in city.GetAvailableUnits())
             {
-                if (ut.dimension != dimension || ut.attack + ut.rangedAttack == 0)
+                if (ut.dimension != dimension || ut.attack + ut.rangedAttack + ut.transportCapacity == 0)
                     continue;
                 SortedUnitForConstruction s;
                 s.ut = ut;

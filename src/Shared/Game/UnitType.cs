@@ -15,6 +15,10 @@ namespace DalreLor.Shared.Game
         /// </summary>
         public int mp;
         public int distanceVisibility;
+        /// <summary>
+        /// How many units a ship carries.
+        /// </summary>
+        public int transportCapacity;
         public bool isAvailableForCity;
     }
 }

@@ -1942,6 +1942,7 @@ namespace DalreLor.Shared.Hex
                                                 }
 
                                                 CombatInfo info = unit.AttackCity(unit.targetCity, UnitActionEnum.Attack);
+                                                unit.targetCity.isAttacked = true;
 
                                                 unit.currentHitPoints -= info.damageToAttacker;
                                                 unit.targetCity.hp -= info.damageToDefender;
@@ -2006,6 +2007,7 @@ namespace DalreLor.Shared.Hex
 
                                                 if (!_attackedUnits.Contains(targetUnit))
                                                     _attackedUnits.Add(targetUnit);
+                                                targetUnit.lastTurnAttacked = true;
 
                                                 unit.currentHitPoints -= info.damageToAttacker;
                                                 targetUnit.currentHitPoints -= info.damageToDefender;
@@ -2394,6 +2396,7 @@ namespace DalreLor.Shared.Hex
 
                                                         unit.currentMovePoints = 0;
                                                         CombatInfo info = unit.AttackCity(unit.targetCity, UnitActionEnum.Bombarde);
+                                                        unit.targetCity.isAttacked = true;
 
                                                         unit.currentHitPoints -= info.damageToAttacker;
                                                         unit.targetCity.hp -= info.damageToDefender;
@@ -2476,6 +2479,7 @@ namespace DalreLor.Shared.Hex
 
                                                                 if (!_attackedUnits.Contains(targetUnit))
                                                                     _attackedUnits.Add(targetUnit);
+                                                                targetUnit.lastTurnAttacked = true;
 
                                                                 unit.currentHitPoints -= info.damageToAttacker;
                                                                 targetUnit.currentHitPoints -= info.damageToDefender;
@@ -2700,6 +2704,9 @@ namespace DalreLor.Shared.Hex
                             }
                         }
                     }
+
+                    // Its units have seen the attacks on its cities: none yet for the next turn.
+                    player.cities.ForEach(c => c.isAttacked = false);
 
                     // Cities conctructions
                     if (player.control != PlayerControlEnum.Barbarian)

@@ -980,12 +980,15 @@ namespace DalreLor.Shared.Hex {
 		}
 
 		/// <summary>
-		/// The hexes of the world within radius of center, at most maxHexes of them.
+		/// The hexes of the world within radius of center, at most maxHexes of them, nearest first:
+		/// one in every few, so that they still reach the whole radius.
 		/// </summary>
 		public List<HexData> GetHexDataInRadius(HexPoint center, int radius, int maxHexes)
 		{
 			HexPoint c = new HexPoint(center.x, center.y);
-			return GetHexDataInRadius(c, radius).OrderBy(hd => hd.worldPosition.DistanceTo(c)).Take(maxHexes).ToList();
+			List<HexData> hexes = GetHexDataInRadius(c, radius).OrderBy(hd => hd.worldPosition.DistanceTo(c)).ToList();
+			int step = (hexes.Count + maxHexes - 1) / maxHexes;
+			return hexes.Where((hd, i) => i % step == 0).ToList();
 		}
 
 		/// <summary>
@@ -1019,7 +1022,7 @@ namespace DalreLor.Shared.Hex {
 				position = hd.worldPosition, unitHexData = hd,
 				attack = unitType.attack, rangedAttack = unitType.rangedAttack, rangedAttackDistance = unitType.rangedAttackDistance,
 				hitPoints = 10, currentHitPoints = 10, movePoints = unitType.mp, currentMovePoints = unitType.mp,
-				distanceVisibility = unitType.distanceVisibility, currentAction = UnitActionEnum.None
+				distanceVisibility = unitType.distanceVisibility, transportCapacity = unitType.transportCapacity, currentAction = UnitActionEnum.None
 			};
 			unit.unityMainObject = new GameObject(unitType.name);
 			unit.unityMainObject.transform.position = HexToPixel3(hd.worldPosition.x, hd.worldPosition.y);
@@ -1032,6 +1035,9 @@ namespace DalreLor.Shared.Hex {
 		{
 			HexData hd = GetHexData(point);
 			City city = new City() { owner = owner, name = name, position = hd.worldPosition, cityHexData = hd, size = size };
+			// Beside the sea: 1.
+			if (hd.neighbors.Exists(n => n != null && n.biome == Shared.Hex.Generator.BiomeEnum.Ocean))
+				city.distanceToOcean = 1;
 			city.unityCityObject = new GameObject(name);
 			city.unityCityObject.transform.position = position;
 			hd.city = city;
