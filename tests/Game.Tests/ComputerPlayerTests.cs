@@ -332,17 +332,17 @@ namespace Game.Tests
         /// <summary>
         /// A settler with no place left on its island: while its coastal city is under attack it
         /// waits; then the city builds a cargo ship, which carries it over the sea to the other
-        /// island, where it founds a city.
+        /// island, where it founds a city. The next one boards the ship at sea.
         /// </summary>
         [Fact]
         public void SettlerWithNoPlaceLeftIsCarriedByACargoShipToAnotherIsland()
         {
-            Grid("~~~~~~~~~~~~",
-                 "~..~~~.....~",
-                 "~..~~~.....~",
-                 "~..~~~.....~",
-                 "~~~~~~~~~~~~");
-            UserAndPanels(10, 1);
+            Grid("~~~~~~~~~~~~~~",
+                 "~..~~~.......~",
+                 "~..~~~.......~",
+                 "~..~~~.......~",
+                 "~~~~~~~~~~~~~~");
+            UserAndPanels(12, 1);
             City home = City(2, 2, _ai);
             Assert.Equal(1, home.distanceToOcean);
             Assert.Contains(home.GetAvailableUnits(), u => u.type == UnitTypeEnum.WorkBoat);
@@ -356,7 +356,7 @@ namespace Game.Tests
             _ai.SetDiplomacy(_other, DiplomacyTypeEnum.War);
             _other.SetDiplomacy(_ai, DiplomacyTypeEnum.War);
             Place(UnitTypeEnum.Warrior, 2, 3, _other);
-            Place(UnitTypeEnum.Worker, 10, 3, _other);
+            Place(UnitTypeEnum.Worker, 12, 3, _other);
 
             EndTurn();
             Assert.True(home.hp < DalreLor.Shared.Game.City.MaxHitPoints);
@@ -382,6 +382,20 @@ namespace Game.Tests
             City founded = Assert.Single(_ai.cities, c => c != home);
             Assert.True(founded.position.x >= 5);
             Assert.DoesNotContain(settler, _ai.units);
+
+            // The next settler without place boards the ship where it waits at sea, and is carried
+            // over to the other island (another map) too.
+            HexMap west = new HexMap(), east = new HexMap();
+            foreach (HexData hex in (HexData[,])TestWorld.Field(_world, "_hexes"))
+                hex.map = hex.worldPosition.x < 5 ? west : east;
+            Unit next = Place(UnitTypeEnum.Settler, 1, 3, _ai);
+            next.currentAction = UnitActionEnum.Nothing;
+            next.nbTimesFindingNoPlace = 4;
+            for (int t = 0; t < 10 && _ai.cities.Count == 2; t++)
+                EndTurn();
+            Assert.Equal(3, _ai.cities.Count);
+            Assert.Same(east, _ai.cities[2].cityHexData.map);
+            Assert.DoesNotContain(next, _ai.units);
         }
     }
 }

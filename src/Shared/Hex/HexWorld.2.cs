@@ -965,7 +965,7 @@ namespace DalreLor.Shared.Hex
                                                 for (int h = 0; h < hexes.Count; h++)
                                                 {
                                                     HexData hex = hexes[h];
-                                                    if (hex.biome == BiomeEnum.OceanDeep && hex.units.Count > 0)
+                                                    if (HexPathFinder.IsWater(hex) && hex.units.Count > 0)
                                                     {
                                                         for (int nu = 0; nu < hex.units.Count; nu++)
                                                         {
@@ -1138,7 +1138,7 @@ namespace DalreLor.Shared.Hex
                                                 for (int h = 0; h < hexes.Count; h++)
                                                 {
                                                     HexData hex = hexes[h];
-                                                    if (hex.biome == BiomeEnum.OceanDeep && hex.units.Count > 0)
+                                                    if (HexPathFinder.IsWater(hex) && hex.units.Count > 0)
                                                     {
                                                         for (int nu = 0; nu < hex.units.Count; nu++)
                                                         {
@@ -1643,7 +1643,7 @@ namespace DalreLor.Shared.Hex
                                                                 unit.nbTimesFindingNoPlace = 0;
                                                             }
 
-                                                            if (hex.biome == BiomeEnum.OceanDeep || hex.biome == BiomeEnum.Lake)
+                                                            if (HexPathFinder.IsWater(hex))
                                                             {
                                                                 bool hasEmbarked = false;
                                                                 for (int nu = 0; nu < hex.units.Count; nu++)
