@@ -977,7 +977,7 @@ namespace DalreLor.Shared.Hex
                                                 for (int h = 0; h < hexes.Count; h++)
                                                 {
                                                     HexData hex = hexes[h];
-                                                    if (hex.biome == BiomeEnum.OceanDeep && hex.units.Count > 0)
+                                                    if (HexPathFinder.IsWater(hex) && hex.units.Count > 0)
                                                     {
                                                         for (int nu = 0; nu < hex.units.Count; nu++)
                                                         {
@@ -1150,7 +1150,7 @@ namespace DalreLor.Shared.Hex
                                                 for (int h = 0; h < hexes.Count; h++)
                                                 {
                                                     HexData hex = hexes[h];
-                                                    if (hex.biome == BiomeEnum.OceanDeep && hex.units.Count > 0)
+                                                    if (HexPathFinder.IsWater(hex) && hex.units.Count > 0)
                                                     {
                                                         for (int nu = 0; nu < hex.units.Count; nu++)
                                                         {
@@ -1655,7 +1655,7 @@ namespace DalreLor.Shared.Hex
                                                                 unit.nbTimesFindingNoPlace = 0;
                                                             }
 
-                                                            if (hex.biome == BiomeEnum.OceanDeep || hex.biome == BiomeEnum.Lake)
+                                                            if (HexPathFinder.IsWater(hex))
                                                             {
                                                                 bool hasEmbarked = false;
                                                                 for (int nu = 0; nu < hex.units.Count; nu++)
@@ -1954,6 +1954,7 @@ namespace DalreLor.Shared.Hex
                                                 }
 
                                                 CombatInfo info = unit.AttackCity(unit.targetCity, UnitActionEnum.Attack);
+                                                unit.targetCity.isAttacked = true;
 
                                                 unit.currentHitPoints -= info.damageToAttacker;
                                                 unit.targetCity.hp -= info.damageToDefender;
@@ -2018,6 +2019,7 @@ namespace DalreLor.Shared.Hex
 
                                                 if (!_attackedUnits.Contains(targetUnit))
                                                     _attackedUnits.Add(targetUnit);
+                                                targetUnit.lastTurnAttacked = true;
 
                                                 unit.currentHitPoints -= info.damageToAttacker;
                                                 targetUnit.currentHitPoints -= info.damageToDefender;
@@ -2406,6 +2408,7 @@ namespace DalreLor.Shared.Hex
 
                                                         unit.currentMovePoints = 0;
                                                         CombatInfo info = unit.AttackCity(unit.targetCity, UnitActionEnum.Bombarde);
+                                                        unit.targetCity.isAttacked = true;
 
                                                         unit.currentHitPoints -= info.damageToAttacker;
                                                         unit.targetCity.hp -= info.damageToDefender;
@@ -2488,6 +2491,7 @@ namespace DalreLor.Shared.Hex
 
                                                                 if (!_attackedUnits.Contains(targetUnit))
                                                                     _attackedUnits.Add(targetUnit);
+                                                                targetUnit.lastTurnAttacked = true;
 
                                                                 unit.currentHitPoints -= info.damageToAttacker;
                                                                 targetUnit.currentHitPoints -= info.damageToDefender;
@@ -2712,6 +2716,9 @@ namespace DalreLor.Shared.Hex
                             }
                         }
                     }
+
+                    // Its units have seen the attacks on its cities: none yet for the next turn.
+                    player.cities.ForEach(c => c.isAttacked = false);
 
                     // Cities conctructions
                     if (player.control != PlayerControlEnum.Barbarian)
