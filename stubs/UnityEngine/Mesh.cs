@@ -44,7 +44,6 @@ namespace UnityEngine
 
         public Vector4[] tangents
         {
-            get { return (Vector4[])m_tangents.Clone(); }
             set { m_tangents = CheckChannel(value, "tangents"); }
         }
 
@@ -102,7 +101,6 @@ namespace UnityEngine
         public Bounds bounds
         {
             get { return m_bounds; }
-            set { m_bounds = value; }
         }
 
         T[] CheckChannel<T>(T[] value, string channel)
@@ -129,18 +127,6 @@ namespace UnityEngine
                 case "uv2": return (T[])(object)m_uv2;
                 default: return (T[])(object)m_colors;
             }
-        }
-
-        public void Clear()
-        {
-            m_vertices = new Vector3[0];
-            m_normals = new Vector3[0];
-            m_tangents = new Vector4[0];
-            m_uv = new Vector2[0];
-            m_uv2 = new Vector2[0];
-            m_colors = new Color[0];
-            m_triangles = new int[0];
-            m_bounds = new Bounds();
         }
 
         /// <summary>
@@ -359,53 +345,12 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        bool m_enabled = true;
         Material m_material;
-        bool m_ownsMaterial;
-
-        public bool enabled
-        {
-            get { return m_enabled; }
-            set { m_enabled = value; }
-        }
 
         public Material sharedMaterial
         {
             get { return m_material; }
-            set
-            {
-                m_material = value;
-                m_ownsMaterial = false;
-            }
-        }
-
-        /// <summary>
-        /// This renderer's own material: on first use the shared one is duplicated and the copy
-        /// becomes the shared one.
-        /// </summary>
-        public Material material
-        {
-            get
-            {
-                if (m_material != null && !m_ownsMaterial)
-                {
-                    Material copy = new Material(m_material);
-                    copy.name = m_material.name + " (Instance)";
-                    m_material = copy;
-                    m_ownsMaterial = true;
-                }
-                return m_material;
-            }
-            set
-            {
-                m_material = value;
-                m_ownsMaterial = true;
-            }
-        }
-
-        internal override void AfterCopy()
-        {
-            m_ownsMaterial = false;
+            set { m_material = value; }
         }
     }
 
@@ -416,13 +361,11 @@ namespace UnityEngine
 
         public bool receiveShadows
         {
-            get { return m_receiveShadows; }
             set { m_receiveShadows = value; }
         }
 
         public Rendering.ShadowCastingMode shadowCastingMode
         {
-            get { return m_shadowCastingMode; }
             set { m_shadowCastingMode = value; }
         }
 
@@ -480,16 +423,6 @@ namespace UnityEngine
             set { m_loop = value; }
         }
 
-        public void SetPosition(int index, Vector3 position)
-        {
-            if (index < 0 || index >= m_positions.Length)
-            {
-                Debug.LogError("LineRenderer.SetPosition index out of bounds!");
-                return;
-            }
-            m_positions[index] = position;
-        }
-
         public Vector3 GetPosition(int index)
         {
             if (index < 0 || index >= m_positions.Length)
@@ -543,7 +476,6 @@ namespace UnityEngine
 
         public Mesh sharedMesh
         {
-            get { return m_sharedMesh; }
             set { m_sharedMesh = value; }
         }
     }
@@ -601,7 +533,6 @@ namespace UnityEngine
 
         public Texture mainTexture
         {
-            get { return GetTexture("_MainTex"); }
             set { SetTexture("_MainTex", value); }
         }
 

@@ -13,14 +13,9 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
+        LinuxPlayer = 13
     }
 
     public static class Application
@@ -87,8 +82,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error = 0,
-        Assert = 1,
-        Warning = 2,
         Log = 3,
         Exception = 4
     }
@@ -99,12 +92,6 @@ namespace UnityEngine
         {
             Console.WriteLine(Text(message));
             Application.CallLogCallback(Text(message), "", LogType.Log);
-        }
-
-        public static void LogWarning(object message)
-        {
-            Console.WriteLine("Warning: " + Text(message));
-            Application.CallLogCallback(Text(message), "", LogType.Warning);
         }
 
         public static void LogError(object message)
@@ -188,11 +175,6 @@ namespace UnityEngine
                     return reader.ReadToEnd();
                 }
             }
-        }
-
-        public byte[] bytes
-        {
-            get { return (byte[])m_bytes.Clone(); }
         }
 
         public override string ToString()
@@ -377,11 +359,8 @@ namespace UnityEngine
     public enum ScreenOrientation
     {
         Portrait = 1,
-        PortraitUpsideDown = 2,
         LandscapeLeft = 3,
-        Landscape = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5
+        Landscape = 3
     }
 
     public static class Screen
@@ -391,8 +370,6 @@ namespace UnityEngine
         public static bool autorotateToPortrait = true;
         public static bool autorotateToPortraitUpsideDown = true;
         public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
-        public static int width = 1920;
-        public static int height = 1080;
     }
 
     public static class SystemInfo
@@ -465,26 +442,16 @@ namespace UnityEngine.Analytics
     public enum AnalyticsResult
     {
         Ok,
-        NotInitialized,
-        AnalyticsDisabled,
         TooManyItems,
-        SizeLimitReached,
-        TooManyRequests,
-        InvalidData,
-        UnsupportedPlatform
+        InvalidData
     }
 
     /// <summary>
-    /// Nothing leaves the machine: each accepted event is kept in sentEvents and logged.
+    /// Nothing leaves the machine: each accepted event is logged.
     /// </summary>
     public static class Analytics
     {
         const int maxParameters = 10;
-
-        /// <summary>
-        /// Accepted events in order: name and a copy of the parameters.
-        /// </summary>
-        public static readonly List<KeyValuePair<string, IDictionary<string, object>>> sentEvents = new List<KeyValuePair<string, IDictionary<string, object>>>();
 
         /// <summary>
         /// Records the event; refused with InvalidData without a name, TooManyItems past 10
@@ -501,10 +468,6 @@ namespace UnityEngine.Analytics
             {
                 return AnalyticsResult.TooManyItems;
             }
-            lock (sentEvents)
-            {
-                sentEvents.Add(new KeyValuePair<string, IDictionary<string, object>>(customEventName, data));
-            }
             Debug.Log("Analytics event " + customEventName + ": " + string.Join(", ", data.Select(p => p.Key + "=" + p.Value)));
             return AnalyticsResult.Ok;
         }
@@ -515,8 +478,7 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single = 0,
-        Additive = 1
+        Single = 0
     }
 
     public struct Scene

@@ -77,11 +77,6 @@ namespace UnityEngine
             return InstantiateCore(original, false, Vector3.zero, Quaternion.identity);
         }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return InstantiateCore(original, true, position, rotation);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)InstantiateCore(original, true, position, rotation);
@@ -200,11 +195,6 @@ namespace UnityEngine
         public RequireComponentAttribute(Type requiredComponent, Type requiredComponent2)
         {
             m_types = new[] { requiredComponent, requiredComponent2 };
-        }
-
-        public RequireComponentAttribute(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        {
-            m_types = new[] { requiredComponent, requiredComponent2, requiredComponent3 };
         }
     }
 
@@ -581,11 +571,6 @@ namespace UnityEngine
             return m_gameObject != null ? m_gameObject.GetComponent<T>() : default(T);
         }
 
-        public Component GetComponent(Type type)
-        {
-            return m_gameObject != null ? m_gameObject.GetComponent(type) : null;
-        }
-
         /// <summary>
         /// Called on a copy made by Instantiate once its fields are copied.
         /// </summary>
@@ -628,7 +613,6 @@ namespace UnityEngine
 
         public bool enabled
         {
-            get { return m_enabled; }
             set
             {
                 if (m_enabled == value)
@@ -676,18 +660,15 @@ namespace UnityEngine
         public Vector3 localPosition
         {
             get { return m_localPosition; }
-            set { m_localPosition = value; }
         }
 
         public Quaternion localRotation
         {
-            get { return m_localRotation; }
             set { m_localRotation = Quaternion.Normalized(value); }
         }
 
         public Vector3 localScale
         {
-            get { return m_localScale; }
             set { m_localScale = value; }
         }
 
@@ -710,12 +691,10 @@ namespace UnityEngine
         public Vector3 eulerAngles
         {
             get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value.x, value.y, value.z); }
         }
 
         public Transform parent
         {
-            get { return m_parent; }
             set { SetParent(value); }
         }
 

@@ -8,8 +8,7 @@ namespace UnityEngine
     {
         Alpha8 = 1,
         RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5
+        RGBA32 = 4
     }
 
     public class Texture : Object
@@ -35,10 +34,6 @@ namespace UnityEngine
         byte[] m_data;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true, false)
-        {
-        }
-
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false)
         {
         }
 
@@ -145,25 +140,6 @@ namespace UnityEngine
                 }
             }
             return pixels;
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            if (colors == null)
-            {
-                throw new ArgumentNullException("colors");
-            }
-            if (colors.Length != m_width * m_height)
-            {
-                throw new ArgumentException("Texture2D.SetPixels: size of data to be filled was larger than the size of data available in the source array (" + colors.Length + " for a " + m_width + "x" + m_height + " texture).");
-            }
-            for (int y = 0; y < m_height; y++)
-            {
-                for (int x = 0; x < m_width; x++)
-                {
-                    Write(x, y, colors[y * m_width + x]);
-                }
-            }
         }
 
         /// <summary>

@@ -1,20 +1,11 @@
-// Stand-in for the Unity engine: UnityEvents, UI behaviours (Graphic, Text, Image, Button) and Sprite.
+// Stand-in for the Unity engine: UnityEvents, UI behaviours (Graphic, Text, Image, Button).
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
-namespace UnityEngine
-{
-    public class Sprite : Object
-    {
-    }
-}
-
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-
-    public delegate void UnityAction<T0>(T0 arg0);
 
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
@@ -32,11 +23,6 @@ namespace UnityEngine.Events
             m_listeners.RemoveAll(listener => listener == call);
         }
 
-        public void RemoveAllListeners()
-        {
-            m_listeners.Clear();
-        }
-
         /// <summary>
         /// Calls the listeners in the order they were added (those present when it starts).
         /// </summary>
@@ -47,37 +33,6 @@ namespace UnityEngine.Events
                 if (listener != null)
                 {
                     listener();
-                }
-            }
-        }
-    }
-
-    public class UnityEvent<T0>
-    {
-        readonly List<UnityAction<T0>> m_listeners = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call)
-        {
-            m_listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            m_listeners.RemoveAll(listener => listener == call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            m_listeners.Clear();
-        }
-
-        public void Invoke(T0 arg0)
-        {
-            foreach (UnityAction<T0> listener in m_listeners.ToArray())
-            {
-                if (listener != null)
-                {
-                    listener(arg0);
                 }
             }
         }
@@ -99,7 +54,6 @@ namespace UnityEngine.UI
 
         public virtual Color color
         {
-            get { return m_color; }
             set { m_color = value; }
         }
     }
@@ -121,23 +75,6 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        Sprite m_sprite;
-        float m_fillAmount = 1f;
-
-        public Sprite sprite
-        {
-            get { return m_sprite; }
-            set { m_sprite = value; }
-        }
-
-        /// <summary>
-        /// Part of the image shown, kept within 0..1.
-        /// </summary>
-        public float fillAmount
-        {
-            get { return m_fillAmount; }
-            set { m_fillAmount = Mathf.Clamp01(value); }
-        }
     }
 
     public class Selectable : UIBehaviour
@@ -162,7 +99,6 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick
         {
             get { return m_onClick; }
-            set { m_onClick = value; }
         }
 
         internal override void AfterCopy()

@@ -1,6 +1,5 @@
 // Stand-in for the outside UnityMainThreadDispatcher script: runs work queued from any thread on the main thread, in Update.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -39,18 +38,6 @@ public class UnityMainThreadDispatcher : MonoBehaviour
         {
             queue.Enqueue(action);
         }
-    }
-
-    /// <summary>
-    /// Queues a coroutine, started on the main thread at the next Update.
-    /// </summary>
-    public void Enqueue(IEnumerator action)
-    {
-        if (action == null)
-        {
-            throw new ArgumentNullException("action");
-        }
-        Enqueue(() => StartCoroutine(action));
     }
 
     public void Update()
