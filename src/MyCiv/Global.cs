@@ -313,6 +313,8 @@ namespace DalreLor.MyCiv
 					StreamReader sr = new StreamReader(files[i], System.Text.Encoding.UTF8);
 					string strLine = sr.ReadLine();
 					sr.Close();
+					if (strLine == null)
+						continue;
 
 					SaveGameInfo infos = new SaveGameInfo (files [i], strLine);
                     infos.filePlace = FilePlaceEnum.Local;
@@ -416,8 +418,8 @@ namespace DalreLor.MyCiv
             HexWorld.instance.inputBoxHelper.btnNo.onClick.RemoveListener(HexWorld.instance.sendErrorLogCanceled);
 
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create("http://errorlog.example/Error");
-            // Both timeouts are 15 s; a failure while sending the request body isn't caught here,
-            // only the response step is.
+            // Both timeouts are 15 s; a failure while sending the request body or reading the
+            // response is logged.
             request.Timeout = 15000;
             request.Headers.Add("Authorization", Global.myCivApiKey);
             request.ContentType = "application/json";
@@ -426,16 +428,17 @@ namespace DalreLor.MyCiv
             request.ReadWriteTimeout = 15000;
             string json = JsonUtility.ToJson(Global.errorLog);
 
-            using (Stream s = request.GetRequestStream())
-            {
-                using (StreamWriter stream = new StreamWriter(s, System.Text.Encoding.UTF8))
-                {
-                    stream.Write(json);
-                }
-            }
             try
             {
+                using (Stream s = request.GetRequestStream())
+                {
+                    using (StreamWriter stream = new StreamWriter(s, System.Text.Encoding.UTF8))
+                    {
+                        stream.Write(json);
+                    }
+                }
                 WebResponse response = request.GetResponse();
+                response.Close();
             }
             catch(Exception ex)
             {

@@ -27,16 +27,21 @@ namespace DalreLor.MyCiv
             // Each line of TestTerritory.txt must be "x;y" with integers; the file path is
             // relative to the working directory.
             StreamReader sr = new StreamReader("TestTerritory.txt");
-            string strLine = sr.ReadLine();
-
-            while (strLine != null)
+            try
             {
-                string[] points = strLine.Split(new char[] {';' });
-                pts.Add(new iVector2D(Convert.ToInt32(points[0]), Convert.ToInt32(points[1])));
-                strLine = sr.ReadLine();
-            }
+                string strLine = sr.ReadLine();
 
-            sr.Close();
+                while (strLine != null)
+                {
+                    string[] points = strLine.Split(new char[] {';' });
+                    pts.Add(new iVector2D(Convert.ToInt32(points[0]), Convert.ToInt32(points[1])));
+                    strLine = sr.ReadLine();
+                }
+            }
+            finally
+            {
+                sr.Close();
+            }
         }
 
         List<HexPoint> GetHexPointsFromiVector2D(List<iVector2D> vec)

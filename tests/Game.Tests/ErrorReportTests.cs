@@ -116,6 +116,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void YesWithTheApiUnreachableLogsTheErrorAndStillSaves()
+        {
+            StartApi(Global.myCivApiKey);
+            _api.Stop();
+            Crash();
+
+            ClickAndSave(_box.btnYes);
+
+            Assert.Contains("Api Error : ", _out.ToString());
+        }
+
+        [Fact]
         public void NoSendsNothingThenSavesAndUnhooksTheButtons()
         {
             StartApi(Global.myCivApiKey);

@@ -135,6 +135,7 @@ namespace Game.Tests
             File.WriteAllText(Global.savedGameFolder + "a.myciv", "First game\nrest");
             File.WriteAllText(Global.savedGameFolder + "b.myciv", "Autosave Ann Turn 3\n");
             File.WriteAllText(Global.savedGameFolder + "c.txt", "Not a save\n");
+            File.WriteAllText(Global.savedGameFolder + "empty.myciv", "");
             Global.LoadSavedGamesInfo();
 
             Assert.Equal(new[] { "Autosave Ann Turn 3", "First game" }, Global.savedGames.ConvertAll(s => s.name));
