@@ -176,6 +176,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnIdWithAnAmpersandReachesTheOthersEscaped()
+        {
+            string a = "a" + run, b = "b&" + run;
+            Peer creator = new Peer(sockets, a, "Ann"), member = new Peer(sockets, "b&amp;" + run, "Bob");
+            string party = Xml(creator.Ask("<C04><Players>" + Player(a, "Ann") + Player("", "") + "</Players></C04>"))["Id"].InnerText;
+            Assert.Equal("OK", Xml(member.Ask("<C02 Id=\"" + party + "\"/>")).GetAttribute("Status"));
+            creator.Read();
+            Assert.Equal("<C07 Status=\"OK\" />", member.Ask("<C07/>"));
+            Assert.Equal(b, Xml(creator.Read()).GetAttribute("Id"));
+            Assert.Equal("OK", Xml(member.Ask("<C02 Id=\"" + party + "\"/>")).GetAttribute("Status"));
+            creator.Read();
+            Assert.Equal(b, Xml(creator.Ask("<C08 Id=\"b&amp;" + run + "\"/>"))["Id"].InnerText);
+        }
+
+        [Fact]
         public void DiscoveryAnswersTheClientMessage()
         {
             using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))

@@ -5,6 +5,7 @@ namespace DalreLor.Shared.Net
     using System;
     using System.Collections.Generic;
     using System.Collections.Concurrent;
+    using System.Security;
     using DalreLor.Shared.Utils;
     using DalreLor.Shared.Hex;
     using DalreLor.Shared.Game;
@@ -876,7 +877,7 @@ namespace DalreLor.Shared.Net
                             }
 
                             answer = "<" + fc_RejectPlayer + " Status=\"OK\">";
-                            answer += "<Id>" + id + "</Id>";
+                            answer += "<Id>" + SecurityElement.Escape(id) + "</Id>";
                             answer += "</" + fc_RejectPlayer + ">";
                         }
                     }
@@ -1328,7 +1329,7 @@ namespace DalreLor.Shared.Net
 
         private void SendPlayerExitParty(String id, ClientData cData)
         {
-            string answer = "<" + fs_PlayerExitParty + " Id=\"" + id + "\"/>";
+            string answer = "<" + fs_PlayerExitParty + " Id=\"" + SecurityElement.Escape(id) + "\"/>";
             server.SendData(answer, cData);
         }
         #endregion
