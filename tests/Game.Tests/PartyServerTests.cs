@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Xml;
@@ -188,6 +189,21 @@ namespace Game.Tests
             Assert.Equal("OK", Xml(member.Ask("<C02 Id=\"" + party + "\"/>")).GetAttribute("Status"));
             creator.Read();
             Assert.Equal(b, Xml(creator.Ask("<C08 Id=\"b&amp;" + run + "\"/>"))["Id"].InnerText);
+        }
+
+        [Fact]
+        public void APeerLeavingBeforeItsInitIsLetGo()
+        {
+            // What the server's thread for a peer does when it connects and leaves without C06: a
+            // throw there is unhandled and ends the server's process.
+            ClientData cData = new ClientData();
+            Handle("Server_ClientConnected", cData);
+            Handle("Server_ClientDisconnected", cData);
+        }
+
+        static void Handle(string handler, ClientData cData)
+        {
+            typeof(MyCivServer).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(MyCivServer.Instance, new object[] { cData });
         }
 
         [Fact]

@@ -262,7 +262,7 @@ namespace DalreLor.Shared.Net
                     }
                 }
                 Player res = null;
-                if (players.TryRemove(cData.player.deviceId, out res))
+                if (cData.player.deviceId != null && players.TryRemove(cData.player.deviceId, out res))
                 {
                     res.deviceId = null;
                     res.name = null;
