@@ -207,6 +207,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void StopWhileWaitingOnClientsRaisesServerStopped()
+        {
+            int stopped = 0;
+            MyCivServer.OnServerStopped handler = () => stopped++;
+            MyCivServer.Instance.ServerStopped += handler;
+            try
+            {
+                // The stop races with the thread waiting on clients: several stops show it.
+                for (int i = 1; i <= 10; i++)
+                {
+                    Thread.Sleep(50);
+                    MyCivServer.Instance.StopServer();
+                    Assert.Equal(i, stopped);
+                    Assert.True(MyCivServer.Instance.StartServer());
+                }
+                new Peer(sockets, "a" + run, "Ann");
+            }
+            finally
+            {
+                MyCivServer.Instance.ServerStopped -= handler;
+            }
+        }
+
+        [Fact]
         public void DiscoveryAnswersTheClientMessage()
         {
             using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))

@@ -105,7 +105,10 @@ namespace DalreLor.Shared.Net {
                 cData.thread = new Thread(new ParameterizedThreadStart(ReadSocketFromClient));
                 cData.thread.Start (cData);
             }
-            tcpListener.Stop ();
+            // Stop() may have stopped and dropped the listener already.
+            TcpListener listener = tcpListener;
+            if (listener != null)
+                listener.Stop ();
             isUp = false;
             if (ServerStopped != null)
                 ServerStopped();
@@ -279,7 +282,8 @@ namespace DalreLor.Shared.Net {
                 }
             }
 
-            if (waitingOnClientThread != null && waitingOnClientThread.IsAlive)
+            // The stopped listener ends the accept thread, which raises ServerStopped.
+            if (waitingOnClientThread != null && !waitingOnClientThread.Join(1000))
                 waitingOnClientThread.Abort();
 
             if (waitingOnUdpClientThread != null && waitingOnUdpClientThread.IsAlive)
