@@ -192,6 +192,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFailedCreateLeavesTheListedPlayerFree()
+        {
+            string a = "a" + run, b = "b" + run;
+            Peer creator = new Peer(sockets, a, "Ann"), other = new Peer(sockets, b, "Bob");
+            Assert.Contains("Syntax error", creator.Ask("<C04><Players>" + Player(a, "Ann") + Player(b, "Bob") + Player("gone" + run, "Cid") + "</Players></C04>"));
+            Assert.Contains("Syntax error", creator.Ask("<C04><Players>" + Player(a, "Ann") + Player(b, "Bob") + Player("", "Cpu", "Computer") + "</Players></C04>"));
+            // The creator's thread answers before it frees the players: its next answer comes after.
+            Assert.Equal("OK", Xml(creator.Ask("<C04><Players>" + Player(a, "Ann") + "</Players></C04>")).GetAttribute("Status"));
+            Assert.Equal("OK", Xml(other.Ask("<C04><Players>" + Player(b, "Bob") + "</Players></C04>")).GetAttribute("Status"));
+        }
+
+        [Fact]
         public void APeerLeavingBeforeItsInitIsLetGo()
         {
             // What the server's thread for a peer does when it connects and leaves without C06: a

@@ -567,9 +567,9 @@ namespace DalreLor.Shared.Net
             if (CheckUserInitialized(docXML, fc_CreateParty, cData)
                 && CheckPlayerParty(cData.player, docXML, fc_CreateParty, cData))
             {
+                Party party = new Party();
                 try
                 {
-                    Party party = new Party();
                     party.worldParam = new HexWorldParam(false);
                     party.players.Add(cData.player);
                     cData.player.party = party;
@@ -611,14 +611,14 @@ namespace DalreLor.Shared.Net
                                                                     else
                                                                     {
                                                                         SendNotAllowed(docXML, fc_CreateParty, cData);
-                                                                        cData.player.party = null;
+                                                                        ReleasePlayers(party);
                                                                         return;
                                                                     }
                                                                 }
                                                                 else
                                                                 {
                                                                     SendSyntaxError(docXML, fc_CreateParty, cData);
-                                                                    cData.player.party = null;
+                                                                    ReleasePlayers(party);
                                                                     return;
                                                                 }
                                                             }
@@ -669,26 +669,26 @@ namespace DalreLor.Shared.Net
                             {
                                 waitingParties.TryRemove(party.id, out party);
                                 SendInternalError(fc_CreateParty, cData);
-                                cData.player.party = null;
+                                ReleasePlayers(party);
                             }
                         }
                         else
                         {
                             SendInternalError(fc_CreateParty, cData);
-                            cData.player.party = null;
+                            ReleasePlayers(party);
                         }
                     }
                     else
                     {
                         SendInternalError(fc_CreateParty, cData);
-                        cData.player.party = null;
+                        ReleasePlayers(party);
                     }
                 }
                 catch (Exception e)
                 {
                     UnityEngine.Debug.Log("Server CreateParty Error: " + e.Message);
                     SendSyntaxError(docXML, fc_CreateParty, cData);
-                    cData.player.party = null;
+                    ReleasePlayers(party);
                     return;
                 }
             }
@@ -1258,6 +1258,16 @@ namespace DalreLor.Shared.Net
                         SendPartyClosed(player);
                     }
                 }
+            }
+        }
+
+        // Frees the players that a party not created after all took in.
+        private void ReleasePlayers(Party party)
+        {
+            foreach (Player player in players.Values)
+            {
+                if (player.party == party)
+                    player.party = null;
             }
         }
 
