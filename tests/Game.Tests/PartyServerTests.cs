@@ -133,7 +133,7 @@ namespace Game.Tests
             // An empty human place stops the start until C21 gives it to the computer.
             Assert.Contains("Waiting on Players", creator.Ask("<C03/>"));
             Assert.Equal("<C05 Status=\"OK\" ><Size>Large</Size><IsOpen>False</IsOpen></C05>", creator.Ask("<C05><Size>Large</Size><IsOpen>False</IsOpen></C05>"));
-            creator.Send("<C21><Players>" + Player(a, "Ann") + Player(b, "Bob") + Player("", "Cpu", "IA") + "</Players></C21>");
+            Assert.Equal("<C21 Status=\"OK\"/>", creator.Ask("<C21><Players>" + Player(a, "Ann") + Player(b, "Bob") + Player("", "Cpu", "IA") + "</Players></C21>"));
             XmlElement details = Xml(creator.Ask("<C01><Id>" + party + "</Id></C01>"));
             Assert.Equal("Large", details["Size"].InnerText);
             Assert.Equal("<Id></Id><Name>Cpu</Name><Control>IA</Control>", details["Players"].ChildNodes[2].InnerXml);
@@ -201,6 +201,21 @@ namespace Game.Tests
             // The creator's thread answers before it frees the players: its next answer comes after.
             Assert.Equal("OK", Xml(creator.Ask("<C04><Players>" + Player(a, "Ann") + "</Players></C04>")).GetAttribute("Status"));
             Assert.Equal("OK", Xml(other.Ask("<C04><Players>" + Player(b, "Bob") + "</Players></C04>")).GetAttribute("Status"));
+        }
+
+        [Fact]
+        public void UpdateGivesAnOccupiedPlaceToTheListedPlayer()
+        {
+            string a = "a" + run, b = "b" + run;
+            Peer creator = new Peer(sockets, a, "Ann"), member = new Peer(sockets, b, "Bob");
+            string party = Xml(creator.Ask("<C04><Players>" + Player(a, "Ann") + Player("", "") + "</Players></C04>"))["Id"].InnerText;
+            Assert.Equal("OK", Xml(member.Ask("<C02 Id=\"" + party + "\"/>")).GetAttribute("Status"));
+            creator.Read();
+            Assert.Equal("<C21 Status=\"OK\"/>", creator.Ask("<C21><Players>" + Player(a, "Ann") + Player("", "Cpu", "IA") + "</Players></C21>"));
+            Assert.Equal("<S02/>", member.Read());
+            XmlElement details = Xml(creator.Ask("<C01><Id>" + party + "</Id></C01>"));
+            Assert.Equal("<Id></Id><Name>Cpu</Name><Control>IA</Control>", details["Players"].ChildNodes[1].InnerXml);
+            Assert.Equal("OK", Xml(member.Ask("<C04><Players>" + Player(b, "Bob") + "</Players></C04>")).GetAttribute("Status"));
         }
 
         [Fact]

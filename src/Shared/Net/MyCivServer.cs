@@ -327,8 +327,10 @@ namespace DalreLor.Shared.Net
                                                     {
                                                         if (partyPlayer.deviceId != null)
                                                         {
+                                                            partyPlayer.party = null;
                                                             SendPartyClosed(partyPlayer);
                                                         }
+                                                        party.players[counter - 1] = p;
                                                     }
                                                 }
                                                 else
@@ -342,6 +344,7 @@ namespace DalreLor.Shared.Net
                                     break;
                             }
                         }
+                        server.SendData("<" + fc_UpdateParty + " Status=\"OK\"/>", cData);
                     }
                     catch (Exception e)
                     {
