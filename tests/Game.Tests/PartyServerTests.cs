@@ -219,6 +219,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AClosedPartyIsNeitherListedNorJoinable()
+        {
+            string a = "a" + run, b = "b" + run;
+            Peer creator = new Peer(sockets, a, "Ann"), other = new Peer(sockets, b, "Bob");
+            string party = Xml(creator.Ask("<C04><IsOpen>False</IsOpen><Players>" + Player(a, "Ann") + Player("", "") + "</Players></C04>"))["Id"].InnerText;
+            Assert.DoesNotContain(party, other.Ask("<C00/>"));
+            Assert.Contains("Not allowed", other.Ask("<C02 Id=\"" + party + "\"/>"));
+            Assert.Equal("<C05 Status=\"OK\" ><Size>Large</Size><IsOpen>True</IsOpen></C05>", creator.Ask("<C05><IsOpen>True</IsOpen></C05>"));
+            Assert.Contains(party, other.Ask("<C00/>"));
+            Assert.Equal("OK", Xml(other.Ask("<C02 Id=\"" + party + "\"/>")).GetAttribute("Status"));
+        }
+
+        [Fact]
         public void APeerLeavingBeforeItsInitIsLetGo()
         {
             // What the server's thread for a peer does when it connects and leaves without C06: a

@@ -411,7 +411,7 @@ namespace DalreLor.Shared.Net
                         {
                             lock (party.lockObject)
                             {
-                                if (party.status == PartyStatusEnum.WaitingOnPlayers)
+                                if (party.status == PartyStatusEnum.WaitingOnPlayers && party.isOpen)
                                 {
                                     List<Player> players = GetPlayers(party, PlayerControlEnum.Human, true);
                                     Player freePlayer = null;
@@ -545,7 +545,7 @@ namespace DalreLor.Shared.Net
                             }
                         }
 
-                        if (hasFreeSlot)
+                        if (hasFreeSlot && p.isOpen)
                         {
                             answer += "<Party>" + Utils.GenerateLitePartyDetails(p) + "</Party>";
                             counter++;
