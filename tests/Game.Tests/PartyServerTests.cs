@@ -20,7 +20,7 @@ namespace Game.Tests
     {
         // The server keeps its players between starts: each test uses its own device ids.
         readonly string run = Guid.NewGuid().ToString("N");
-        // Closed after the server stops: Server.Stop throws on a socket closed while it runs.
+        // Closed after the server stops.
         readonly List<Socket> sockets = new List<Socket>();
 
         public PartyServerTests()

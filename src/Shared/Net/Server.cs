@@ -52,7 +52,12 @@ namespace DalreLor.Shared.Net {
             tcpListener = new TcpListener(interfaceConnected.ipAddress, port);
             tcpListener.Start();
 
-            udpServer = new UdpClient(new IPEndPoint(interfaceConnected.ipAddress, udpPort));
+            try {
+                udpServer = new UdpClient(new IPEndPoint(interfaceConnected.ipAddress, udpPort));
+            } catch {
+                tcpListener.Stop();
+                throw;
+            }
 
             isUp = true;
 
@@ -246,8 +251,7 @@ namespace DalreLor.Shared.Net {
         }
 
         private void CloseSession(ClientData cData) {
-            if (cData.socket.Connected)
-                cData.socket.Close();
+            cData.socket.Close();
 
             lock (lockObject)
                 allClients.Remove(cData);
@@ -273,7 +277,8 @@ namespace DalreLor.Shared.Net {
                 if (allClients.Count>0) {
                     for (int i=0; i<allClients.Count; i++) {
                         ClientData cData = allClients[i];
-                        cData.socket.Disconnect(false);
+                        if (cData.socket.Connected)
+                            cData.socket.Disconnect(false);
                         cData.socket.Close();
                         if (cData.thread.IsAlive)
                             cData.thread.Abort();
