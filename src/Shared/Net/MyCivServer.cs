@@ -155,9 +155,9 @@ namespace DalreLor.Shared.Net
 
         private void Server_DataReceived(string data, ClientData cData)
         {
+            XmlDocument docXML = new XmlDocument();
             try
             {
-                XmlDocument docXML = new XmlDocument();
                 docXML.XmlResolver = null;
                 docXML.LoadXml(data);
                 Debug.Log("Server DataReceived:" + docXML.DocumentElement.Name);
@@ -235,6 +235,8 @@ namespace DalreLor.Shared.Net
             catch (Exception e)
             {
                 Debug.Log("Server DataReceived Crash: " + e.Message);
+                if (docXML.DocumentElement != null)
+                    SendSyntaxError(docXML, docXML.DocumentElement.Name, cData);
             }
         }
 
@@ -369,7 +371,15 @@ namespace DalreLor.Shared.Net
                     try
                     {
                         Player player = Utils.GetPlayerFromXMLNode(docXML.DocumentElement.ChildNodes[0]);
-                        cData.player.party.players.Add(player);
+                        lock (cData.player.party.lockObject)
+                        {
+                            if (cData.player.party.players.Count >= maxPlayersInParty)
+                            {
+                                server.SendData("<" + fc_AddPlayerInParty + " Status=\"ERR\"><Error>Party full</Error></" + fc_AddPlayerInParty + ">", cData);
+                                return;
+                            }
+                            cData.player.party.players.Add(player);
+                        }
                         SendPartyChanged(cData.player.party, cData.player);
                         String answer = "<" + fc_AddPlayerInParty + " Status=\"OK\">";
                         answer += Utils.GenerateXMLFromPlayer(player);
@@ -801,6 +811,7 @@ namespace DalreLor.Shared.Net
                         if (party.players[0] == cData.player)
                         {
                             DeleteParty(party);
+                            answer = "<" + fc_ExitParty + " Status=\"OK\" />";
                         }
                         else
                         {
@@ -989,6 +1000,9 @@ namespace DalreLor.Shared.Net
                     {
                         answer = "<" + fc_StartParty + " Status=\"OK\"/>";
                         party.status = PartyStatusEnum.Initializing;
+                        Party res = null;
+                        partiesStatus[PartyStatusEnum.WaitingOnPlayers].TryRemove(party.id, out res);
+                        partiesStatus[PartyStatusEnum.Initializing].TryAdd(party.id, party);
                         String message = "<" + fs_PartyStarted + "/>";
                         SendMessageToParty(message, cData.player);
                     }
