@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Xml;
@@ -19,7 +20,7 @@ namespace Game.Tests
     {
         // The server keeps its players between starts: each test uses its own device ids.
         readonly string run = Guid.NewGuid().ToString("N");
-        // Closed after the server stops: Server.Stop throws on a socket closed while it runs.
+        // Closed after the server stops.
         readonly List<Socket> sockets = new List<Socket>();
 
         public PartyServerTests()
@@ -132,7 +133,7 @@ namespace Game.Tests
             // An empty human place stops the start until C21 gives it to the computer.
             Assert.Contains("Waiting on Players", creator.Ask("<C03/>"));
             Assert.Equal("<C05 Status=\"OK\" ><Size>Large</Size><IsOpen>False</IsOpen></C05>", creator.Ask("<C05><Size>Large</Size><IsOpen>False</IsOpen></C05>"));
-            creator.Send("<C21><Players>" + Player(a, "Ann") + Player(b, "Bob") + Player("", "Cpu", "IA") + "</Players></C21>");
+            Assert.Equal("<C21 Status=\"OK\"/>", creator.Ask("<C21><Players>" + Player(a, "Ann") + Player(b, "Bob") + Player("", "Cpu", "IA") + "</Players></C21>"));
             XmlElement details = Xml(creator.Ask("<C01><Id>" + party + "</Id></C01>"));
             Assert.Equal("Large", details["Size"].InnerText);
             Assert.Equal("<Id></Id><Name>Cpu</Name><Control>IA</Control>", details["Players"].ChildNodes[2].InnerXml);
@@ -173,6 +174,100 @@ namespace Game.Tests
             Assert.Contains("Not allowed", member.Ask("<C08 Id=\"" + a + "\"/>"));
             Assert.Contains("Not allowed", member.Ask("<C21/>"));
             Assert.Contains("Unknown Party", member.Ask("<C01><Id>none</Id></C01>"));
+        }
+
+        [Fact]
+        public void AnIdWithAnAmpersandReachesTheOthersEscaped()
+        {
+            string a = "a" + run, b = "b&" + run;
+            Peer creator = new Peer(sockets, a, "Ann"), member = new Peer(sockets, "b&amp;" + run, "Bob");
+            string party = Xml(creator.Ask("<C04><Players>" + Player(a, "Ann") + Player("", "") + "</Players></C04>"))["Id"].InnerText;
+            Assert.Equal("OK", Xml(member.Ask("<C02 Id=\"" + party + "\"/>")).GetAttribute("Status"));
+            creator.Read();
+            Assert.Equal("<C07 Status=\"OK\" />", member.Ask("<C07/>"));
+            Assert.Equal(b, Xml(creator.Read()).GetAttribute("Id"));
+            Assert.Equal("OK", Xml(member.Ask("<C02 Id=\"" + party + "\"/>")).GetAttribute("Status"));
+            creator.Read();
+            Assert.Equal(b, Xml(creator.Ask("<C08 Id=\"b&amp;" + run + "\"/>"))["Id"].InnerText);
+        }
+
+        [Fact]
+        public void AFailedCreateLeavesTheListedPlayerFree()
+        {
+            string a = "a" + run, b = "b" + run;
+            Peer creator = new Peer(sockets, a, "Ann"), other = new Peer(sockets, b, "Bob");
+            Assert.Contains("Syntax error", creator.Ask("<C04><Players>" + Player(a, "Ann") + Player(b, "Bob") + Player("gone" + run, "Cid") + "</Players></C04>"));
+            Assert.Contains("Syntax error", creator.Ask("<C04><Players>" + Player(a, "Ann") + Player(b, "Bob") + Player("", "Cpu", "Computer") + "</Players></C04>"));
+            // The creator's thread answers before it frees the players: its next answer comes after.
+            Assert.Equal("OK", Xml(creator.Ask("<C04><Players>" + Player(a, "Ann") + "</Players></C04>")).GetAttribute("Status"));
+            Assert.Equal("OK", Xml(other.Ask("<C04><Players>" + Player(b, "Bob") + "</Players></C04>")).GetAttribute("Status"));
+        }
+
+        [Fact]
+        public void UpdateGivesAnOccupiedPlaceToTheListedPlayer()
+        {
+            string a = "a" + run, b = "b" + run;
+            Peer creator = new Peer(sockets, a, "Ann"), member = new Peer(sockets, b, "Bob");
+            string party = Xml(creator.Ask("<C04><Players>" + Player(a, "Ann") + Player("", "") + "</Players></C04>"))["Id"].InnerText;
+            Assert.Equal("OK", Xml(member.Ask("<C02 Id=\"" + party + "\"/>")).GetAttribute("Status"));
+            creator.Read();
+            Assert.Equal("<C21 Status=\"OK\"/>", creator.Ask("<C21><Players>" + Player(a, "Ann") + Player("", "Cpu", "IA") + "</Players></C21>"));
+            Assert.Equal("<S02/>", member.Read());
+            XmlElement details = Xml(creator.Ask("<C01><Id>" + party + "</Id></C01>"));
+            Assert.Equal("<Id></Id><Name>Cpu</Name><Control>IA</Control>", details["Players"].ChildNodes[1].InnerXml);
+            Assert.Equal("OK", Xml(member.Ask("<C04><Players>" + Player(b, "Bob") + "</Players></C04>")).GetAttribute("Status"));
+        }
+
+        [Fact]
+        public void AClosedPartyIsNeitherListedNorJoinable()
+        {
+            string a = "a" + run, b = "b" + run;
+            Peer creator = new Peer(sockets, a, "Ann"), other = new Peer(sockets, b, "Bob");
+            string party = Xml(creator.Ask("<C04><IsOpen>False</IsOpen><Players>" + Player(a, "Ann") + Player("", "") + "</Players></C04>"))["Id"].InnerText;
+            Assert.DoesNotContain(party, other.Ask("<C00/>"));
+            Assert.Contains("Not allowed", other.Ask("<C02 Id=\"" + party + "\"/>"));
+            Assert.Equal("<C05 Status=\"OK\" ><Size>Large</Size><IsOpen>True</IsOpen></C05>", creator.Ask("<C05><IsOpen>True</IsOpen></C05>"));
+            Assert.Contains(party, other.Ask("<C00/>"));
+            Assert.Equal("OK", Xml(other.Ask("<C02 Id=\"" + party + "\"/>")).GetAttribute("Status"));
+        }
+
+        [Fact]
+        public void APeerLeavingBeforeItsInitIsLetGo()
+        {
+            // What the server's thread for a peer does when it connects and leaves without C06: a
+            // throw there is unhandled and ends the server's process.
+            ClientData cData = new ClientData();
+            Handle("Server_ClientConnected", cData);
+            Handle("Server_ClientDisconnected", cData);
+        }
+
+        static void Handle(string handler, ClientData cData)
+        {
+            typeof(MyCivServer).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(MyCivServer.Instance, new object[] { cData });
+        }
+
+        [Fact]
+        public void StopWhileWaitingOnClientsRaisesServerStopped()
+        {
+            int stopped = 0;
+            MyCivServer.OnServerStopped handler = () => stopped++;
+            MyCivServer.Instance.ServerStopped += handler;
+            try
+            {
+                // The stop races with the thread waiting on clients: several stops show it.
+                for (int i = 1; i <= 10; i++)
+                {
+                    Thread.Sleep(50);
+                    MyCivServer.Instance.StopServer();
+                    Assert.Equal(i, stopped);
+                    Assert.True(MyCivServer.Instance.StartServer());
+                }
+                new Peer(sockets, "a" + run, "Ann");
+            }
+            finally
+            {
+                MyCivServer.Instance.ServerStopped -= handler;
+            }
         }
 
         [Fact]

@@ -5,6 +5,7 @@ namespace DalreLor.Shared.Net
     using System;
     using System.Collections.Generic;
     using System.Collections.Concurrent;
+    using System.Security;
     using DalreLor.Shared.Utils;
     using DalreLor.Shared.Hex;
     using DalreLor.Shared.Game;
@@ -154,9 +155,9 @@ namespace DalreLor.Shared.Net
 
         private void Server_DataReceived(string data, ClientData cData)
         {
+            XmlDocument docXML = new XmlDocument();
             try
             {
-                XmlDocument docXML = new XmlDocument();
                 docXML.XmlResolver = null;
                 docXML.LoadXml(data);
                 Debug.Log("Server DataReceived:" + docXML.DocumentElement.Name);
@@ -234,6 +235,8 @@ namespace DalreLor.Shared.Net
             catch (Exception e)
             {
                 Debug.Log("Server DataReceived Crash: " + e.Message);
+                if (docXML.DocumentElement != null)
+                    SendSyntaxError(docXML, docXML.DocumentElement.Name, cData);
             }
         }
 
@@ -261,7 +264,7 @@ namespace DalreLor.Shared.Net
                     }
                 }
                 Player res = null;
-                if (players.TryRemove(cData.player.deviceId, out res))
+                if (cData.player.deviceId != null && players.TryRemove(cData.player.deviceId, out res))
                 {
                     res.deviceId = null;
                     res.name = null;
@@ -326,8 +329,10 @@ namespace DalreLor.Shared.Net
                                                     {
                                                         if (partyPlayer.deviceId != null)
                                                         {
+                                                            partyPlayer.party = null;
                                                             SendPartyClosed(partyPlayer);
                                                         }
+                                                        party.players[counter - 1] = p;
                                                     }
                                                 }
                                                 else
@@ -341,6 +346,7 @@ namespace DalreLor.Shared.Net
                                     break;
                             }
                         }
+                        server.SendData("<" + fc_UpdateParty + " Status=\"OK\"/>", cData);
                     }
                     catch (Exception e)
                     {
@@ -365,7 +371,15 @@ namespace DalreLor.Shared.Net
                     try
                     {
                         Player player = Utils.GetPlayerFromXMLNode(docXML.DocumentElement.ChildNodes[0]);
-                        cData.player.party.players.Add(player);
+                        lock (cData.player.party.lockObject)
+                        {
+                            if (cData.player.party.players.Count >= maxPlayersInParty)
+                            {
+                                server.SendData("<" + fc_AddPlayerInParty + " Status=\"ERR\"><Error>Party full</Error></" + fc_AddPlayerInParty + ">", cData);
+                                return;
+                            }
+                            cData.player.party.players.Add(player);
+                        }
                         SendPartyChanged(cData.player.party, cData.player);
                         String answer = "<" + fc_AddPlayerInParty + " Status=\"OK\">";
                         answer += Utils.GenerateXMLFromPlayer(player);
@@ -407,7 +421,7 @@ namespace DalreLor.Shared.Net
                         {
                             lock (party.lockObject)
                             {
-                                if (party.status == PartyStatusEnum.WaitingOnPlayers)
+                                if (party.status == PartyStatusEnum.WaitingOnPlayers && party.isOpen)
                                 {
                                     List<Player> players = GetPlayers(party, PlayerControlEnum.Human, true);
                                     Player freePlayer = null;
@@ -541,7 +555,7 @@ namespace DalreLor.Shared.Net
                             }
                         }
 
-                        if (hasFreeSlot)
+                        if (hasFreeSlot && p.isOpen)
                         {
                             answer += "<Party>" + Utils.GenerateLitePartyDetails(p) + "</Party>";
                             counter++;
@@ -566,9 +580,9 @@ namespace DalreLor.Shared.Net
             if (CheckUserInitialized(docXML, fc_CreateParty, cData)
                 && CheckPlayerParty(cData.player, docXML, fc_CreateParty, cData))
             {
+                Party party = new Party();
                 try
                 {
-                    Party party = new Party();
                     party.worldParam = new HexWorldParam(false);
                     party.players.Add(cData.player);
                     cData.player.party = party;
@@ -610,14 +624,14 @@ namespace DalreLor.Shared.Net
                                                                     else
                                                                     {
                                                                         SendNotAllowed(docXML, fc_CreateParty, cData);
-                                                                        cData.player.party = null;
+                                                                        ReleasePlayers(party);
                                                                         return;
                                                                     }
                                                                 }
                                                                 else
                                                                 {
                                                                     SendSyntaxError(docXML, fc_CreateParty, cData);
-                                                                    cData.player.party = null;
+                                                                    ReleasePlayers(party);
                                                                     return;
                                                                 }
                                                             }
@@ -668,26 +682,26 @@ namespace DalreLor.Shared.Net
                             {
                                 waitingParties.TryRemove(party.id, out party);
                                 SendInternalError(fc_CreateParty, cData);
-                                cData.player.party = null;
+                                ReleasePlayers(party);
                             }
                         }
                         else
                         {
                             SendInternalError(fc_CreateParty, cData);
-                            cData.player.party = null;
+                            ReleasePlayers(party);
                         }
                     }
                     else
                     {
                         SendInternalError(fc_CreateParty, cData);
-                        cData.player.party = null;
+                        ReleasePlayers(party);
                     }
                 }
                 catch (Exception e)
                 {
                     UnityEngine.Debug.Log("Server CreateParty Error: " + e.Message);
                     SendSyntaxError(docXML, fc_CreateParty, cData);
-                    cData.player.party = null;
+                    ReleasePlayers(party);
                     return;
                 }
             }
@@ -797,6 +811,7 @@ namespace DalreLor.Shared.Net
                         if (party.players[0] == cData.player)
                         {
                             DeleteParty(party);
+                            answer = "<" + fc_ExitParty + " Status=\"OK\" />";
                         }
                         else
                         {
@@ -876,7 +891,7 @@ namespace DalreLor.Shared.Net
                             }
 
                             answer = "<" + fc_RejectPlayer + " Status=\"OK\">";
-                            answer += "<Id>" + id + "</Id>";
+                            answer += "<Id>" + SecurityElement.Escape(id) + "</Id>";
                             answer += "</" + fc_RejectPlayer + ">";
                         }
                     }
@@ -985,6 +1000,9 @@ namespace DalreLor.Shared.Net
                     {
                         answer = "<" + fc_StartParty + " Status=\"OK\"/>";
                         party.status = PartyStatusEnum.Initializing;
+                        Party res = null;
+                        partiesStatus[PartyStatusEnum.WaitingOnPlayers].TryRemove(party.id, out res);
+                        partiesStatus[PartyStatusEnum.Initializing].TryAdd(party.id, party);
                         String message = "<" + fs_PartyStarted + "/>";
                         SendMessageToParty(message, cData.player);
                     }
@@ -1260,6 +1278,16 @@ namespace DalreLor.Shared.Net
             }
         }
 
+        // Frees the players that a party not created after all took in.
+        private void ReleasePlayers(Party party)
+        {
+            foreach (Player player in players.Values)
+            {
+                if (player.party == party)
+                    player.party = null;
+            }
+        }
+
         private void SendMessageToParty(String message, Player sender)
         {
             if (sender.party != null)
@@ -1328,7 +1356,7 @@ namespace DalreLor.Shared.Net
 
         private void SendPlayerExitParty(String id, ClientData cData)
         {
-            string answer = "<" + fs_PlayerExitParty + " Id=\"" + id + "\"/>";
+            string answer = "<" + fs_PlayerExitParty + " Id=\"" + SecurityElement.Escape(id) + "\"/>";
             server.SendData(answer, cData);
         }
         #endregion

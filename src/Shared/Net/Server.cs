@@ -52,7 +52,12 @@ namespace DalreLor.Shared.Net {
             tcpListener = new TcpListener(interfaceConnected.ipAddress, port);
             tcpListener.Start();
 
-            udpServer = new UdpClient(new IPEndPoint(interfaceConnected.ipAddress, udpPort));
+            try {
+                udpServer = new UdpClient(new IPEndPoint(interfaceConnected.ipAddress, udpPort));
+            } catch {
+                tcpListener.Stop();
+                throw;
+            }
 
             isUp = true;
 
@@ -105,7 +110,10 @@ namespace DalreLor.Shared.Net {
                 cData.thread = new Thread(new ParameterizedThreadStart(ReadSocketFromClient));
                 cData.thread.Start (cData);
             }
-            tcpListener.Stop ();
+            // Stop() may have stopped and dropped the listener already.
+            TcpListener listener = tcpListener;
+            if (listener != null)
+                listener.Stop ();
             isUp = false;
             if (ServerStopped != null)
                 ServerStopped();
@@ -243,8 +251,7 @@ namespace DalreLor.Shared.Net {
         }
 
         private void CloseSession(ClientData cData) {
-            if (cData.socket.Connected)
-                cData.socket.Close();
+            cData.socket.Close();
 
             lock (lockObject)
                 allClients.Remove(cData);
@@ -270,7 +277,8 @@ namespace DalreLor.Shared.Net {
                 if (allClients.Count>0) {
                     for (int i=0; i<allClients.Count; i++) {
                         ClientData cData = allClients[i];
-                        cData.socket.Disconnect(false);
+                        if (cData.socket.Connected)
+                            cData.socket.Disconnect(false);
                         cData.socket.Close();
                         if (cData.thread.IsAlive)
                             cData.thread.Abort();
@@ -279,7 +287,8 @@ namespace DalreLor.Shared.Net {
                 }
             }
 
-            if (waitingOnClientThread != null && waitingOnClientThread.IsAlive)
+            // The stopped listener ends the accept thread, which raises ServerStopped.
+            if (waitingOnClientThread != null && !waitingOnClientThread.Join(1000))
                 waitingOnClientThread.Abort();
 
             if (waitingOnUdpClientThread != null && waitingOnUdpClientThread.IsAlive)
