@@ -110,6 +110,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EndOfTurnEndsOnlyAfterEveryComputerPlayerHasPlayed()
+        {
+            HexWorld world = NewWorld();
+            world.txtGold = new GameObject("Gold").AddComponent<UnityEngine.UI.Text>();
+            world.txtTurnNumber = world.txtGold;
+            List<Player> computers = new List<Player>();
+            // Four computer players: each plays in its own frame.
+            for (int i = 0; i < 4; i++)
+            {
+                computers.Add(new Player("IA " + i, new Race(), Color.blue, PlayerControlEnum.IA) { goldPerTurn = 1 });
+                Global.players.Add(computers[i]);
+            }
+            int turn = Global.turnNumber;
+
+            world.StartCoroutine((System.Collections.IEnumerator)typeof(HexWorld).GetMethod("EndOfTurn",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(world, null));
+            EngineLoop.RunUntil(() => !world.isEndOfTurn, 600);
+
+            Assert.Equal(turn + 1, Global.turnNumber);
+            Assert.All(computers, p => Assert.Equal(1, p.gold));
+        }
+
+        [Fact]
         public void LandPathIsShortestAndGoesAroundWater()
         {
             HexData[,] g = Grid(

@@ -295,7 +295,7 @@ namespace DalreLor.Shared.Hex
                 yield return new WaitForEndOfFrame();
                 DoUnitActions();
                 yield return new WaitForEndOfFrame();
-                StartCoroutine(DoIA());
+                yield return StartCoroutine(DoIA());
                 yield return new WaitForEndOfFrame();
                 ResetUnitMovement();
                 yield return new WaitForEndOfFrame();
