@@ -180,6 +180,65 @@ namespace Game.Tests
                 Assert.Equal(1, border[i].worldPosition.DistanceTo(border[(i + 1) % border.Count].worldPosition));
         }
 
+        /// <summary>
+        /// A forest's tree creator over a 10 by 10 area, its trees one billboard each (four vertices).
+        /// </summary>
+        static TreeCreator Trees(int nbTrees, Texture2D treeMap)
+        {
+            TreeCreator trees = new GameObject("Forest", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<TreeCreator>();
+            trees.material = new Material(Shader.Find("Standard"));
+            trees.forests = new[] { new Texture2D(1, 1) };
+            trees.rects = new[] { new Rect(0f, 0f, 1f, 1f) };
+            trees.forestTexture = new Texture2D(1, 1);
+            trees.maxX = trees.maxZ = 10f;
+            trees.nbTrees = nbTrees;
+            trees.TreeMap = treeMap;
+            return trees;
+        }
+
+        static Texture2D TreeMap(Color color)
+        {
+            Texture2D map = new Texture2D(4, 4);
+            for (int x = 0; x < 4; x++)
+                for (int y = 0; y < 4; y++)
+                    map.SetPixel(x, y, color);
+            return map;
+        }
+
+        [Fact]
+        public void RandomTreesOnAMapWithCollisionsAndNoRetrySetArePlaced()
+        {
+            TreeCreator trees = Trees(5, TreeMap(Color.white));
+            trees.isRandom = trees.detectCollision = true;
+
+            Assert.Equal(5 * 4, trees.CreateMixedForest());
+            // On a map without a place for trees the search stops at its first spot.
+            trees.TreeMap = TreeMap(Color.black);
+            Assert.Equal(0, trees.CreateMixedForest());
+        }
+
+        [Fact]
+        public void RandomTreesWithoutAMapAreSpreadOverTheArea()
+        {
+            TreeCreator trees = Trees(5, null);
+            trees.isRandom = true;
+
+            trees.CreateMixedForest();
+
+            Vector3[] vertices = trees.GetComponent<MeshFilter>().sharedMesh.vertices;
+            Assert.Equal(5 * 4, vertices.Length);
+            // Each tree's first two vertices lie either side of its place.
+            Assert.Equal(5, Enumerable.Range(0, 5).Select(t => vertices[4 * t] + vertices[4 * t + 1]).Distinct().Count());
+        }
+
+        [Fact]
+        public void EachForestOnAGridReadsItsOwnTreeMapOrNone()
+        {
+            Assert.Equal(4 * 4, Trees(4, TreeMap(Color.white)).CreateMixedForest());
+            Assert.Equal(0, Trees(4, TreeMap(Color.black)).CreateMixedForest());
+            Assert.Equal(4 * 4, Trees(4, null).CreateMixedForest());
+        }
+
         [Fact]
         public void AFailureInsideStartIsLoggedAndDoesNotThrow()
         {

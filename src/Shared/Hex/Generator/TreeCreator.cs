@@ -36,10 +36,11 @@ namespace DalreLor.Shared.Hex.Generator
 
         public Texture2D TreeMap; //TextureMap to create the forest. No white color can exist outside the bland forest
         /// <summary>
-        /// Static, so it is shared by every TreeCreator. It is filled from the first TreeMap seen
-        /// and then kept, even if another instance has a different map.
+        /// Static, so it is shared by every TreeCreator. It holds the pixels of treeMapColorMap and
+        /// is filled again when an instance has another map.
         /// </summary>
         static Color[] treeMapColor;
+        static Texture2D treeMapColorMap;
         List<Rect> treePositions;
 
         float ratioXMap;
@@ -99,13 +100,14 @@ namespace DalreLor.Shared.Hex.Generator
         {
             treePositions = new List<Rect>();
 
-            // Pixels are read only once. The ratios are recomputed on every call, so a changed
+            // Pixels are read once per map. The ratios are recomputed on every call, so a changed
             // area still maps onto the cached pixels.
-            if (treeMapColor == null)
+            if (treeMapColor == null || treeMapColorMap != TreeMap)
             {
                 if (TreeMap != null)
                 {
                     treeMapColor = TreeMap.GetPixels();
+                    treeMapColorMap = TreeMap;
                     ratioXMap = TreeMap.width / (maxX - minX);
                     ratioYMap = TreeMap.height / (maxZ - minZ);
                 }
@@ -240,7 +242,7 @@ namespace DalreLor.Shared.Hex.Generator
                             {
                                 nb++;
 
-                                if (nb == detectCollisionRetry)
+                                if (nb >= detectCollisionRetry)
                                     break;
 
                                 xT = UnityEngine.Random.Range(minX, maxX);
@@ -249,7 +251,7 @@ namespace DalreLor.Shared.Hex.Generator
 
                             // With the retry budget spent, this leaves the tree loop itself, so no
                             // further trees are placed.
-                            if (nb == detectCollisionRetry)
+                            if (nb > 0 && nb >= detectCollisionRetry)
                                 break;
 
                             r = new Rect();
@@ -274,14 +276,14 @@ namespace DalreLor.Shared.Hex.Generator
                             {
                                 nb++;
 
-                                if (nb == detectCollisionRetry)
+                                if (nb >= detectCollisionRetry)
                                     break;
 
                                 xT = UnityEngine.Random.Range(minX, maxX);
                                 zT = UnityEngine.Random.Range(minZ, maxZ);
                             }
 
-                            if (nb == detectCollisionRetry)
+                            if (nb > 0 && nb >= detectCollisionRetry)
                                 break;
                         }
                     }
@@ -297,14 +299,14 @@ namespace DalreLor.Shared.Hex.Generator
                             {
                                 nb++;
 
-                                if (nb == detectCollisionRetry)
+                                if (nb >= detectCollisionRetry)
                                     break;
 
                                 xT = UnityEngine.Random.Range(minX, maxX);
                                 zT = UnityEngine.Random.Range(minZ, maxZ);
                             }
 
-                            if (nb == detectCollisionRetry)
+                            if (nb > 0 && nb >= detectCollisionRetry)
                                 break;
 
                             r = new Rect();
@@ -315,11 +317,16 @@ namespace DalreLor.Shared.Hex.Generator
 
                             treePositions.Add(r);
                         }
+                        else
+                        {
+                            xT = UnityEngine.Random.Range(minX, maxX);
+                            zT = UnityEngine.Random.Range(minZ, maxZ);
+                        }
                     }
                 }
                 else
                 {
-                    if (treeMapColor != null && treeMapColor.Length > 0)
+                    if (TreeMap != null && treeMapColor.Length > 0)
                     {
                         // A cell off the mask gets no tree, but the cursor still advances, so
                         // later trees stay on the grid.
