@@ -181,6 +181,60 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Every forest or jungle hex's trees lie inside the merged mesh of its group.
+        /// </summary>
+        static void AssertTreesInTheirGroups(HexMap map)
+        {
+            HexData[] trees = map.lstHexes.Where(h => h.forestjungleObject != null).ToArray();
+            Assert.NotEmpty(trees);
+            Assert.All(trees, h => Assert.InRange(h.forestjungleStartVertex + h.forestjungleNbVertices, h.forestjungleNbVertices,
+                                                  h.forestjungleObject.GetComponent<MeshFilter>().sharedMesh.vertexCount));
+        }
+
+        [Fact]
+        public void AnOversizedPassIsDiscardedWholeAndTheMapMadeAgain()
+        {
+            HexWorld world = World();
+            // Hills of 3169 vertices: 21 of them pass the ground mesh's 64000.
+            world.tessellationLevel = 5;
+            world.numVerticesPerMountain = 3169;
+            HexIsland island = new GameObject("Island").AddComponent<HexIsland>();
+            HexMap map = new HexMap(1f, Vector2.zero, new HexPoint(0, 0), world, 3, 4, HexMapShapeEnum.Radial, 1.07, HexMapSizeEnum.Small, island, false);
+            map.Generate();
+            foreach (Center c in map.centers.Where(c => !c.ocean && c.x > 0 && c.y > 0 && c.x < map.width - 1 && c.y < map.height - 1).Take(21))
+                c.biome = BiomeEnum.Hill;
+
+            Mesh ground = map.GenerateMap(island);
+
+            // The map made again has no hills: its hexes alone, seven ground vertices to a flat tile.
+            Assert.Equal(144, map.lstHexes.Count);
+            Assert.Equal(144, map.lstHexes.Select(h => h.worldPosition).Distinct().Count());
+            Assert.Equal(7 * map.lstHexes.Count(h => h.biome != BiomeEnum.Ocean && h.biome != BiomeEnum.Lake && h.biome != BiomeEnum.Mountain), ground.vertexCount);
+            // Nothing of the discarded pass is left: the island holds its four groups.
+            Assert.Equal(new[] { "AllCoast", "AllForest", "AllJungle", "AllMountain" },
+                         Enumerable.Range(0, island.transform.childCount).Select(i => island.transform.GetChild(i).name).OrderBy(n => n));
+            AssertTreesInTheirGroups(map);
+        }
+
+        [Fact]
+        public void ForestsAndJunglesPastTheirGroupsBudgetStartTheNextGroup()
+        {
+            HexWorld world = World();
+            // Forests of 4000 one-billboard trees, 16000 vertices: the fourth opens a new group.
+            world.worldParam.nbTrees = 4000;
+            string[] tiles = {
+                "Lake Lake Lake Lake Lake",
+                "Lake Forest Forest Jungle Lake",
+                "Lake Forest Jungle Forest Lake",
+                "Lake Jungle Jungle Forest Lake",
+                "Lake Lake Lake Lake Lake" };
+            HexIsland island = Island(world, 1, 2, tiles);
+
+            Assert.Equal(4, island.hexMap.lstHexes.Count(h => h.forestjungleObject != null && h.forestjungleStartVertex == 0));
+            AssertTreesInTheirGroups(island.hexMap);
+        }
+
+        /// <summary>
         /// A forest's tree creator over a 10 by 10 area, its trees one billboard each (four vertices).
         /// </summary>
         static TreeCreator Trees(int nbTrees, Texture2D treeMap)

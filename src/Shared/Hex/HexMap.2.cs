@@ -357,7 +357,7 @@ namespace DalreLor.Shared.Hex {
                                         // this moment holds only this forest: it starts at vertex
                                         // 0.
                                         hexData.forestjungleObject = forestGroup;
-                                        hexData.forestjungleStartVertex = forestVertexCount;
+                                        hexData.forestjungleStartVertex = 0;
                                         hexData.forestjungleNbVertices = forestVertices;
                                     }
                                 }
@@ -414,7 +414,7 @@ namespace DalreLor.Shared.Hex {
                                     // As for forests, the overflowing jungle opens the new group
                                     // and its range starts at zero.
                                     hexData.forestjungleObject = jungleGroup;
-                                    hexData.forestjungleStartVertex = jungleVertexCount;
+                                    hexData.forestjungleStartVertex = 0;
                                     hexData.forestjungleNbVertices = jungleVertices;
                                 }
                             }
@@ -428,17 +428,37 @@ namespace DalreLor.Shared.Hex {
                     break;
                 }
                 UnityEngine.Debug.Log("Too big");
+                // After three oversized passes at one size the map size drops one step and the
+                // count restarts; at size zero the loop exits and keeps the oversized result.
+                if (iterationCount == 3) {
+                    int size = (int)_mapSize;
+                    size--;
+                    if (size == 0) {
+                        break;
+                    }
+                    _mapSize = (HexMapSizeEnum)size;
+                    iterationCount = 0;
+                }
                 vertices.Clear();
                 triangles.Clear();
                 uvs.Clear();
                 uvs2.Clear();
                 colors.Clear();
-                // Clearing these lists forgets pending parts without destroying them; the parent
-                // scan below only removes objects named after the groups.
+                lstHexes.Clear();
+                // Pending parts are destroyed with the pass, since the parent scan below only
+                // removes objects named after the groups.
+                foreach (List<GameObject> parts in new List<GameObject>[] { coastParts, jungleParts, forestParts, mountainParts }) {
+                    foreach (GameObject part in parts) {
+                        Object.DestroyImmediate(part);
+                    }
+                }
                 coastParts.Clear();
                 jungleParts.Clear();
                 forestParts.Clear();
                 mountainParts.Clear();
+                forestVertexCount = 0;
+                jungleVertexCount = 0;
+                mountainVertexCount = 0;
                 jungleFilter.mesh = null;
                 coastFilter.mesh = null;
                 mountainFilter.mesh = null;
@@ -457,19 +477,8 @@ namespace DalreLor.Shared.Hex {
                         }
                     }
                 }
-                // After three oversized passes at one size the map size drops one step and the
-                // count restarts; at size zero the loop exits and keeps the oversized result.
-                if (iterationCount == 3) {
-                    int size = (int)_mapSize;
-                    size--;
-                    if (size == 0) {
-                        break;
-                    }
-                    _mapSize = (HexMapSizeEnum)size;
-                    iterationCount = 0;
-                }
-                // New seeds give new centers for the next pass; ptHexes and lstHexes are not reset
-                // here, so hexes from discarded passes stay in lstHexes.
+                // New seeds give new centers for the next pass, whose hexes replace the discarded
+                // ones.
                 Generate(_random.NextInt(), _random.NextInt());
             }
 
