@@ -180,6 +180,29 @@ namespace Game.Tests
                 Assert.Equal(1, border[i].worldPosition.DistanceTo(border[(i + 1) % border.Count].worldPosition));
         }
 
+        [Fact]
+        public void AMountainRaisesItsWholeSideTowardsTheMountainAboveIt()
+        {
+            // The mountain at 2;2 has the one at 1;3 above it to the left (its sixth neighbour).
+            string[] tiles = {
+                "Lake Lake Lake Lake Lake Lake",
+                "Lake Plain Plain Plain Plain Lake",
+                "Lake Plain Mountain Plain Plain Lake",
+                "Lake Mountain Plain Plain Plain Lake",
+                "Lake Plain Plain Plain Plain Lake",
+                "Lake Lake Lake Lake Lake Lake" };
+            HexIsland island = Island(World(), 1, 2, tiles);
+            Transform group = Enumerable.Range(0, island.transform.childCount).Select(i => island.transform.GetChild(i)).Single(t => t.name == "AllMountain");
+            Vector3[] vertices = group.GetComponent<MeshFilter>().sharedMesh.vertices;
+
+            // The first mountain's grid comes first: its first row (five vertices at level 2) is that
+            // side, its ends are the corners it shares with the plains.
+            Assert.Equal(2 * 61, vertices.Length);
+            Assert.Equal(0f, vertices[0].y);
+            Assert.Equal(0f, vertices[4].y);
+            Assert.All(new[] { 1, 2, 3 }, k => Assert.NotEqual(0f, vertices[k].y));
+        }
+
         /// <summary>
         /// Every forest or jungle hex's trees lie inside the merged mesh of its group.
         /// </summary>

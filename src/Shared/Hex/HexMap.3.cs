@@ -653,6 +653,8 @@ namespace DalreLor.Shared.Hex
                                         var v = vertices[c4];
                                         v.y = perc + _randomMountain.NextFloatRange(-1, 1);
                                         vertices[c4] = v;
+
+                                        c4++;
                                     }
 
                                     c3 += c1;
