@@ -2818,7 +2818,7 @@ namespace DalreLor.Shared.Hex
                 for (int n = 0; n < citiesNotifications.Count; n++)
                 {
                     City city = citiesNotifications[n];
-                    if (city.hp <= 0)
+                    if (city.cityHexData.city != city)
                     {
                         notificationHelper.AddNotification(GameData.instance.GetNotification(NotificationTypeEnum.CityDestroyed), null, city, null, null);
                     }

@@ -20,6 +20,10 @@ namespace DalreLor.Shared.Hex
         /// <returns>Enumerator</returns>
         public IEnumerator ShowAdvisorEvents()
         {
+            // One queue at a time: a queue already showing takes the events added to it.
+            if (_isShowingAdvisorEvents)
+                yield break;
+            _isShowingAdvisorEvents = true;
             while (advisorEvents.Count > 0)
             {
                 AdvisorEventType e = advisorEvents[0];
@@ -34,6 +38,7 @@ namespace DalreLor.Shared.Hex
                     advisorEvents.RemoveAt(0);
                 }
             }
+            _isShowingAdvisorEvents = false;
         }
 
         /// <summary>

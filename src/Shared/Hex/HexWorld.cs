@@ -108,6 +108,7 @@ namespace DalreLor.Shared.Hex {
 		public float onlyAIStartTime;
 		public List<Unit> lstUnitsNoAction = new List<Unit>();
 		public List<AdvisorEventType> advisorEvents = new List<AdvisorEventType>();
+		private bool _isShowingAdvisorEvents;
 
 		/// <summary>
 		/// The weapon animations still playing; a fight waits until it is empty.
