@@ -181,6 +181,142 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AMountainRaisesItsWholeSideTowardsTheMountainAboveIt()
+        {
+            // The mountain at 2;2 has the one at 1;3 above it to the left (its sixth neighbour).
+            string[] tiles = {
+                "Lake Lake Lake Lake Lake Lake",
+                "Lake Plain Plain Plain Plain Lake",
+                "Lake Plain Mountain Plain Plain Lake",
+                "Lake Mountain Plain Plain Plain Lake",
+                "Lake Plain Plain Plain Plain Lake",
+                "Lake Lake Lake Lake Lake Lake" };
+            HexIsland island = Island(World(), 1, 2, tiles);
+            Transform group = Enumerable.Range(0, island.transform.childCount).Select(i => island.transform.GetChild(i)).Single(t => t.name == "AllMountain");
+            Vector3[] vertices = group.GetComponent<MeshFilter>().sharedMesh.vertices;
+
+            // The first mountain's grid comes first: its first row (five vertices at level 2) is that
+            // side, its ends are the corners it shares with the plains.
+            Assert.Equal(2 * 61, vertices.Length);
+            Assert.Equal(0f, vertices[0].y);
+            Assert.Equal(0f, vertices[4].y);
+            Assert.All(new[] { 1, 2, 3 }, k => Assert.NotEqual(0f, vertices[k].y));
+        }
+
+        /// <summary>
+        /// Every forest or jungle hex's trees lie inside the merged mesh of its group.
+        /// </summary>
+        static void AssertTreesInTheirGroups(HexMap map)
+        {
+            HexData[] trees = map.lstHexes.Where(h => h.forestjungleObject != null).ToArray();
+            Assert.NotEmpty(trees);
+            Assert.All(trees, h => Assert.InRange(h.forestjungleStartVertex + h.forestjungleNbVertices, h.forestjungleNbVertices,
+                                                  h.forestjungleObject.GetComponent<MeshFilter>().sharedMesh.vertexCount));
+        }
+
+        [Fact]
+        public void AnOversizedPassIsDiscardedWholeAndTheMapMadeAgain()
+        {
+            HexWorld world = World();
+            // Hills of 3169 vertices: 21 of them pass the ground mesh's 64000.
+            world.tessellationLevel = 5;
+            world.numVerticesPerMountain = 3169;
+            HexIsland island = new GameObject("Island").AddComponent<HexIsland>();
+            HexMap map = new HexMap(1f, Vector2.zero, new HexPoint(0, 0), world, 3, 4, HexMapShapeEnum.Radial, 1.07, HexMapSizeEnum.Small, island, false);
+            map.Generate();
+            foreach (Center c in map.centers.Where(c => !c.ocean && c.x > 0 && c.y > 0 && c.x < map.width - 1 && c.y < map.height - 1).Take(21))
+                c.biome = BiomeEnum.Hill;
+
+            Mesh ground = map.GenerateMap(island);
+
+            // The map made again has no hills: its hexes alone, seven ground vertices to a flat tile.
+            Assert.Equal(144, map.lstHexes.Count);
+            Assert.Equal(144, map.lstHexes.Select(h => h.worldPosition).Distinct().Count());
+            Assert.Equal(7 * map.lstHexes.Count(h => h.biome != BiomeEnum.Ocean && h.biome != BiomeEnum.Lake && h.biome != BiomeEnum.Mountain), ground.vertexCount);
+            // Nothing of the discarded pass is left: the island holds its four groups.
+            Assert.Equal(new[] { "AllCoast", "AllForest", "AllJungle", "AllMountain" },
+                         Enumerable.Range(0, island.transform.childCount).Select(i => island.transform.GetChild(i).name).OrderBy(n => n));
+            AssertTreesInTheirGroups(map);
+        }
+
+        [Fact]
+        public void ForestsAndJunglesPastTheirGroupsBudgetStartTheNextGroup()
+        {
+            HexWorld world = World();
+            // Forests of 4000 one-billboard trees, 16000 vertices: the fourth opens a new group.
+            world.worldParam.nbTrees = 4000;
+            string[] tiles = {
+                "Lake Lake Lake Lake Lake",
+                "Lake Forest Forest Jungle Lake",
+                "Lake Forest Jungle Forest Lake",
+                "Lake Jungle Jungle Forest Lake",
+                "Lake Lake Lake Lake Lake" };
+            HexIsland island = Island(world, 1, 2, tiles);
+
+            Assert.Equal(4, island.hexMap.lstHexes.Count(h => h.forestjungleObject != null && h.forestjungleStartVertex == 0));
+            AssertTreesInTheirGroups(island.hexMap);
+        }
+
+        /// <summary>
+        /// A forest's tree creator over a 10 by 10 area, its trees one billboard each (four vertices).
+        /// </summary>
+        static TreeCreator Trees(int nbTrees, Texture2D treeMap)
+        {
+            TreeCreator trees = new GameObject("Forest", typeof(MeshFilter), typeof(MeshRenderer)).AddComponent<TreeCreator>();
+            trees.material = new Material(Shader.Find("Standard"));
+            trees.forests = new[] { new Texture2D(1, 1) };
+            trees.rects = new[] { new Rect(0f, 0f, 1f, 1f) };
+            trees.forestTexture = new Texture2D(1, 1);
+            trees.maxX = trees.maxZ = 10f;
+            trees.nbTrees = nbTrees;
+            trees.TreeMap = treeMap;
+            return trees;
+        }
+
+        static Texture2D TreeMap(Color color)
+        {
+            Texture2D map = new Texture2D(4, 4);
+            for (int x = 0; x < 4; x++)
+                for (int y = 0; y < 4; y++)
+                    map.SetPixel(x, y, color);
+            return map;
+        }
+
+        [Fact]
+        public void RandomTreesOnAMapWithCollisionsAndNoRetrySetArePlaced()
+        {
+            TreeCreator trees = Trees(5, TreeMap(Color.white));
+            trees.isRandom = trees.detectCollision = true;
+
+            Assert.Equal(5 * 4, trees.CreateMixedForest());
+            // On a map without a place for trees the search stops at its first spot.
+            trees.TreeMap = TreeMap(Color.black);
+            Assert.Equal(0, trees.CreateMixedForest());
+        }
+
+        [Fact]
+        public void RandomTreesWithoutAMapAreSpreadOverTheArea()
+        {
+            TreeCreator trees = Trees(5, null);
+            trees.isRandom = true;
+
+            trees.CreateMixedForest();
+
+            Vector3[] vertices = trees.GetComponent<MeshFilter>().sharedMesh.vertices;
+            Assert.Equal(5 * 4, vertices.Length);
+            // Each tree's first two vertices lie either side of its place.
+            Assert.Equal(5, Enumerable.Range(0, 5).Select(t => vertices[4 * t] + vertices[4 * t + 1]).Distinct().Count());
+        }
+
+        [Fact]
+        public void EachForestOnAGridReadsItsOwnTreeMapOrNone()
+        {
+            Assert.Equal(4 * 4, Trees(4, TreeMap(Color.white)).CreateMixedForest());
+            Assert.Equal(0, Trees(4, TreeMap(Color.black)).CreateMixedForest());
+            Assert.Equal(4 * 4, Trees(4, null).CreateMixedForest());
+        }
+
+        [Fact]
         public void AFailureInsideStartIsLoggedAndDoesNotThrow()
         {
             string before = File.Exists(Global.errorLogFile) ? File.ReadAllText(Global.errorLogFile) : "";
