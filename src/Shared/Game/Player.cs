@@ -477,15 +477,15 @@ namespace DalreLor.Shared.Game
                 if (ut.dimension != dimension || ut.attack + ut.rangedAttack + ut.transportCapacity == 0)
                     continue;
                 SortedUnitForConstruction s;
-                s.ut = ut;
-                s.pt = (ut.attack + ut.rangedAttack + ut.defense) / (float)Math.Max(1, ut.cost) / (1 + units.FindAll(u => u.type.type == ut.type).Count);
+                s.unitType = ut;
+                s.points = (ut.attack + ut.rangedAttack + ut.defense) / (float)Math.Max(1, ut.cost) / (1 + units.FindAll(u => u.type.type == ut.type).Count);
                 sorted.Add(s);
             }
             if (sorted.Count == 0)
                 return;
-            sorted.Sort((a, b) => b.pt.CompareTo(a.pt));
+            sorted.Sort((a, b) => b.points.CompareTo(a.points));
             city.constructType = ConstructTypeEnum.Unit;
-            city.unitInConstruction = sorted[0].ut;
+            city.unitInConstruction = sorted[0].unitType;
             city.buildingInConstruction = null;
         }
 

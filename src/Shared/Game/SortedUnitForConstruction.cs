@@ -7,7 +7,7 @@ namespace DalreLor.Shared.Game
 	/// </summary>
 	public struct SortedUnitForConstruction
 	{
-		public float pt;
-		public UnitType ut;
+		public float points;
+		public UnitType unitType;
 	};
 }
