@@ -198,7 +198,7 @@ namespace DalreLor.Shared.Hex.Generator
                 // That gives both faces. With nbBillBoards 2, quads sit at 0°, 90°, 180° and 270°
                 // from a random start.
                 int nbBillBoardsTmp = nbBillBoards * 2;
-                float temp = 360f / nbBillBoardsTmp;
+                float angleStep = 360f / nbBillBoardsTmp;
 
                 int index2 = 0;
 
@@ -438,7 +438,7 @@ namespace DalreLor.Shared.Hex.Generator
 
                         index += 4;
 
-                        startDegree += temp;
+                        startDegree += angleStep;
                     }
                 }
 
@@ -558,7 +558,7 @@ namespace DalreLor.Shared.Hex.Generator
 
                 int nbBillBoardsTmp = nbBillBoards * 2;
 
-                float temp = 360f / nbBillBoardsTmp;
+                float angleStep = 360f / nbBillBoardsTmp;
 
                 // Random placement here skips the mask and collision checks.
                 if (isRandom)
@@ -610,7 +610,7 @@ namespace DalreLor.Shared.Hex.Generator
 
                     index += 4;
 
-                    startDegree += temp;
+                    startDegree += angleStep;
                 }
 
                 if (!isRandom)
@@ -671,7 +671,7 @@ namespace DalreLor.Shared.Hex.Generator
             float radend = 0;
 
             int nbBillBoardsTmp = nbBillBoards * 2;
-            float temp = 360f / nbBillBoardsTmp;
+            float angleStep = 360f / nbBillBoardsTmp;
 
             for (int y = 0; y < nbBillBoardsTmp; ++y)
             {
@@ -716,7 +716,7 @@ namespace DalreLor.Shared.Hex.Generator
 
                 index += 4;
 
-                startDegree += temp;
+                startDegree += angleStep;
             }
 
             for (int i = 0; i < vertices.Count; i++)
