@@ -200,19 +200,19 @@ namespace DalreLor.Shared.Hex.Generator
                 int nbBillBoardsTmp = nbBillBoards * 2;
                 float angleStep = 360f / nbBillBoardsTmp;
 
-                int index2 = 0;
+                int forestIndex = 0;
 
                 if (createShadow)
                 {
                     // The int Range upper bound is exclusive. This leaves out the shadow rect.
-                    index2 = UnityEngine.Random.Range(0, rects.Length - 1);
+                    forestIndex = UnityEngine.Random.Range(0, rects.Length - 1);
                 }
                 else
                 {
-                    index2 = UnityEngine.Random.Range(0, rects.Length);
+                    forestIndex = UnityEngine.Random.Range(0, rects.Length);
                 }
 
-                r = rects[index2]; //position
+                r = rects[forestIndex]; //position
 
                 Vector2 v12 = new Vector2(r.xMin, r.yMin);
                 Vector2 v22 = new Vector2(r.xMax, r.yMin);
@@ -220,8 +220,8 @@ namespace DalreLor.Shared.Hex.Generator
                 Vector2 v42 = new Vector2(r.xMax, r.yMax);
 
                 // forests and rects share indices because forests were packed first and in order.
-                forestSizeXTmp = (forests[index2].width / ratio1) * width;
-                forestSizeYTmp = (forests[index2].height / ratio1) * height;
+                forestSizeXTmp = (forests[forestIndex].width / ratio1) * width;
+                forestSizeYTmp = (forests[forestIndex].height / ratio1) * height;
 
                 // Half the quad width, so each quad is centred on (xT, zT).
                 amplitude = forestSizeXTmp * 0.5f;
