@@ -40,8 +40,7 @@ namespace DalreLor.Shared.Utils
                     max_y = sp.y;
             }
 
-            Rect screenRect = new Rect(min_x, min_y, max_x - min_x, max_y - min_y);
-            return screenRect;
+            return new Rect(min_x, min_y, max_x - min_x, max_y - min_y);
         }
 
         /// <summary>
