@@ -133,9 +133,7 @@ namespace DalreLor.MyCiv
         {
             if (translations == null)
             {
-                UnityEngine.Object key = Resources.Load("Translations/MyCiv");
-                string strXML = key.ToString();
-                translations = Utils.Deserialize<List<Key>>(strXML);
+                translations = Utils.Deserialize<List<Key>>(Resources.Load("Translations/MyCiv").ToString());
             }
         }
 
@@ -457,9 +455,7 @@ namespace DalreLor.MyCiv
         public static void LoadCitiesName()
         {
             UnityEngine.Object[] objects = Resources.LoadAll("Civilizations");
-            UnityEngine.Object key = Resources.Load("Leaders");
-            string strLeaderXML = key.ToString();
-            List<Leader> leaders = Utils.Deserialize<List<Leader>>(strLeaderXML);
+            List<Leader> leaders = Utils.Deserialize<List<Leader>>(Resources.Load("Leaders").ToString());
             // Each main-menu start lists the civilizations anew.
             civilizations.Clear();
 

@@ -58,8 +58,7 @@ namespace DalreLor.MyCiv
 
         public void UpdateTerritory()
         {
-            List<Vector3> vec = _hexGrid.GetTerritoryForRageSpline(GetHexPointsFromiVector2D(pts));
-            helper.SetPoints(vec);
+            helper.SetPoints(_hexGrid.GetTerritoryForRageSpline(GetHexPointsFromiVector2D(pts)));
         }
     }
 }
