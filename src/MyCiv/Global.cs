@@ -340,7 +340,7 @@ namespace DalreLor.MyCiv
         /// </summary>
         public static void SceneManager_sceneLoaded(Scene scene, LoadSceneMode load)
         {
-            if (scene.name == "MainMenu")
+            if (scene.name == mainMenuScene)
             {
                 Screen.autorotateToLandscapeRight = false;
                 Screen.autorotateToLandscapeLeft = false;
