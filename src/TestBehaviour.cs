@@ -8,9 +8,9 @@ public class TestBehaviour : MonoBehaviour {
 	void Start () 
 	{
         // Logs only when a resource named Aluminium exists under a Resources folder.
-        UnityEngine.Object o = Resources.Load("Aluminium");
+        UnityEngine.Object resource = Resources.Load("Aluminium");
 
-        if(o != null)
+        if(resource != null)
             Debug.Log("object not null");
     }
 	
