@@ -252,8 +252,8 @@ namespace DalreLor.Shared.Hex {
 		void GenerateMapFoam () {
 			// Pixels per hex are truncated by integer division, so 1024 / 96 gives 10 instead of
 			// 10.67.
-			int 			width = (int) 1024 / _worldHexWidth;
-			int 			height = (int )1024 / _worldHexHeight;
+			int 			width = 1024 / _worldHexWidth;
+			int 			height = 1024 / _worldHexHeight;
 			float 			coef = 0;
 			float 			coef2y = 0;
 
@@ -538,8 +538,7 @@ namespace DalreLor.Shared.Hex {
 							int index5 = tmpindex;
 							// The vertex just before that one is the neighbour's upper-right,
 							// which becomes this hex's upper-left.
-							int 	tmpindex2 = tmpindex - 1;
-							Vector3 		v3_6 = verts[tmpindex2];
+							Vector3 		v3_6 = verts[tmpindex - 1];
 							int index6 = tmpindex - 1;
 
 							faces.Add(index1);
