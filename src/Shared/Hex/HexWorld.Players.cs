@@ -367,10 +367,10 @@ namespace DalreLor.Shared.Hex
             {
                 for (int i = 0; i < Global.userPlayer.units.Count; i++)
                 {
-                    Unit Unit = Global.userPlayer.units[i];
-                    if (Unit.currentAction == UnitActionEnum.None && Unit.transportedInUnit == null)
+                    Unit unit = Global.userPlayer.units[i];
+                    if (unit.currentAction == UnitActionEnum.None && unit.transportedInUnit == null)
                     {
-                        SelectUnitAndSeeIt(Unit);
+                        SelectUnitAndSeeIt(unit);
                         break;
                     }
                 }
@@ -389,11 +389,11 @@ namespace DalreLor.Shared.Hex
         {
             for (int i = 0; i < Global.userPlayer.units.Count; i++)
             {
-                Unit Unit = Global.userPlayer.units[i];
-                Unit.DoEndOfTurn();
-                if (Unit.currentHitPoints == 0)
+                Unit unit = Global.userPlayer.units[i];
+                unit.DoEndOfTurn();
+                if (unit.currentHitPoints == 0)
                 {
-                    DeleteUnit(Unit, null);
+                    DeleteUnit(unit, null);
                     i--;
                 }
             }
@@ -685,11 +685,11 @@ namespace DalreLor.Shared.Hex
         {
             int unitId = 0;
 
-            int halfUnit = (int)Mathf.Sqrt(GameData.instance.unitTypes.Count);
+            int unitsPerRow = (int)Mathf.Sqrt(GameData.instance.unitTypes.Count);
 
             for (int i = 30; i < 100; i++)
             {
-                for (int j = 30; j < 30 + halfUnit; j++)
+                for (int j = 30; j < 30 + unitsPerRow; j++)
                 {
                     UnitType unit = GameData.instance.unitTypes[unitId];
                     PlaceUnit(unit.type, new HexPoint(j, i), Global.userPlayer);
@@ -708,7 +708,7 @@ namespace DalreLor.Shared.Hex
             barbarianPlayer.difficultyLevel = AIDifficultyLevelEnum.Normal;
 
             HexData hd = null;
-            int found = 0;
+            int tries = 0;
             int minDistance = 5;
 
             for (int i = 0; i < Global.players.Count; i++)
@@ -724,7 +724,7 @@ namespace DalreLor.Shared.Hex
                 });
                 for (int j = 0; j < worldParam.barbarianQuantity; j++)
                 {
-                    found = 0;
+                    tries = 0;
                     while (hd == null)
                     {
                         // Get a random position
@@ -739,17 +739,17 @@ namespace DalreLor.Shared.Hex
                             )
                         {
                             // Check if there is enough space
-                            bool enoughSpace = false;
+                            bool tooClose = false;
                             for (int k = 0; k < Global.players.Count; k++)
                             {
                                 Unit settler = Global.players[k].units[0];
                                 if (hd.worldPosition.DistanceTo(settler.unitHexData.worldPosition) < minDistance)
                                 {
-                                    enoughSpace = true;
+                                    tooClose = true;
                                     break;
                                 }
                             }
-                            if (!enoughSpace)
+                            if (!tooClose)
                             {
                                 Vector3 position = HexToPixel3(hd.worldPosition.x, hd.worldPosition.y);
                                 City village = PlaceBarbarianVillage(position, hd.worldPosition, CivilizationAgeEnum.Ancien, 0, "Village", barbarianPlayer);
@@ -759,8 +759,8 @@ namespace DalreLor.Shared.Hex
                             }
                         }
                         hd = null;
-                        found++;
-                        if (found >= 100)
+                        tries++;
+                        if (tries >= 100)
                         {
                             break;
                         }
@@ -796,10 +796,10 @@ namespace DalreLor.Shared.Hex
                     int nbCities = Random.Range(5, 20);
                     for (int j = 0; j < nbCities; j++)
                     {
-                        bool cityPlaced = true;
-                        while (cityPlaced)
+                        bool retry = true;
+                        while (retry)
                         {
-                            cityPlaced = false;
+                            retry = false;
                             int x = Random.Range(3, worldHexWidth - 3);
                             int y = Random.Range(3, worldHexHeight - 3);
                             HexPoint point = new HexPoint(x, y);
@@ -815,11 +815,11 @@ namespace DalreLor.Shared.Hex
                                 {
                                     if (neighbours[k].territory != null)
                                     {
-                                        cityPlaced = true;
+                                        retry = true;
                                         break;
                                     }
                                 }
-                                if (!cityPlaced)
+                                if (!retry)
                                 {
                                     Vector3 position = HexToPixel3(point.x, point.y);
                                     if (player != Global.userPlayer)
@@ -834,7 +834,7 @@ namespace DalreLor.Shared.Hex
                             }
                             else
                             {
-                                cityPlaced = true;
+                                retry = true;
                             }
                         }
                     }
@@ -842,13 +842,13 @@ namespace DalreLor.Shared.Hex
                     for (int j = 0; j < player.cities.Count; j++)
                     {
                         int nbUnits = Random.Range(2, 6);
-                        City village = player.cities[j];
+                        City city = player.cities[j];
                         for (int k = 0; k < nbUnits; k++)
                         {
                             // Place a random unit
-                            List<UnitType> possibleTypes = village.GetAvailableUnits();
+                            List<UnitType> possibleTypes = city.GetAvailableUnits();
                             int id = UnityEngine.Random.Range(0, possibleTypes.Count);
-                            PlaceUnit(possibleTypes[id].type, village.position, player, village);
+                            PlaceUnit(possibleTypes[id].type, city.position, player, city);
                         }
                     }
 
