@@ -28,7 +28,7 @@ namespace DalreLor.Shared.Net {
         public int port = 43495;
         public int udpPort = 43496;
         public string udpServerMessage = "MyCiv Server";
-        public string updClientMessage = "MyCiv Client";
+        public string udpClientMessage = "MyCiv Client";
         private Thread waitingOnClientThread;
         private Thread waitingOnUdpClientThread;
         private object lockObject = new object();
@@ -81,7 +81,7 @@ namespace DalreLor.Shared.Net {
                 try {
                     recvBytes = udpServer.Receive(ref clientEndpoint);
                     message = Encoding.UTF8.GetString(recvBytes);
-                    if (message == updClientMessage) {
+                    if (message == udpClientMessage) {
                         Debug.Log("UDP Server Received : " + message);
                         udpServer.Send(sendBytes, sendBytes.Length, clientEndpoint);
                     }
@@ -134,7 +134,7 @@ namespace DalreLor.Shared.Net {
             bool isEnd = false;
             string message = null;
 
-            bool isMessageComplete = true;
+            bool isMessageIncomplete = true;
             int numMsg = 0;
             bool isGrow = true;
 
@@ -147,7 +147,7 @@ namespace DalreLor.Shared.Net {
             Byte[] msg;
             while (!isEnd) {
 
-                isMessageComplete = true;
+                isMessageIncomplete = true;
                 numMsg = 0;
                 lMsgIndex = 0;
                 lmSize = 0;
@@ -157,7 +157,7 @@ namespace DalreLor.Shared.Net {
 
                 byteCount = 0;
                 if (cSocket.Connected) {
-                    while (isMessageComplete) {
+                    while (isMessageIncomplete) {
                         try {
                             msg = new byte[17000];
                             byteCount = cSocket.Receive (msg);
@@ -189,7 +189,7 @@ namespace DalreLor.Shared.Net {
                                         Buffer.BlockCopy(msg, lastIndex, mBytes, 0, numMsg);
                                         allFullMessages.Add (mBytes);
                                         mIndex = -1;
-                                        isMessageComplete = false;
+                                        isMessageIncomplete = false;
                                     } else {
                                         Byte[] mBytes = new Byte[numMsg+lmSize];
                                         Buffer.BlockCopy(allFullMessages[lMsgIndex], 0, mBytes, 0, lmSize);
@@ -197,7 +197,7 @@ namespace DalreLor.Shared.Net {
                                         allFullMessages.RemoveAt(lMsgIndex);
                                         allFullMessages.Add (mBytes);
                                         mIndex = -1;
-                                        isMessageComplete = false;
+                                        isMessageIncomplete = false;
                                         isGrow = true;
                                     }
                                 } else {
