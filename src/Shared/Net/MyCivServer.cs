@@ -1003,8 +1003,7 @@ namespace DalreLor.Shared.Net
                         Party res = null;
                         partiesStatus[PartyStatusEnum.WaitingOnPlayers].TryRemove(party.id, out res);
                         partiesStatus[PartyStatusEnum.Initializing].TryAdd(party.id, party);
-                        String message = "<" + fs_PartyStarted + "/>";
-                        SendMessageToParty(message, cData.player);
+                        SendMessageToParty("<" + fs_PartyStarted + "/>", cData.player);
                     }
                 }
                 server.SendData(answer, cData);
@@ -1264,8 +1263,7 @@ namespace DalreLor.Shared.Net
             {
                 foreach (KeyValuePair<PartyStatusEnum, ConcurrentDictionary<string, Party>> kvp in partiesStatus)
                 {
-                    ConcurrentDictionary<string, Party> p = kvp.Value;
-                    p.TryRemove(party.id, out res);
+                    kvp.Value.TryRemove(party.id, out res);
                 }
                 foreach (Player player in party.players)
                 {
@@ -1307,8 +1305,7 @@ namespace DalreLor.Shared.Net
         #region Serveur Requests
         private void SendPartyClosed(Player player)
         {
-            String answer = "<" + fs_PartyClosed + "/>";
-            server.SendData(answer, player.cData);
+            server.SendData("<" + fs_PartyClosed + "/>", player.cData);
         }
 
         private void SendPartyChanged(Party party, Player excepted = null)
@@ -1356,8 +1353,7 @@ namespace DalreLor.Shared.Net
 
         private void SendPlayerExitParty(String id, ClientData cData)
         {
-            string answer = "<" + fs_PlayerExitParty + " Id=\"" + SecurityElement.Escape(id) + "\"/>";
-            server.SendData(answer, cData);
+            server.SendData("<" + fs_PlayerExitParty + " Id=\"" + SecurityElement.Escape(id) + "\"/>", cData);
         }
         #endregion
 

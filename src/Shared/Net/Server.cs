@@ -37,8 +37,7 @@ namespace DalreLor.Shared.Net {
             if (isUp)
                 return true;
 
-            string ipAddr = Network.player.ipAddress;
-            string[] ipParts = ipAddr.Split(new char[] {'.'});
+            string[] ipParts = Network.player.ipAddress.Split(new char[] {'.'});
             interfaceConnected = new InterfaceInfo();
 
             interfaceConnected.ipAddress = new IPAddress(new byte[] {
