@@ -75,7 +75,6 @@ namespace DalreLor.Shared.Net {
             while(isUp) {
                 clientEndpoint.Address = IPAddress.Any;
                 clientEndpoint.Port = 0;
-                EndPoint remoteEp = clientEndpoint;
                 recvBytes = new byte[2048];
                 try {
                     recvBytes = udpServer.Receive(ref clientEndpoint);
@@ -127,7 +126,6 @@ namespace DalreLor.Shared.Net {
 
             cSocket.ReceiveBufferSize = buffer;
             cSocket.SendBufferSize = buffer;
-            Byte[] bytes = new Byte[buffer];
 
             int byteCount = 0;
             bool isEnd = false;
