@@ -727,7 +727,7 @@ namespace DalreLor.Shared.Hex
 					}
 					else
 					{
-						var random = (int)this._random.NextIntRange(0, biomesCount - 1); 
+						var random = this._random.NextIntRange(0, biomesCount - 1); 
 						curHex.biome = biomes[random];
 					}
 					
@@ -829,7 +829,7 @@ namespace DalreLor.Shared.Hex
 					}
 					else
 					{
-						int random = (int)this._random.NextIntRange(0, biomesCount - 1); 
+						int random = this._random.NextIntRange(0, biomesCount - 1); 
 						curHex.biome = biomes[random];
 					}
 					
@@ -879,7 +879,7 @@ namespace DalreLor.Shared.Hex
 
             for (int i = 0; i < locations.Count; i++)
 			{
-				locations[i].moisture = ((double)i) / ((double)(locations.Count - 1));
+				locations[i].moisture = (double)i / (locations.Count - 1);
 			}
 		}
 
@@ -962,7 +962,7 @@ namespace DalreLor.Shared.Hex
 			for (int i = 0; i < size / 2; i++)
 			{
 				var random = this._random.NextIntRange(0, this.corners.Count - 2); 
-				Generator.Corner q = this.corners[(int)random];
+				Generator.Corner q = this.corners[random];
 				if ((!q.ocean) && (q.elevation >= _lakeThreshold) && (q.elevation <= 0.9))
 				{
 					while (!q.coast)
@@ -1044,7 +1044,7 @@ namespace DalreLor.Shared.Hex
 
             for (int i = 0; i < locations.Count; i++)
 			{
-                double y = ((double)i) / ((double)(locations.Count - 1));
+                double y = (double)i / (locations.Count - 1);
                 var x = Math.Sqrt(SCALE_FACTOR) - Math.Sqrt(SCALE_FACTOR * (1.0 - y));
 				// sqrt(1.1) is about 1.049, so the highest ranks would pass 1.0 without this
 				// clamp.

@@ -109,7 +109,7 @@ namespace DalreLor.Shared.Hex {
                                         // When the current coast group is full, its parts are
                                         // merged into it, the parts destroyed, and a fresh group
                                         // started that receives this piece.
-                                        GameObject coast = (GameObject)Object.Instantiate(world.coast, position, new Quaternion(0f, 0f, 0f, 0f));
+                                        GameObject coast = Object.Instantiate(world.coast, position, new Quaternion(0f, 0f, 0f, 0f));
                                         if (coastParts.Count < maxCoastParts) {
                                             coastParts.Add(coast);
                                         }
@@ -193,10 +193,10 @@ namespace DalreLor.Shared.Hex {
                                 Vector3 mountainPosition = new Vector3(position.x - _tile_w_med, position.y, position.z - _tile_s);
                                 GameObject mountain = null;
                                 if (world.worldParam.bumpMapping) {
-                                    mountain = (GameObject)Object.Instantiate(world.mountainBumpObject, mountainPosition, new Quaternion(0f, 0f, 0f, 0f));
+                                    mountain = Object.Instantiate(world.mountainBumpObject, mountainPosition, new Quaternion(0f, 0f, 0f, 0f));
                                 }
                                 else {
-                                    mountain = (GameObject)Object.Instantiate(world.mountainObject, mountainPosition, new Quaternion(0f, 0f, 0f, 0f));
+                                    mountain = Object.Instantiate(world.mountainObject, mountainPosition, new Quaternion(0f, 0f, 0f, 0f));
                                 }
                                 MeshFilter mountainMeshFilter = mountain.GetComponent<MeshFilter>();
                                 Mesh mountainMesh = GenerateMountain(position.y, world.tessellationLevel, world.mountainHeight, center, rotation);
@@ -299,7 +299,7 @@ namespace DalreLor.Shared.Hex {
                             if (centers[centerIndex].biome == DalreLor.Shared.Hex.Generator.BiomeEnum.Forest) {
                                 if (!world.isDebug) {
                                     Vector3 forestPosition = new Vector3(position.x - _tile_w_med, position.y, position.z - _tile_s);
-                                    GameObject forest = (GameObject)Object.Instantiate(world.forestObject, forestPosition, new Quaternion(0f, 0f, 0f, 0f));
+                                    GameObject forest = Object.Instantiate(world.forestObject, forestPosition, new Quaternion(0f, 0f, 0f, 0f));
                                     DalreLor.Shared.Hex.Generator.TreeCreator forestCreator = forest.GetComponent<DalreLor.Shared.Hex.Generator.TreeCreator>();
                                     forestCreator.forests = world.forests;
                                     forestCreator.rects = world.forestRects;
@@ -364,7 +364,7 @@ namespace DalreLor.Shared.Hex {
                             }
                             else if (centers[centerIndex].biome == DalreLor.Shared.Hex.Generator.BiomeEnum.Jungle && !world.isDebug) {
                                 Vector3 junglePosition = new Vector3(position.x - _tile_w_med, position.y, position.z - _tile_s);
-                                GameObject jungle = (GameObject)Object.Instantiate(world.jungleObject, junglePosition, new Quaternion(0f, 0f, 0f, 0f));
+                                GameObject jungle = Object.Instantiate(world.jungleObject, junglePosition, new Quaternion(0f, 0f, 0f, 0f));
                                 DalreLor.Shared.Hex.Generator.TreeCreator jungleCreator = jungle.GetComponent<DalreLor.Shared.Hex.Generator.TreeCreator>();
                                 jungleCreator.transform.parent = parent.transform;
                                 jungleCreator.transform.position += parent.transform.localPosition;
