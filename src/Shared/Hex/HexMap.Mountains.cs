@@ -272,12 +272,11 @@ namespace DalreLor.Shared.Hex
                             // numVerticesPerMountain equals the count GenerateMountain produced.
                             // At L = 2 there are 61 vertices (rows 5, 6, 7, 8, 9, 8, 7, 6, 5), and
                             // index 30 is the centre of the widest row.
-                            var pi = vertices[c.vertexIndex + ((world.numVerticesPerMountain - 1) / 2)];
                             // The start height is the centre height divided by 1.5 once for each
                             // level. With a centre height of 9 and L = 2, perc starts at 9 / 1.5 /
                             // 1.5 = 4. It is then multiplied by 1.5 per row moving inwards and
                             // divided on the way back out.
-                            var perc = pi.y / 1.5f;
+                            var perc = vertices[c.vertexIndex + ((world.numVerticesPerMountain - 1) / 2)].y / 1.5f;
 
                             for (int i = 1; i < world.tessellationLevel; i++)
                                 perc = perc / 1.5f;
@@ -339,8 +338,7 @@ namespace DalreLor.Shared.Hex
                             var multiplier = c.vertexIndex + ((int)Mathf.Pow(2, world.tessellationLevel + 1) / 2) + ((world.numVerticesPerMountain - 1) / 2);
                             var sum = (int)Mathf.Pow(2, world.tessellationLevel);
 
-                            var pi = vertices[c.vertexIndex + ((world.numVerticesPerMountain - 1) / 2)];
-                            var perc = pi.y / 1.5f;
+                            var perc = vertices[c.vertexIndex + ((world.numVerticesPerMountain - 1) / 2)].y / 1.5f;
 
                             for (int i = 1; i < world.tessellationLevel; i++)
                                 perc = perc / 1.5f;
@@ -406,8 +404,7 @@ namespace DalreLor.Shared.Hex
                             // branches, it only acts when the neighbour is already welded, and it
                             // copies the neighbour's first row so both borders meet exactly.
                             int j = nc.vertexIndex + 1;
-                            var pi = vertices[c.vertexIndex + ((world.numVerticesPerMountain - 1) / 2)];
-                            var perc = pi.y / 1.5f;
+                            var perc = vertices[c.vertexIndex + ((world.numVerticesPerMountain - 1) / 2)].y / 1.5f;
 
                             for (int i = 1; i < world.tessellationLevel; i++)
                                 perc = perc / 1.5f;
@@ -423,8 +420,7 @@ namespace DalreLor.Shared.Hex
                                         // the ramped height plus noise.
                                         if (i == 1)
                                         {
-                                            var v = vertices[j];
-                                            vertices[index] = v;
+                                            vertices[index] = vertices[j];
                                             j++;
                                         }
                                         else
@@ -467,8 +463,7 @@ namespace DalreLor.Shared.Hex
                             var increment = (int)Mathf.Pow(2, world.tessellationLevel);
                             var sum2 = (int)Mathf.Pow(2, world.tessellationLevel - 1) + 1;
                             var increment2 = (int)Mathf.Pow(2, world.tessellationLevel + 1);
-                            var pi = vertices[c.vertexIndex + ((world.numVerticesPerMountain - 1) / 2)];
-                            var perc = pi.y / 1.5f;
+                            var perc = vertices[c.vertexIndex + ((world.numVerticesPerMountain - 1) / 2)].y / 1.5f;
 
                             for (int i = 1; i < world.tessellationLevel; i++)
                                 perc = perc / 1.5f;
@@ -494,8 +489,7 @@ namespace DalreLor.Shared.Hex
                                         // remaining vertices in the row are raised with noise.
                                         if (j == 1 && i > 1)
                                         {
-                                            var v = vertices[idx];
-                                            vertices[index] = v;
+                                            vertices[index] = vertices[idx];
 
                                             d++;
                                             idx += d;
@@ -552,8 +546,7 @@ namespace DalreLor.Shared.Hex
                             increment += c.vertexIndex;
                             var index = increment;
 
-                            var pi = vertices[c.vertexIndex + ((world.numVerticesPerMountain - 1) / 2)];
-                            var perc = pi.y / 1.5f;
+                            var perc = vertices[c.vertexIndex + ((world.numVerticesPerMountain - 1) / 2)].y / 1.5f;
 
                             for (int i = 1; i < world.tessellationLevel; i++)
                                 perc = perc / 1.5f;
@@ -583,8 +576,7 @@ namespace DalreLor.Shared.Hex
                                         // noise.
                                         if (j == 1)
                                         {
-                                            var v2 = vertices[idx];
-                                            vertices[index] = v2;
+                                            vertices[index] = vertices[idx];
                                         }
                                         else
                                         {
@@ -630,42 +622,41 @@ namespace DalreLor.Shared.Hex
                         #region Partie 6
                         if (nc != null && nc.biome == Generator.BiomeEnum.Mountain)
                         {
-                            // c1 is the length of the first row (2^L + 1). Each later row starts
-                            // after c1 vertices, and c1 grows by one.
-                            var c1 = (int)Mathf.Pow(2, world.tessellationLevel) + 1;
-                            var c2 = c1 - 2;
-                            var c3 = c.vertexIndex;
-                            var c4 = c3 + 1;
+                            // rowLength is the length of the first row (2^L + 1). Each later row
+                            // starts after rowLength vertices, and rowLength grows by one.
+                            var rowLength = (int)Mathf.Pow(2, world.tessellationLevel) + 1;
+                            var bandWidth = rowLength - 2;
+                            var rowStart = c.vertexIndex;
+                            var index = rowStart + 1;
 
-                            var c5 = (int)Mathf.Pow(2, world.tessellationLevel - 1) + 1;
-                            var pi = vertices[c.vertexIndex + ((world.numVerticesPerMountain - 1) / 2)];
-                            var perc = pi.y / 1.5f;
+                            var rowCount = (int)Mathf.Pow(2, world.tessellationLevel - 1) + 1;
+                            var perc = vertices[c.vertexIndex + ((world.numVerticesPerMountain - 1) / 2)].y / 1.5f;
 
                             for (int i = 1; i < world.tessellationLevel; i++)
                                 perc = perc / 1.5f;
 
                             if (!nc.isWeld)
                             {
-                                for (int i = 0; i < c5; i++)
+                                for (int i = 0; i < rowCount; i++)
                                 {
-                                    for (int j = 1; j <= c2; j++)
+                                    for (int j = 1; j <= bandWidth; j++)
                                     {
-                                        var v = vertices[c4];
+                                        var v = vertices[index];
                                         v.y = perc + _randomMountain.NextFloatRange(-1, 1);
-                                        vertices[c4] = v;
+                                        vertices[index] = v;
 
-                                        c4++;
+                                        index++;
                                     }
 
-                                    c3 += c1;
-                                    c4 = c3 + i + 1;
+                                    rowStart += rowLength;
+                                    index = rowStart + i + 1;
 
-                                    c1++;
+                                    rowLength++;
 
                                     if (i == 0)
-                                        c2++;
+                                        bandWidth++;
                                     else
-                                        c2--;
+                                        bandWidth--;
 
                                     if (i + 1 < world.tessellationLevel)
                                         perc *= 1.5f;
@@ -792,8 +783,7 @@ namespace DalreLor.Shared.Hex
                             for (int i = 0; i < sum2; i++)
                             {
                                 Vector3 v = vertices[multiplier2];
-                                Vector3 vn2 = vertices[multiplier];
-                                v.y = vn2.y;
+                                v.y = vertices[multiplier].y;
                                 vertices[multiplier2] = v;
                                 sum3 += m;
                                 m++;
@@ -958,9 +948,7 @@ namespace DalreLor.Shared.Hex
                     // range.
                     point_x_uv /= 2;
                     point_y_uv /= 2;
-                    var pt = new Vector3(point_x, worldHeight, point_y);
-
-                    vertices.Add(pt);
+                    vertices.Add(new Vector3(point_x, worldHeight, point_y));
                     uv.Add(new Vector2(point_x_uv, point_y_uv));
 
                     normals.Add(Vector3.up);
