@@ -680,15 +680,14 @@ namespace DalreLor.Shared.Hex {
 				HexData hex = hexes[i];
 				for(int v=0; v<6; v++){
 					HexVertex vertex = hex.vertices[v];
-					bool flag = false;
+					bool alreadyAdded = false;
 					for(int j=0; j<vertices.Count; j++){
-						HexVertex vertex2 = vertices[j];
-						if(vertex2.IsEqualTo(vertex)){
-							flag = true;
+						if(vertices[j].IsEqualTo(vertex)){
+							alreadyAdded = true;
 							break;
 						}
 					}
-					if(!flag){
+					if(!alreadyAdded){
 						vertices.Add(vertex);
 					}
 				}
@@ -773,14 +772,13 @@ namespace DalreLor.Shared.Hex {
 		
 		public List<Vector3> GetTerritoryForRageSpline(List<HexPoint> pts){
 			List<HexVertex> vertices = GetTerritory(pts);
-			List<Vector3> thing = new List<Vector3>();
+			List<Vector3> outline = new List<Vector3>();
 			for(int i=0; i<vertices.Count; i++){
-				Vector3 temp = vertices[i].position;
+				Vector3 position = vertices[i].position;
 				// Swaps y and z so the XZ-plane outline comes out in the XY plane.
-				Vector3 temp2 = new Vector3(temp.x, temp.z, temp.y);
-				thing.Add(temp2);
+				outline.Add(new Vector3(position.x, position.z, position.y));
 			}
-			return thing;
+			return outline;
 		}
 		
 		/// <summary>
@@ -837,7 +835,7 @@ namespace DalreLor.Shared.Hex {
 					// ring 2
 					for( int i=2; i<=radius; i++ ){
 						
-						List<HexData> temp = new List<HexData>();
+						List<HexData> nextRing = new List<HexData>();
 						
 						// for each hexes of the ring-1
 						for( int j=0; j<neighbours.Count; j++ ){
@@ -851,7 +849,7 @@ namespace DalreLor.Shared.Hex {
 								// IF it exists
 								if( currentNeighbour != null && !list.Contains(currentNeighbour) ){
 									// we add it to the list for ring 3 algorithm
-									temp.Add( currentNeighbour );
+									nextRing.Add( currentNeighbour );
 									// we add it to the ring 1 list
 									list.Add( currentNeighbour );
 									// we return its positions
@@ -863,8 +861,8 @@ namespace DalreLor.Shared.Hex {
 						// The next ring grows outward only from the tiles found in this pass.
 						neighbours.Clear();
 						
-						for( int j=0; j<temp.Count; j++ ){
-							neighbours.Add( temp[j] );
+						for( int j=0; j<nextRing.Count; j++ ){
+							neighbours.Add( nextRing[j] );
 						}
 					}
 				}
