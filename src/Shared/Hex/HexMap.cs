@@ -225,13 +225,13 @@ namespace DalreLor.Shared.Hex {
 
             // Three indices per triangle. For example, 2 x 2 tiles of SevenVertices give 28
             // vertices and 72 indices.
-            int _triangleSize = size * 3 * triangleSize;
-            int _vertexSize = size * vertexSize;
+            int indexCount = size * 3 * triangleSize;
+            int vertexCount = size * vertexSize;
 
-            Vector3[] vertices = new Vector3[_vertexSize];
-            Vector3[] normals = new Vector3[_vertexSize];
-            Vector2[] uvs = new Vector2[_vertexSize];
-            int[] triangles = new int[_triangleSize];
+            Vector3[] vertices = new Vector3[vertexCount];
+            Vector3[] normals = new Vector3[vertexCount];
+            Vector2[] uvs = new Vector2[vertexCount];
+            int[] triangles = new int[indexCount];
 
             for (int z = 0; z < zTile; z++)
                 for (int x = 0; x < xTile; x++) {
@@ -241,89 +241,89 @@ namespace DalreLor.Shared.Hex {
                     // tile (0,1) at (1.732, 0, 2.5).
                     Vector3 v = new Vector3(x * _tile_w + (z % 2) * _tile_w_med + _tile_w_med, 0, z * _tile_s *1.5f + _tile_s);
 
-                    // index is row-major. _index is the tile's first vertex and _index2 is its
-                    // first triangle slot.
+                    // index is row-major. firstVertex is the tile's first vertex and firstIndex is
+                    // its first triangle slot.
                     int index = z * xTile + x;
-                    int _index = index * vertexSize;
-                    int _index2 = index * 3 * triangleSize;
+                    int firstVertex = index * vertexSize;
+                    int firstIndex = index * 3 * triangleSize;
 
                     // Corners run clockwise seen from above: top, upper right, lower right,
                     // bottom, lower left, upper left. Unity treats clockwise triangles as
                     // front-facing, so the tiles face +y, matching the up normals. The UVs map the
                     // hex into the unit square.
-                    vertices[_index] = new Vector3(v.x, 0, v.z + _tile_s);
-                    normals[_index] = Vector3.up;
-                    uvs[_index] = new Vector2(.5f, 1);
+                    vertices[firstVertex] = new Vector3(v.x, 0, v.z + _tile_s);
+                    normals[firstVertex] = Vector3.up;
+                    uvs[firstVertex] = new Vector2(.5f, 1);
 
-                    vertices[_index + 1] = new Vector3(v.x + _tile_w_med, 0, v.z + _tile_s_med);
-                    normals[_index + 1] = Vector3.up;
-                    uvs[_index + 1] = new Vector2(1, .75f);
+                    vertices[firstVertex + 1] = new Vector3(v.x + _tile_w_med, 0, v.z + _tile_s_med);
+                    normals[firstVertex + 1] = Vector3.up;
+                    uvs[firstVertex + 1] = new Vector2(1, .75f);
 
-                    vertices[_index + 2] = new Vector3(v.x + _tile_w_med, 0, v.z - _tile_s_med);
-                    normals[_index + 2] = Vector3.up;
-                    uvs[_index + 2] = new Vector2(1, .25f);
+                    vertices[firstVertex + 2] = new Vector3(v.x + _tile_w_med, 0, v.z - _tile_s_med);
+                    normals[firstVertex + 2] = Vector3.up;
+                    uvs[firstVertex + 2] = new Vector2(1, .25f);
 
-                    vertices[_index + 3] = new Vector3(v.x, 0, v.z - _tile_s);
-                    normals[_index + 3] = Vector3.up;
-                    uvs[_index + 3] = new Vector2(.5f, 0);
+                    vertices[firstVertex + 3] = new Vector3(v.x, 0, v.z - _tile_s);
+                    normals[firstVertex + 3] = Vector3.up;
+                    uvs[firstVertex + 3] = new Vector2(.5f, 0);
 
-                    vertices[_index + 4] = new Vector3(v.x - _tile_w_med, 0, v.z - _tile_s_med);
-                    normals[_index + 4] = Vector3.up;
-                    uvs[_index + 4] = new Vector2(0, .25f);
+                    vertices[firstVertex + 4] = new Vector3(v.x - _tile_w_med, 0, v.z - _tile_s_med);
+                    normals[firstVertex + 4] = Vector3.up;
+                    uvs[firstVertex + 4] = new Vector2(0, .25f);
 
-                    vertices[_index + 5] = new Vector3(v.x - _tile_w_med, 0, v.z + _tile_s_med);
-                    normals[_index + 5] = Vector3.up;
-                    uvs[_index + 5] = new Vector2(0, .75f);
+                    vertices[firstVertex + 5] = new Vector3(v.x - _tile_w_med, 0, v.z + _tile_s_med);
+                    normals[firstVertex + 5] = Vector3.up;
+                    uvs[firstVertex + 5] = new Vector2(0, .75f);
 
                     if (type == HexTypeEnum.SevenVertices) {
 
                         // The center vertex lets the tile be drawn as a fan of six triangles, all
                         // meeting at index 6.
-                        vertices[_index + 6] = new Vector3(v.x, 0, v.z);
-                        normals[_index + 6] = Vector3.up;
-                        uvs[_index + 6] = new Vector2(.5f, .5f);
+                        vertices[firstVertex + 6] = new Vector3(v.x, 0, v.z);
+                        normals[firstVertex + 6] = Vector3.up;
+                        uvs[firstVertex + 6] = new Vector2(.5f, .5f);
 
-                        triangles[_index2 + 0] = (index * vertexSize + 0);
-                        triangles[_index2 + 1] = (index * vertexSize + 1);
-                        triangles[_index2 + 2] = (index * vertexSize + 6);
+                        triangles[firstIndex + 0] = (index * vertexSize + 0);
+                        triangles[firstIndex + 1] = (index * vertexSize + 1);
+                        triangles[firstIndex + 2] = (index * vertexSize + 6);
 
-                        triangles[_index2 + 3] = (index * vertexSize + 1);
-                        triangles[_index2 + 4] = (index * vertexSize + 2);
-                        triangles[_index2 + 5] = (index * vertexSize + 6);
+                        triangles[firstIndex + 3] = (index * vertexSize + 1);
+                        triangles[firstIndex + 4] = (index * vertexSize + 2);
+                        triangles[firstIndex + 5] = (index * vertexSize + 6);
 
-                        triangles[_index2 + 6] = (index * vertexSize + 2);
-                        triangles[_index2 + 7] = (index * vertexSize + 3);
-                        triangles[_index2 + 8] = (index * vertexSize + 6);
+                        triangles[firstIndex + 6] = (index * vertexSize + 2);
+                        triangles[firstIndex + 7] = (index * vertexSize + 3);
+                        triangles[firstIndex + 8] = (index * vertexSize + 6);
 
-                        triangles[_index2 + 9] = (index * vertexSize + 3);
-                        triangles[_index2 + 10] = (index * vertexSize + 4);
-                        triangles[_index2 + 11] = (index * vertexSize + 6);
+                        triangles[firstIndex + 9] = (index * vertexSize + 3);
+                        triangles[firstIndex + 10] = (index * vertexSize + 4);
+                        triangles[firstIndex + 11] = (index * vertexSize + 6);
 
-                        triangles[_index2 + 12] = (index * vertexSize + 4);
-                        triangles[_index2 + 13] = (index * vertexSize + 5);
-                        triangles[_index2 + 14] = (index * vertexSize + 6);
+                        triangles[firstIndex + 12] = (index * vertexSize + 4);
+                        triangles[firstIndex + 13] = (index * vertexSize + 5);
+                        triangles[firstIndex + 14] = (index * vertexSize + 6);
 
-                        triangles[_index2 + 15] = (index * vertexSize + 5);
-                        triangles[_index2 + 16] = (index * vertexSize + 0);
-                        triangles[_index2 + 17] = (index * vertexSize + 6);
+                        triangles[firstIndex + 15] = (index * vertexSize + 5);
+                        triangles[firstIndex + 16] = (index * vertexSize + 0);
+                        triangles[firstIndex + 17] = (index * vertexSize + 6);
                     } else {
                         // Four triangles cover the hex with no center vertex: (0,1,2), (2,3,0),
                         // (3,5,0) and (3,4,5). All keep the clockwise winding.
-                        triangles[_index2 + 0] = (index * vertexSize + 0);
-                        triangles[_index2 + 1] = (index * vertexSize + 1);
-                        triangles[_index2 + 2] = (index * vertexSize + 2);
+                        triangles[firstIndex + 0] = (index * vertexSize + 0);
+                        triangles[firstIndex + 1] = (index * vertexSize + 1);
+                        triangles[firstIndex + 2] = (index * vertexSize + 2);
 
-                        triangles[_index2 + 3] = (index * vertexSize + 2);
-                        triangles[_index2 + 4] = (index * vertexSize + 3);
-                        triangles[_index2 + 5] = (index * vertexSize + 0);
+                        triangles[firstIndex + 3] = (index * vertexSize + 2);
+                        triangles[firstIndex + 4] = (index * vertexSize + 3);
+                        triangles[firstIndex + 5] = (index * vertexSize + 0);
 
-                        triangles[_index2 + 6] = (index * vertexSize + 3);
-                        triangles[_index2 + 7] = (index * vertexSize + 5);
-                        triangles[_index2 + 8] = (index * vertexSize + 0);
+                        triangles[firstIndex + 6] = (index * vertexSize + 3);
+                        triangles[firstIndex + 7] = (index * vertexSize + 5);
+                        triangles[firstIndex + 8] = (index * vertexSize + 0);
 
-                        triangles[_index2 + 9] = (index * vertexSize + 3);
-                        triangles[_index2 + 10] = (index * vertexSize + 4);
-                        triangles[_index2 + 11] = (index * vertexSize + 5);
+                        triangles[firstIndex + 9] = (index * vertexSize + 3);
+                        triangles[firstIndex + 10] = (index * vertexSize + 4);
+                        triangles[firstIndex + 11] = (index * vertexSize + 5);
                     }
                 }
 
