@@ -22,9 +22,9 @@ namespace DalreLor.Shared.Hex {
             Vector2 uvTopRight = new Vector2(0.5f, 0.375f);
             Vector2 uvBottomRight = new Vector2(0.5f, 0.125f);
             Vector2 uvBottom = new Vector2(0.25f, 0f);
-            Vector3 uvBottomLeft = new Vector3(0f, 0.125f);
-            Vector3 uvTopLeft = new Vector3(0f, 0.375f);
-            Vector3 uvCenter = new Vector3(0.25f, 0.25f);
+            Vector2 uvBottomLeft = new Vector2(0f, 0.125f);
+            Vector2 uvTopLeft = new Vector2(0f, 0.375f);
+            Vector2 uvCenter = new Vector2(0.25f, 0.25f);
             GameObject coastGroup = new GameObject("AllCoast", new System.Type[2]
             {
                 typeof(MeshRenderer),
