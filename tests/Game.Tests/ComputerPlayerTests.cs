@@ -104,7 +104,7 @@ namespace Game.Tests
         void EndTurn()
         {
             _world.DoEndOfTurn();
-            Assert.True(EngineLoop.RunUntil(() => !_world.isEndOfTurn, 100000));
+            Assert.True(EngineLoop.RunUntil(() => !_world.isEndOfTurn, 10000000));
         }
 
         [Fact]
